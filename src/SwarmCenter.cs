@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+public class SwarmCenter : MonoBehaviour
+{
+    public float speed;
+    // Use this for initialization
+    void Start()
+    {
+        // Starts at a random yaw so copies with the same speed stay out of step.
+        transform.Rotate(new Vector3(0, Random.Range(0f, 360f), 0));
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        transform.Rotate(new Vector3(0, speed * Time.deltaTime, 0));
+    }
+}
