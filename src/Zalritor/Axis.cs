@@ -1,0 +1,7 @@
+namespace Zalritor {
+	public enum Axis {
+		Forward,
+		Right,
+		Up
+	}
+}

@@ -1,0 +1,7 @@
+namespace Zalritor {
+	// The kind of a PlayerEntity.
+	public enum PentityType {
+		Car,
+		Jet
+	}
+}

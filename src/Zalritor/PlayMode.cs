@@ -1,0 +1,7 @@
+namespace Zalritor {
+	public enum PlayMode {
+		Arena,
+		Race,
+		Defend
+	}
+}
