@@ -183,6 +183,7 @@ namespace UnityEngine {
 				RunInvokes();
 				RunStarts();
 				Each(b => b.lateUpdate);
+				LateFrame();
 				Resume(Wait.EndOfFrame);
 				ProcessDestroys();
 				SceneManager.ProcessLoads();
@@ -193,6 +194,9 @@ namespace UnityEngine {
 				if (dirty) { dirty = false; objects.RemoveAll(g => g.destroyed); behaviours.RemoveAll(b => b.destroyed); }
 			}
 		}
+
+		// The render/audio/AI stand-ins' step after LateUpdate: agents move, OnGUI runs (Render/Frame.cs).
+		static partial void LateFrame();
 
 		static void RunStarts() {
 			while (toStart.Count > 0) {

@@ -42,6 +42,16 @@ namespace UnityEngine.SceneManagement {
 
 		public static Scene GetActiveScene() => new Scene { info = active };
 
+		// For Addressables: the newest loaded scene of that name, and the unload of one scene's objects.
+		internal static SceneInfo Loaded(string name) => loaded.FindLast(s => s.name == name);
+		internal static void Unload(SceneInfo s) {
+			foreach (var g in Engine.objects.ToArray())
+				if (!g.destroyed && g.tf.parentTf == null && g.sceneInfo == s) Engine.DestroyNow(g);
+			s.loaded = false;
+			loaded.Remove(s);
+			if (active == s && loaded.Count > 0) active = loaded[0];
+		}
+
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
 			Request(registered.FindIndex(r => r.name == sceneName), mode, sceneName);
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
