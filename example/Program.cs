@@ -1,0 +1,72 @@
+using System;
+using Backend;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+namespace Example {
+	// The start: the engine's part. It starts the backend stand-in, registers the scenes, loads "Lobby" (or the
+	// scene named as the first argument) and runs frames, reading typed commands from standard input.
+	public static class Program {
+		public static int Main(string[] args) {
+			using BackendServer backend = BackendServer.Start();
+			Console.WriteLine("backend: " + backend.Host);
+			Scenes.RegisterAll(backend.Host);
+			Host.LoadScene(args.Length > 0 ? args[0] : "Lobby");
+			Host.Step();
+			string line;
+			while ((line = Console.ReadLine()) != null) {
+				if (!Command(line.Trim())) {
+					break;
+				}
+			}
+			return 0;
+		}
+
+		// One typed command; false to stop.
+		public static bool Command(string line) {
+			string[] w = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) {
+				return true;
+			}
+			switch (w[0]) {
+			case "run": Host.Run(w.Length > 1 ? int.Parse(w[1]) : 1); break;
+			case "key": Host.Press(w[1]); Host.Step(); break;
+			case "hold": Host.Hold(w[1]); Host.Step(); break;
+			case "release": Host.Release(w[1]); Host.Step(); break;
+			case "mouse":
+				string[] m = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (m.Length > 3) {
+					Host.Click(float.Parse(m[1]), float.Parse(m[2]), int.Parse(m[3]));
+				} else {
+					Host.SetMouse(float.Parse(m[1]), float.Parse(m[2]));
+				}
+				Host.Step();
+				break;
+			case "click":
+				if (!UIHost.Click(line.Substring(6).Trim())) {
+					Console.WriteLine("no button: " + line.Substring(6).Trim());
+				}
+				Host.Step();
+				break;
+			case "type":
+				if (!UIHost.Type(w[1], w.Length > 2 ? w[2] : "")) {
+					Console.WriteLine("no input field: " + w[1]);
+				}
+				Host.Step();
+				break;
+			case "show":
+				Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+				foreach (string t in UIHost.Texts()) {
+					if (t.Length > 0) {
+						Console.WriteLine("  | " + t.Replace("\n", " / "));
+					}
+				}
+				break;
+			case "quit": return false;
+			default: Console.WriteLine("unknown command: " + line); break;
+			}
+			return true;
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+
+namespace Example {
+	// The scenes the game loads, built in code as Unity would load them from the scene files: each builder
+	// creates the objects, adds the game's components and sets the fields the inspector would set.
+	public static partial class Scenes {
+		// The backend stand-in's address; GameData.settings.host is set to it.
+		public static string BackendHost = "http://127.0.0.1";
+
+		public static void RegisterAll(string backendHost) {
+			BackendHost = backendHost;
+		}
+
+		// A plain object under a parent, at a local position.
+		public static GameObject Obj(string name, Transform parent = null, Vector3 pos = default) {
+			GameObject go = new GameObject(name);
+			if (parent) {
+				go.transform.SetParent(parent, false);
+			}
+			go.transform.localPosition = pos;
+			return go;
+		}
+
+		// A main camera, as every scene has one.
+		public static Camera MainCamera(Vector3 pos) {
+			GameObject go = Obj("Main Camera", null, pos);
+			go.tag = "MainCamera";
+			return go.AddComponent<Camera>();
+		}
+	}
+}
