@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Zalritor {
+	// The map's paths object (Game.paths).
+	public class Paths : MonoBehaviour {
+	}
+}
