@@ -56,8 +56,6 @@ public static class mgExtensions {
 		return copy;
 	}
 
-	public static bool GetActive(this GameObject obj) { return obj.activeSelf; }
-
 	public static T GetComponentInParents<T>(this Transform tf) where T : Component {
 		return tf.GetComponentInParent<T>();
 	}
@@ -80,9 +78,5 @@ public static class mgExtensions {
 		}
 		int n = Random.Range(min, max - 1);
 		return n >= exclude ? n + 1 : n;
-	}
-
-	public static string ToStringFull<K, V>(this Dictionary<K, V> dict) {
-		return "{" + string.Join(", ", dict.Select(kv => kv.Key + ": " + kv.Value)) + "}";
 	}
 }
