@@ -36,6 +36,7 @@ namespace Zalritor {
 			public int nicknameMaxChars = 16;
 			public int maxPlayersPerRoom = 10;
 			public int xpEarnedForGoal = 50;
+			public int xpEarnedForKill = 25;
 			public float calcLevelDivider = 10;
 			public float totalTimePerRound = 300;
 			public float editorTimePerRound = 60;

@@ -602,7 +602,7 @@ namespace Zalritor{
 							}
 						}
 
-						Player[] otherHumanPlayers = g.getOtherHumanPlayers();
+						Player[] otherHumanPlayers = g.getOtherHumanPlayers().ToArray();
 						foreach (Player p in otherHumanPlayers){
 							// Every client kicks other humans idle past limit plus ten seconds,
 							// the same point at which they leave on their own.
@@ -705,7 +705,7 @@ namespace Zalritor{
 				if (g.curTimeLeft <= 0){
 					CanvasGame.s.txtClock.text = "";
 				}else{
-					CanvasGame.s.txtClock.text = Game.getClockTxt((float)g.curTimeLeft);
+					CanvasGame.s.txtClock.text = Game.getClockTxt((float)g.curTimeLeft, false);
 				}
 				g.prevTimeLeft = g.curTimeLeft;
 				yield return new WaitForSeconds(1);

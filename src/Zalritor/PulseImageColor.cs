@@ -14,7 +14,7 @@ namespace Zalritor {
 		void Update() {
 			foreach (Graphic gr in graphics) {
 				Color c = gr.color;
-				c.a = 0.5f + Mathf.PingPong(Time.time * rate, 0.5f);
+				c.a = 0.75f + 0.25f * Mathf.Sin(Time.time * rate);
 				gr.color = c;
 			}
 		}

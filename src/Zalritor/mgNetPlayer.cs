@@ -1159,7 +1159,7 @@ namespace Zalritor
 
                 car.throttle = correctThrottle;
                 car.engineThrottle = correctEngineThrottle;
-                car.muTurboActive = correctTurboActive;
+                car.turboActive = correctTurboActive;
 
                 car.steer = correctSteer;
             }

@@ -164,7 +164,8 @@ namespace Zalritor
 			if (clheck.Contains("inform-"))
 			{
 				clheck = clheck.Replace("inform-", "");
-				formText = clheck;
+				isUnableToConnect = true;
+				LoginPanel.s.txtInfo.text = formText = clheck;
 				www.Dispose();
 				yield break;				
 			}
@@ -201,7 +202,7 @@ namespace Zalritor
 					{
 						isUnableToConnect = true;
 						
-						if (WrongVersionPanel.s && fullGameURL.Length > 0)
+						if (WrongVersionPanel.s && !string.IsNullOrEmpty(fullGameURL))
 						{
 							WrongVersionPanel.s.HandleWrongVersion(curVersion, latestVersion, fullGameURL);
 						}

@@ -1,0 +1,176 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Zalritor;
+using Zalritor.UI.LinksWebGL;
+
+namespace Example {
+	// The "Lobby" scene: settings, the game, the PHP login, and the canvas with the login panel, the lobby
+	// panels, the lobby chat and the wrong-version panel.
+	public static partial class Scenes {
+		// The map scenes the game can load, one MapInfo each (their builders come with the map scenes).
+		public static string[] MapNames = { "Arena", "Soccar", "Race", "Defend", "Craft", "City" };
+
+		static void RegisterLobby() {
+			Host.RegisterScene("Lobby", BuildLobby);
+		}
+
+		static void BuildLobby() {
+			GameData data = Obj("GameData").AddComponent<GameData>();
+			data.settings.host = BackendHost;
+			data.settings.maps = MapNames.Select(n => { MapInfo m = ScriptableObject.CreateInstance<MapInfo>(); m.name = n; return m; }).ToArray();
+			data.settings.carPrefabs = new[] { Host.GetPrefab("Car") ?? Host.Prefab("Car", CarPrefab) };
+			MainCamera(new Vector3(0, 1, -10));
+			Obj("Game").AddComponent<Game>();
+			Obj("EventSystem").AddComponent<EventSystem>();
+			Obj("phpLogin").AddComponent<phpLogin>();
+			Transform canvas = Obj("Canvas").AddComponent<Canvas>().transform;
+			LobbyPanels(canvas);
+			LoginPanel(canvas);
+			LobbyChat(canvas);
+			WrongVersion(canvas);
+		}
+
+		// The placeholder car: the game's car prefabs come with the map scenes.
+		static void CarPrefab(GameObject car) {
+			car.AddComponent<Rigidbody>();
+			car.AddComponent<BoxCollider>();
+			car.AddComponent<mgCar>();
+		}
+
+		static void LobbyPanels(Transform canvas) {
+			Transform lobby = Obj("Lobby", canvas).transform;
+			SplashUI ui = lobby.gameObject.AddComponent<SplashUI>();
+			lobby.gameObject.AddComponent<MainMenu>();
+			ui.tVersion = Txt("Version", lobby);
+			ui.bBack = Btn("Back", lobby);
+			ui.bQuit = Btn("Quit", lobby);
+			ui.bFullscreen = Btn("Fullscreen", lobby);
+			ui.ResolutionD = Obj("Resolution", lobby).AddComponent<Dropdown>();
+			ui.tLobbyNicknames = Txt("LobbyNicknames", lobby);
+			ui.loadingObj = Txt("Loading", lobby, "Loading...").gameObject;
+			ui.loadingObj.SetActive(false);
+
+			Transform info = Obj("PlayerInfo", lobby).transform;
+			ui.panel_PlayerInfo = info.gameObject;
+			ui.tNickname = Txt("Nickname", info);
+			ui.tLevel = Txt("Level", info);
+			ui.tXP = Txt("XP", info);
+			ui.tNeed = Txt("Need", info);
+			ui.tRank = Txt("Rank", info);
+			ui.slider_XP = Obj("XPBar", info).AddComponent<Slider>();
+			ui.bEditNickname = Btn("EditNickname", info);
+			InputField newNickname = Field("NewNickname", info);
+			ui.inputField_NewNickname = newNickname.gameObject;
+			ui.bEditNickname.onClick.AddListener(() => { newNickname.gameObject.SetActive(true); ui.bEditNickname.gameObject.SetActive(false); });
+			newNickname.onValueChanged.AddListener(_ => ui.newNicknameFieldOnChange());
+			newNickname.onEndEdit.AddListener(_ => ui.submitNickname());
+
+			Transform tabs = Obj("Tabs", lobby).transform;
+			ui.panel_Tabs = tabs.gameObject;
+			ui.bLobby = Btn("Lobby", tabs);
+			ui.bFind = Btn("Find", tabs);
+			ui.bLeaders = Btn("Leaders", tabs);
+			ui.bNews = Btn("News", tabs);
+			ui.tabTextColor = ui.bLobby.GetComponentInChildren<Text>();
+
+			ui.panel_RoomListing = Obj("PanelRooms", lobby);
+			ui.roomBtnsParentTF = Obj("Rooms", ui.panel_RoomListing.transform).transform;
+			ui.playersRoomsTxt = Txt("PlayersRooms", ui.panel_RoomListing.transform);
+			ui.roomBtnPrefab = Host.GetPrefab("RoomBtn") ?? Host.Prefab("RoomBtn", b => Row(b, true, "Text_Room", "Text_Players", "Text_Map", "Text_Mode"));
+			ui.panel_leaders = Obj("PanelLeaders", lobby);
+			ui.leaderBtnsParentTF = Obj("LeaderRows", ui.panel_leaders.transform).transform;
+			ui.leaderBtnPrefab = Host.GetPrefab("LeaderBtn") ?? Host.Prefab("LeaderBtn", b => {
+				Row(b, false, "Text_Rank", "Text_Name", "Text_XP", "Text_Level");
+				Obj("Image_Flag", b.transform).AddComponent<Image>();
+			});
+			ui.panel_news = Obj("PanelNews", lobby);
+			ui.newsText = Txt("NewsText", ui.panel_news.transform);
+			ui.panel_createRoom = Obj("PanelCreateRoom", lobby);
+			for (int i = 0; i < MapNames.Length; i++) {
+				int mapIndex = i;
+				Btn("Map_" + MapNames[i], ui.panel_createRoom.transform, MapNames[i]).onClick.AddListener(() => ui.createRoom(mapIndex));
+			}
+		}
+
+		static void LoginPanel(Transform canvas) {
+			GameObject go = Obj("LoginPanel", canvas);
+			go.AddComponent<Image>();
+			LoginPanel lp = go.AddComponent<LoginPanel>();
+			lp.panelInfoBox = Obj("InfoBox", go.transform);
+			lp.txtInfo = Txt("Info", lp.panelInfoBox.transform);
+			lp.panelLogin = Obj("PanelLogin", go.transform);
+			lp.btnLogin = Btn("Login", lp.panelLogin.transform);
+			lp.btnRegister = Btn("Register", lp.panelLogin.transform);
+			lp.btnPlayAsGuest = Btn("PlayAsGuest", lp.panelLogin.transform, "Play as Guest");
+			lp.panelInputLogin = Obj("PanelInputLogin", go.transform);
+			lp.inputLogin = Field("LoginField", lp.panelInputLogin.transform);
+			lp.panelInputPass = Obj("PanelInputPass", go.transform);
+			lp.inputPass = Field("PasswordField", lp.panelInputPass.transform);
+			lp.panelNewAccount = Obj("PanelNewAccount", go.transform);
+			lp.inputNickname = Field("NicknameField", lp.panelNewAccount.transform);
+			lp.btnCreateNewAccount = Btn("CreateAccount", lp.panelNewAccount.transform, "Create");
+			lp.btnCancelNewAccount = Btn("CancelAccount", lp.panelNewAccount.transform, "Cancel");
+			lp.lockFormsObj = Txt("LockForms", go.transform, "...").gameObject;
+			lp.lockFormsObj.SetActive(false);
+		}
+
+		static void LobbyChat(Transform canvas) {
+			SuperChat chat = Obj("LobbyChat", canvas).AddComponent<SuperChat>();
+			chat.chatPanel = Obj("ChatPanel", chat.transform);
+			chat.chatPanel.SetActive(false);
+			chat.scrollRect = chat.chatPanel.AddComponent<ScrollRect>();
+			chat.msgBtnContainer = Obj("ChatLines", chat.chatPanel.transform);
+			chat.inputField = Field("ChatField", chat.chatPanel.transform);
+			chat.msgBtnPrefab = Host.GetPrefab("MsgBtn") ?? Host.Prefab("MsgBtn", m => {
+				Txt("Msg", m.transform);
+				MsgBtn msg = m.AddComponent<MsgBtn>();
+				msg.btnDelete = Btn("Delete", m.transform);
+				msg.btnKick = Btn("Kick", m.transform);
+				msg.btnBan = Btn("Ban", m.transform);
+				msg.btnBlock = Btn("Block", m.transform);
+			});
+		}
+
+		static void WrongVersion(Transform canvas) {
+			WrongVersionPanel wv = Obj("WrongVersionPanel", canvas).AddComponent<WrongVersionPanel>();
+			wv.panelObj = Obj("Panel", wv.transform);
+			wv.infoTxt = Txt("VersionInfo", wv.panelObj.transform);
+			wv.downloadBtn = Btn("Download", wv.panelObj.transform);
+			wv.link = wv.downloadBtn.gameObject.AddComponent<Link>();
+			wv.panelObj.SetActive(false);
+		}
+
+		public static Text Txt(string name, Transform parent, string text = "") {
+			Text t = Obj(name, parent).AddComponent<Text>();
+			t.text = text;
+			return t;
+		}
+
+		// A button with its label in a child "Text".
+		public static Button Btn(string name, Transform parent, string label = null) {
+			GameObject go = Obj(name, parent);
+			go.AddComponent<Image>();
+			Txt("Text", go.transform, label ?? name);
+			return go.AddComponent<Button>();
+		}
+
+		public static InputField Field(string name, Transform parent) {
+			InputField f = Obj(name, parent).AddComponent<InputField>();
+			f.textComponent = Txt("Text", f.transform);
+			return f;
+		}
+
+		// A list row: texts by name, and a button on the row when it is clicked.
+		static void Row(GameObject row, bool isButton, params string[] texts) {
+			row.AddComponent<Image>();
+			foreach (string t in texts) {
+				Txt(t, row.transform);
+			}
+			if (isButton) {
+				row.AddComponent<Button>();
+			}
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zalritor;
+
+namespace Tests {
+	// The start: the Lobby fetches the Photon app id and the latest version from the backend, then connects.
+	public class StartTests : GameTest {
+		[Fact]
+		public void LobbyReachesBackendAndPhoton() {
+			Host.LoadScene("Lobby");
+			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
+			Host.Run(2);
+			Assert.Contains(backend.Requests, r => r.File == "getPhotonAppIDregion");
+			Assert.Equal(backend.AppID, PhotonNetwork.PhotonServerSettings.AppID);
+			Assert.Equal(CloudRegionCode.eu, PhotonNetwork.PhotonServerSettings.PreferredRegion);
+			Assert.True(LoginPanel.s.panelLogin.activeInHierarchy);
+			Assert.Contains(UIHost.Texts(), t => t.StartsWith("Welcome to"));
+		}
+
+		[Fact]
+		public void OutdatedClientIsSentToTheDownload() {
+			backend.LatestVersion = 101;
+			backend.FullGameURL = "https://games.example/autoarena";
+			Host.LoadScene("Lobby");
+			Host.Run(120);
+			Assert.True(WrongVersionPanel.s.panelObj.activeInHierarchy);
+			Assert.Equal(backend.FullGameURL, WrongVersionPanel.s.link.url);
+			Assert.False(PhotonNetwork.connected);
+			Assert.True(UIHost.Click("Download"));
+			Host.Run(60);
+			Assert.Contains(backend.FullGameURL, Host.OpenedURLs);
+			Assert.True(Host.QuitRequested);
+		}
+
+		// Without a download URL in the reply the login panel says which version to get.
+		[Fact]
+		public void OutdatedClientWithoutURLIsToldTheVersion() {
+			phpLogin.fullGameURL = null;
+			backend.LatestVersion = 101;
+			Host.LoadScene("Lobby");
+			Host.Run(120);
+			Assert.False(WrongVersionPanel.s.panelObj.activeInHierarchy);
+			Assert.Contains("Please download version: 101", LoginPanel.s.txtInfo.text);
+			Assert.False(PhotonNetwork.connected);
+		}
+
+		// A message from the server ("inform-...") stays on the login panel, and no connection is tried.
+		[Fact]
+		public void ServerMessageStaysShown() {
+			backend.AppID = "inform-Servers are down for maintenance";
+			Host.LoadScene("Lobby");
+			Host.Run(120);
+			Assert.StartsWith("Servers are down for maintenance", LoginPanel.s.txtInfo.text);
+			Assert.False(PhotonNetwork.connected);
+		}
+	}
+}
