@@ -44,7 +44,6 @@ namespace Example {
 			SplashUI ui = lobby.gameObject.AddComponent<SplashUI>();
 			lobby.gameObject.AddComponent<MainMenu>();
 			ui.tVersion = Txt("Version", lobby);
-			ui.bBack = Btn("Back", lobby);
 			ui.bQuit = Btn("Quit", lobby);
 			ui.bFullscreen = Btn("Fullscreen", lobby);
 			ui.ResolutionD = Obj("Resolution", lobby).AddComponent<Dropdown>();
@@ -59,6 +58,7 @@ namespace Example {
 			ui.tXP = Txt("XP", info);
 			ui.tNeed = Txt("Need", info);
 			ui.tRank = Txt("Rank", info);
+			ui.bBack = Btn("Back", info, "Log out");
 			ui.slider_XP = Obj("XPBar", info).AddComponent<Slider>();
 			ui.bEditNickname = Btn("EditNickname", info);
 			InputField newNickname = Field("NewNickname", info);
