@@ -260,10 +260,10 @@ public class Mesher {
 		int index = 0;
 		float uvFactorX = 1.0f/widthSegments;
 		float uvFactorY = 1.0f/lengthSegments;
-		// With width 1 the grid spans the terrain's x size. Example: size.x 1000 and 512 segments
-		// give a spacing of about 1.953.
+		// With width and length 1 the grid spans the terrain's x and z size. Example: size.x 1000
+		// and 512 segments give a spacing of about 1.953.
 		float scaleX = width/widthSegments * xzCoef;
-		float scaleY = length/lengthSegments * xzCoef;
+		float scaleY = length/lengthSegments * terrain.terrainData.size.z;
 
 		// The float counters are turned back into array indices with FloorToInt.
 		for(float y = 0.0f; y < vCount; y++) {

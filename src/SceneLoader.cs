@@ -37,7 +37,7 @@ public class SceneLoader : MonoBehaviour
     /// <summary>
     /// Unloading the loaded Scene
     /// </summary>
-    void UnloadScene()
+    public void UnloadScene()
     {
         Addressables.UnloadSceneAsync(handle).Completed += op =>
         {

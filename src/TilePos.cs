@@ -66,7 +66,7 @@ public class TilePos {
 	}
 
 	public bool Equals(TilePos otherTilePos) {
-		return (otherTilePos.v() == v());
+		return this == otherTilePos;
 	}
 
 	public static bool operator ==(TilePos a, TilePos b) {

@@ -10,6 +10,7 @@ namespace Example {
 
 		public static void RegisterAll(string backendHost) {
 			BackendHost = backendHost;
+			RegisterDemo();
 		}
 
 		// A plain object under a parent, at a local position.
