@@ -11,6 +11,7 @@ namespace Example {
 		public static void RegisterAll(string backendHost) {
 			BackendHost = backendHost;
 			RegisterLobby();
+			RegisterDemo();
 		}
 
 		// A plain object under a parent, at a local position.
