@@ -36,7 +36,6 @@ namespace Tests {
 		// Without a download URL in the reply the login panel says which version to get.
 		[Fact]
 		public void OutdatedClientWithoutURLIsToldTheVersion() {
-			phpLogin.fullGameURL = null;
 			backend.LatestVersion = 101;
 			Host.LoadScene("Lobby");
 			Host.Run(120);
