@@ -34,7 +34,7 @@ namespace Zalritor
 			if ( col.gameObject.tag == "projectile" ) {
 				print ("ROCKET HIT!");
 				// Only the local client's shots count, so each client credits only its own kill.
-				if ( col.gameObject.GetComponent<mgGun>().pentity.player.isClient )
+				if ( col.gameObject.GetComponent<mgProjectile>().pentity.player.isClient )
 					explode();
 			}
 		}

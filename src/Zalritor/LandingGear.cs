@@ -25,9 +25,6 @@ namespace Zalritor {
         void Start () {
             car = transform.root.GetComponent<mgCar>();
             rb = car.GetComponent<Rigidbody>();
-            // This replaces the root car with one on this object; the gear needs an mgCar on its
-            // own GameObject.
-            car = GetComponent<mgCar>();
             animator = GetComponent<Animator>();
         }
 

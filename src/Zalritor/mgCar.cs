@@ -13,6 +13,8 @@ namespace Zalritor {
 		public PentityType pentityType;
 		public JetParams jetParams = new JetParams();
 		public float maxSpeed = 60;
+		// Engine force per unit of mass at full throttle; the turbo tank holds maxTurboJuice.
+		public float enginePower = 30, maxTurboJuice = 100;
 		public float throttleCoef = 1, turboThrottleCoef = 1, airTurboCoef = 1, steerCoef = 1, rotSpeedToVelCoef = 0.01f;
 		public float groundFrict = 0.99f, airFrict = 0.999f, airSteerFrict = 0.9f, waterFrict = 0.95f, extraGrav;
 		public bool canSteerInAir = true, rollStuntEnabled;
@@ -42,8 +44,43 @@ namespace Zalritor {
 			carSound = GetComponent<CarSound>();
 		}
 
+		void Start() {
+			OnDeath.AddListener(() => { if (carSound) carSound.explode(); });
+		}
+
+		// The client drives the car it sits in: W/S throttle, A/D steer, Left Shift turbo while the tank has juice.
+		void Update() {
+			if (!player || !player.isClient || player.drivingCar != this || !isAlive || Game.s.isChatFocused) {
+				return;
+			}
+			throttle = Input.GetAxis("Vertical");
+			steer = Input.GetAxis("Horizontal");
+			engineThrottle = throttle * enginePower;
+			bool turbo = Input.GetKey(KeyCode.LeftShift) && turboJuice > (turboActive ? 0 : startTurboCost);
+			if (turbo != turboActive) {
+				turboActive = turbo;
+				if (turbo) {
+					turboJuice -= startTurboCost;
+				}
+				if (carSound) {
+					if (turbo) carSound.startTurbo(); else carSound.stopTurbo();
+				}
+			}
+			turboJuice = turboActive ? Mathf.Max(0, turboJuice - turboJuiceBurnRate * Time.deltaTime)
+				: Mathf.Min(maxTurboJuice, turboJuice + turboJuiceRechargeRate * Time.deltaTime);
+		}
+
+		// Water slows the car (a splash as it goes in); a driven car skids by its sideways speed.
 		void FixedUpdate() {
 			recordSpeed = Mathf.Max(recordSpeed, curVelMag);
+			cOnWater = isInLake ? cOnWater + 1 : 0;
+			if (cOnWater > 0) {
+				rb.velocity *= waterFrict;
+			}
+			if (carSound && player) {
+				if (cOnWater == 1) carSound.splash();
+				if (wheelsOnGround > 0) carSound.Skid(Mathf.Abs(relativeVelocity.x) * 0.1f);
+			}
 		}
 
 		public override void assignUpgrades(int[] levels) {
@@ -64,6 +101,9 @@ namespace Zalritor {
 			player = p;
 			p.curEntity = p.drivingCar = this;
 			p.isInCar = true;
+			if (carSound) {
+				carSound.enabled = true;
+			}
 			if (!silent) {
 				OnPlayerInserted.Invoke();
 			}

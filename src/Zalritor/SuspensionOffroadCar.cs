@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Zalritor {
+	// The suspension part of an offroad car that OffroadCarController looks up; the wheel colliders and RayWheel do its work.
+	public class SuspensionOffroadCar : MonoBehaviour {
+	}
+}
