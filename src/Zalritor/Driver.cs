@@ -1,9 +1,38 @@
 using UnityEngine;
 
 namespace Zalritor {
-	// The player's part that drives: the car it may enter, and getting out of the one it drives.
+	// The player's part that drives: on foot, E enters the nearest free pickup car within enterDist; in a pickup car, E gets out.
 	public class Driver : MonoBehaviour {
+		public float enterDist = 6;
 		[System.NonSerialized] public mgCar entryCar;
+
+		void Update() {
+			Player p = GetComponent<Player>();
+			if (!p.isClient || !p.isAlive || !Input.GetKeyDown(KeyCode.E) || Game.s.isChatFocused) {
+				return;
+			}
+			if (p.drivingCar && p.drivingCar.isPickUp) {
+				clientExitCar(false);
+			} else if (!p.isInCar && CarManager.s) {
+				entryCar = null;
+				float nearest = enterDist;
+				foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {
+					if (Vector3.Distance(car.tf.position, p.tf.position) <= nearest) {
+						nearest = Vector3.Distance(car.tf.position, p.tf.position);
+						entryCar = car;
+					}
+				}
+				if (entryCar) {
+					clientEnterCar();
+				}
+			}
+		}
+
+		// The client takes the wheel here, then the master decides for everyone (NetCar.enterCar).
+		public void clientEnterCar() {
+			entryCar.insertPlayer(GetComponent<Player>(), false);
+			entryCar.netcar.enterCar(entryCar);
+		}
 
 		public void clientExitCar(bool carIsExploding) {
 			mgCar car = GetComponent<Player>().drivingCar;
@@ -11,6 +40,7 @@ namespace Zalritor {
 				car.netcar.exitCar(car, carIsExploding);
 				car.ejectPlayer(carIsExploding);
 			}
+			entryCar = null;
 		}
 	}
 }

@@ -40,6 +40,9 @@ namespace Zalritor {
 			curEntity.player = this;
 			drivingCar = curEntity as mgCar;
 			isInCar = drivingCar != null;
+			if (isInCar) {
+				drivingCar.insertPlayer(this, false);
+			}
 			soldier = GetComponentInChildren<mgSoldier>();
 			assignTeam(team, true);
 		}
@@ -69,6 +72,9 @@ namespace Zalritor {
 			enemyTeamName = enemyTeamNameEnum.ToString().ToLower();
 			if (assignHomeBase && curEntity) {
 				curEntity.homeBase = teamNameEnum == TeamName.Red ? Base.red : Base.blue;
+				if (drivingCar && drivingCar.pentityType == PentityType.Jet) {
+					drivingCar.jetParams.aircraftCarrier = System.Array.Find(FindObjectsOfType<AircraftCarrier>(), c => c.teamName == teamNameEnum);
+				}
 			}
 		}
 

@@ -54,7 +54,7 @@ namespace Zalritor {
 				return;
 			}
 			throttle = Input.GetAxis("Vertical");
-			steer = Input.GetAxis("Horizontal");
+			steer = Input.GetAxis("Horizontal") * (GameData.s.settings.invertBackwardsSteering && throttle < 0 ? -1 : 1);
 			engineThrottle = throttle * enginePower;
 			bool turbo = Input.GetKey(KeyCode.LeftShift) && turboJuice > (turboActive ? 0 : startTurboCost);
 			if (turbo != turboActive) {
@@ -115,6 +115,7 @@ namespace Zalritor {
 				player.isInCar = false;
 				if (player.soldier) {
 					player.curEntity = player.soldier;
+					player.soldier.tf.position = tf.position - tf.right * 3;
 				}
 				player = null;
 			}
