@@ -9,7 +9,7 @@ namespace Example {
 	// The "Lobby" scene: settings, the game, the PHP login, and the canvas with the login panel, the lobby
 	// panels, the lobby chat and the wrong-version panel.
 	public static partial class Scenes {
-		// The map scenes the game can load, one MapInfo each (their builders come with the map scenes).
+		// The map scenes the game can load, one MapInfo each (their builders are in Map.cs and its variants).
 		public static string[] MapNames = { "Arena", "Soccar", "Race", "Defend", "Craft", "City" };
 
 		static void RegisterLobby() {
@@ -17,10 +17,7 @@ namespace Example {
 		}
 
 		static void BuildLobby() {
-			GameData data = Obj("GameData").AddComponent<GameData>();
-			data.settings.host = BackendHost;
-			data.settings.maps = MapNames.Select(n => { MapInfo m = ScriptableObject.CreateInstance<MapInfo>(); m.name = n; return m; }).ToArray();
-			data.settings.carPrefabs = new[] { Host.GetPrefab("Car") ?? Host.Prefab("Car", CarPrefab) };
+			GameDataObj();
 			MainCamera(new Vector3(0, 1, -10));
 			Obj("Game").AddComponent<Game>();
 			Obj("EventSystem").AddComponent<EventSystem>();
@@ -30,13 +27,6 @@ namespace Example {
 			LoginPanel(canvas);
 			LobbyChat(canvas);
 			WrongVersion(canvas);
-		}
-
-		// The placeholder car: the game's car prefabs come with the map scenes.
-		static void CarPrefab(GameObject car) {
-			car.AddComponent<Rigidbody>();
-			car.AddComponent<BoxCollider>();
-			car.AddComponent<mgCar>();
 		}
 
 		static void LobbyPanels(Transform canvas) {

@@ -12,6 +12,7 @@ namespace Example {
 			BackendHost = backendHost;
 			RegisterLobby();
 			RegisterDemo();
+			RegisterMaps();
 		}
 
 		// A plain object under a parent, at a local position.

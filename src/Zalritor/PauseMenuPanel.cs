@@ -96,7 +96,7 @@ namespace Zalritor
                                                  TeamName.Blue;
                 
                 // The label is blanked while switching is not allowed.
-                btnSwitchTeam.GetComponentInChildren<Text>().text = btnSwitchTeam.interactable ? "Switch Team" : "";
+                btnSwitchTeam.GetComponentInChildren<Text>(true).text = btnSwitchTeam.interactable ? "Switch Team" : "";
             }
         }
 
@@ -112,7 +112,7 @@ namespace Zalritor
         void updateSteeringPrefUI()
         {
             if(btnSteeringInvert)
-            btnSteeringInvert.GetComponentInChildren<Text>().text = "Steering " + (GameData.s.settings.invertBackwardsSteering ? "Inverted" : "Normal");
+            btnSteeringInvert.GetComponentInChildren<Text>(true).text = "Steering " + (GameData.s.settings.invertBackwardsSteering ? "Inverted" : "Normal");
         }
         
         void showGraphicsPanel(bool toggle)

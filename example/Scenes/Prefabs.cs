@@ -1,0 +1,65 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Zalritor;
+
+namespace Example {
+	// The prefabs the game instantiates by name or from its settings, registered once (Host.Reset clears them).
+	public static partial class Scenes {
+		static GameObject Prefab(string name, System.Action<GameObject> build) {
+			return Host.GetPrefab(name) ?? Host.Prefab(name, build);
+		}
+
+		// The network player GameManager instantiates by playerPrefab.name: mgNetPlayer (with its RecPlayer and
+		// Player), its PhotonView and the speed watch; Player.init adds the chosen car from settings.carPrefabs.
+		public static GameObject PlayerPrefab() {
+			return Prefab("NetPlayer", p => {
+				p.AddComponent<PhotonView>();
+				p.AddComponent<mgNetPlayer>();
+				p.AddComponent<HackOff>();
+			});
+		}
+
+		// The cars of settings.carPrefabs (car 0 is the garage's default; without a garage blue drives car 1 and red
+		// car 2): a body, the camera arm and a gun with its fire point.
+		public static GameObject[] CarPrefabs() {
+			string[] names = { "Car", "Buggy", "Truck" };
+			GameObject[] cars = new GameObject[names.Length];
+			for (int i = 0; i < names.Length; i++) {
+				cars[i] = Prefab(names[i], car => {
+					car.AddComponent<Rigidbody>();
+					car.AddComponent<BoxCollider>();
+					car.AddComponent<mgCar>();
+					car.AddComponent<CarCam>();
+					mgGun gun = Obj("Gun", car.transform, new Vector3(0, 1, 0)).AddComponent<mgGun>();
+					gun.firePoint = Obj("FirePoint", gun.transform, new Vector3(0, 0, 2)).transform;
+				});
+			}
+			return cars;
+		}
+
+		// The floating damage number (settings.dmgTxtPrefab).
+		public static GameObject DmgTxtPrefab() {
+			return Prefab("DmgTxt", t => {
+				t.AddComponent<MeshRenderer>();
+				t.AddComponent<TextMesh>();
+			});
+		}
+
+		// A row of the results screen: the names GameManager.showResults fills.
+		static GameObject ResultRowPrefab() {
+			return Prefab("ResultRow", r => {
+				Row(r, false, "Text_Rank", "Text_Name", "Text_Flags", "Text_Goals", "Text_Kills", "Text_XP", "Text_XPTotal", "Text_Level");
+				Obj("Image_Flag", r.transform).AddComponent<Image>();
+			});
+		}
+
+		// A row of the report panel: the player's name and its two buttons.
+		static GameObject ReportRowPrefab() {
+			return Prefab("ReportRow", r => {
+				Txt("Name", r.transform);
+				Btn("Report", r.transform);
+				Btn("Analyze", r.transform);
+			});
+		}
+	}
+}
