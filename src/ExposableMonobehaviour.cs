@@ -1,5 +1,5 @@
 using UnityEngine;
 
-// Base of the behaviours whose [ExposeProperty] properties the inspector shows, so a property's setter runs when it is edited.
+// A MonoBehaviour whose [ExposeProperty] properties the inspector shows, so that setting one there runs its setter.
 public class ExposableMonobehaviour : MonoBehaviour {
 }

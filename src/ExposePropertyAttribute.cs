@@ -1,6 +1,6 @@
 using System;
 
-// Marks a property of an ExposableMonobehaviour for the inspector to show.
+// Marks a property of an ExposableMonobehaviour for the inspector.
 [AttributeUsage(AttributeTargets.Property)]
 public class ExposePropertyAttribute : Attribute {
 }

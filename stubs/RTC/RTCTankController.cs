@@ -1,8 +1,7 @@
-// Stand-in for BoneCracker's Realistic Tank Controller asset: the tank's tuning and drive state, held for the game to read.
+// Stand-in for the Realistic Tank Controller asset's tank (as the game tuned it): it holds its values.
 using UnityEngine;
 
 public class RTCTankController : MonoBehaviour {
+	public float airTurboFrict, engineTorque, fuelInput, maxEngineRPM, maxSpeed, minEngineRPM, throttle, wheelSlip;
 	public WheelCollider[] wheelColliders_L;
-	public float engineTorque = 2000, maxSpeed = 60, minEngineRPM = 1000, maxEngineRPM = 5000, airTurboFrict = 0.998f;
-	[System.NonSerialized] public float throttle, fuelInput, wheelSlip;
 }
