@@ -10,7 +10,7 @@ namespace Example {
 	// panels, the lobby chat and the wrong-version panel.
 	public static partial class Scenes {
 		// The map scenes the game can load, one MapInfo each (their builders are in Map.cs and its variants).
-		public static string[] MapNames = { "Arena", "Soccar", "Race", "Defend", "Craft", "City" };
+		public static string[] MapNames = { "Arena", "Soccar", "Race", "Defend", "Craft", "City", "Carrier" };
 
 		static void RegisterLobby() {
 			Host.RegisterScene("Lobby", BuildLobby);

@@ -12,7 +12,8 @@ namespace Example {
 	// A map variant is a small file that calls Map() with its own parameters and adds its objects.
 	public static partial class Scenes {
 		static void RegisterMaps() {
-			Host.RegisterScene("Arena", () => Map("Arena", PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager)));
+			Host.RegisterScene("Arena", () => Map("Arena", PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager), ArenaVehicles));
+			RegisterCarrier();
 		}
 
 		// The game's settings, in every scene as in Unity (the first one is kept across scenes, later copies remove

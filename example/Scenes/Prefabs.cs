@@ -10,17 +10,19 @@ namespace Example {
 		}
 
 		// The network player GameManager instantiates by playerPrefab.name: mgNetPlayer (with its RecPlayer and
-		// Player), its PhotonView and the speed watch; Player.init adds the chosen car from settings.carPrefabs.
+		// Player), its PhotonView, the speed watch and the Driver that takes pickup cars; Player.init adds the chosen car
+		// from settings.carPrefabs.
 		public static GameObject PlayerPrefab() {
 			return Prefab("NetPlayer", p => {
 				p.AddComponent<PhotonView>();
 				p.AddComponent<mgNetPlayer>();
 				p.AddComponent<HackOff>();
+				p.AddComponent<Driver>();
 			});
 		}
 
 		// The cars of settings.carPrefabs (car 0 is the garage's default; without a garage blue drives car 1 and red
-		// car 2): a body, the camera arm and a gun with its fire point.
+		// car 2): a body, the camera arm, and the wheels, sounds and gun turret of CarParts.
 		public static GameObject[] CarPrefabs() {
 			string[] names = { "Car", "Buggy", "Truck" };
 			GameObject[] cars = new GameObject[names.Length];
@@ -30,8 +32,7 @@ namespace Example {
 					car.AddComponent<BoxCollider>();
 					car.AddComponent<mgCar>();
 					car.AddComponent<CarCam>();
-					mgGun gun = Obj("Gun", car.transform, new Vector3(0, 1, 0)).AddComponent<mgGun>();
-					gun.firePoint = Obj("FirePoint", gun.transform, new Vector3(0, 0, 2)).transform;
+					CarParts(car, BulletPrefab());
 				});
 			}
 			return cars;

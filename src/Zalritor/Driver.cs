@@ -1,7 +1,7 @@
 using UnityEngine;
 
 namespace Zalritor {
-	// The player's part that drives: on foot, E enters the nearest free pickup car within enterDist; in a pickup car, E gets out.
+	// The player's part that drives: E enters the nearest free pickup car within enterDist; in a pickup car, E gets out.
 	public class Driver : MonoBehaviour {
 		public float enterDist = 6;
 		[System.NonSerialized] public mgCar entryCar;
@@ -13,7 +13,7 @@ namespace Zalritor {
 			}
 			if (p.drivingCar && p.drivingCar.isPickUp) {
 				clientExitCar(false);
-			} else if (!p.isInCar && CarManager.s) {
+			} else if (CarManager.s) {
 				entryCar = null;
 				float nearest = enterDist;
 				foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {

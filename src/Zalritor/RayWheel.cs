@@ -5,10 +5,13 @@ namespace Zalritor {
 		
 		private WheelCollider wheelCol;
 		private Transform tf;
+		// The wheel's place on the car: the ray starts there, not where the wheel was last moved to.
+		private Vector3 restPos;
 		
 		void Awake() {
 			tf = transform;
 			wheelCol = GetComponent<WheelCollider>();
+			restPos = tf.localPosition;
 		}
 		
 		void Update () {
@@ -16,7 +19,7 @@ namespace Zalritor {
 			if (!wheelCol ) return;
 
 			RaycastHit hit;
-			Vector3 wheelCenterPos = wheelCol.transform.TransformPoint(wheelCol.center);
+			Vector3 wheelCenterPos = tf.parent.TransformPoint(restPos) + tf.TransformVector(wheelCol.center);
 			
 			// Cast a ray down from the wheel position, hitting something not the car
 			if(Physics.Raycast(wheelCenterPos, -wheelCol.transform.up, out hit, (wheelCol.suspensionDistance + wheelCol.radius) * tf.localScale.y ) && hit.transform.root != transform) {

@@ -30,6 +30,7 @@ namespace Zalritor {
 		[System.NonSerialized] public bool turboActive, optimized, isInLake, isUniCar;
 		[System.NonSerialized] public NetCar netcar;
 		[System.NonSerialized] public CarSound carSound;
+		[System.NonSerialized] public mgCar ownCar;
 
 		public Vector3 relativeVelocity { get { return tf.InverseTransformDirection(rb.velocity); } }
 		public Vector3 apparentVel { get { return rb.velocity; } }
@@ -93,10 +94,15 @@ namespace Zalritor {
 			turboJuiceRechargeRate = 1 + levels[Game.kTurboRecharge] * upgradeCoef;
 		}
 
-		// A player takes the wheel; one already in it gets out.
+		// A player takes the wheel; one already in it gets out. A player without a soldier leaves its own car for this
+		// one (ownCar) and goes back to it on getting out.
 		public void insertPlayer(Player p, bool silent) {
 			if (player && player != p) {
 				ejectPlayer(false);
+			}
+			if (p.drivingCar && p.drivingCar != this && !p.soldier) {
+				ownCar = p.drivingCar;
+				ownCar.ejectPlayer(false);
 			}
 			player = p;
 			p.curEntity = p.drivingCar = this;
@@ -116,10 +122,14 @@ namespace Zalritor {
 				if (player.soldier) {
 					player.curEntity = player.soldier;
 					player.soldier.tf.position = tf.position - tf.right * 3;
+				} else if (ownCar) {
+					ownCar.insertPlayer(player, false);
 				}
 				player = null;
+				ownCar = null;
 			}
 			throttle = engineThrottle = steer = 0;
+			turboActive = false;
 			OnEngineTurnedOff.Invoke();
 			if (carIsExploding) {
 				updateHealth(0, InjuryCause.CarExplosion);

@@ -1,0 +1,173 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Zalritor;
+
+namespace Example {
+	// Vehicles and combat: the driving, sound and gun parts of the car prefabs, the projectiles, the pickup car and the
+	// jet; the Arena's pickup cars (CarManager) and lake; the "Carrier" map, where each player flies a jet from its
+	// team's aircraft carrier, with a heart target, a deck cannon and bots to fight.
+	public static partial class Scenes {
+		static void RegisterCarrier() {
+			Host.RegisterScene("Carrier", () => Map("Carrier", PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager), CarrierObjects));
+		}
+
+		static AudioClip Clip(string name) => AudioClip.Create(name, 22050, 1, 44100, false);
+
+		// A car's parts: four wheels (WheelCollider, RayWheel), the offroad controller and its centre of mass, the engine
+		// sounds, NetCar, the "NetSphere" trigger that lakes and carriers see, and a turret whose gun fires projectile.
+		public static void CarParts(GameObject car, GameObject projectile) {
+			car.tag = "Player";
+			car.GetComponent<Rigidbody>().mass = 1000;
+			car.GetComponent<BoxCollider>().size = new Vector3(2, 1, 4);
+			mgCar mg = car.GetComponent<mgCar>();
+			mg.steerCoef = 0.3f;
+			mg.startTurboCost = 5;
+			mg.turboJuiceBurnRate = 20;
+			OffroadCarController drive = car.AddComponent<OffroadCarController>();
+			drive.dampAngVelOnWheelsOff = 0.4f;
+			drive.MotorPower = 500;
+			drive.Wheels = new Offroad_Wheel[4];
+			for (int i = 0; i < 4; i++) {
+				WheelCollider wc = Obj("Wheel" + i, car.transform, new Vector3(i % 2 == 0 ? -1 : 1, -0.2f, i < 2 ? 1.5f : -1.5f)).AddComponent<WheelCollider>();
+				wc.radius = 0.4f;
+				wc.gameObject.AddComponent<RayWheel>();
+				drive.Wheels[i] = new Offroad_Wheel { wheelCollider = wc, Steering = i < 2 };
+			}
+			drive.CenterOfMass = Obj("CenterOfMass", car.transform, new Vector3(0, -0.3f, 0)).transform;
+			drive.CenterOfMass.gameObject.AddComponent<CenterOfMass>();
+			CarSound snd = car.AddComponent<CarSound>();
+			foreach (FieldInfo f in typeof(CarSound).GetFields()) {
+				if (f.FieldType == typeof(AudioClip)) f.SetValue(snd, Clip(f.Name));
+			}
+			snd.engineReg = new[] { Clip("idle"), Clip("revs") };
+			snd.engRegSpeed = new[] { 0f, 40f };
+			car.AddComponent<NetCar>();
+			SphereCollider net = Obj("NetSphere", car.transform).AddComponent<SphereCollider>();
+			net.isTrigger = true;
+			net.radius = 2.5f;
+			mg.netSphereCol = net;
+			mg.fx_spark = mg.fx_grass = Prefab("Sparks", null);
+
+			Transform turret = Obj("Turret", car.transform, new Vector3(0, 1, 0)).transform;
+			Transform tip = Obj("GunTip", Obj("Shaft", turret, new Vector3(0, 0.3f, 0)).transform, new Vector3(0, 0, 2.5f)).transform;
+			GameObject gun = Obj("Gun", car.transform, new Vector3(0, 1.3f, 2.5f));
+			gun.AddComponent<mgGun>().firePoint = tip;
+			gun.AddComponent<GunTurret>();
+			gun.AddComponent<WeaponLauncher>().projectilePrefab = projectile;
+		}
+
+		// A shot: tag "Bullet" (a lake splashes it) or "projectile" (a rocket, which the heart counts).
+		static GameObject ProjectilePrefab(string name, string tag, float damage, float speed) {
+			return Prefab(name, p => {
+				p.tag = tag;
+				p.AddComponent<Rigidbody>().useGravity = false;
+				p.AddComponent<SphereCollider>().radius = 0.3f;
+				mgProjectile pr = p.AddComponent<mgProjectile>();
+				pr.damage = damage;
+				pr.speed = speed;
+				pr.blastPrefab = Prefab("Blast", null);
+				pr.splashPrefab = Prefab("Splash", null);
+				pr.holePrefab = Prefab("BulletHole", h => h.AddComponent<BulletHole>());
+			});
+		}
+		public static GameObject BulletPrefab() => ProjectilePrefab("Bullet", "Bullet", 10, 100);
+		static GameObject RocketPrefab() => ProjectilePrefab("Rocket", "projectile", 40, 80);
+
+		// The car CarManager puts on its spawns.
+		static GameObject PickupPrefab() {
+			return Prefab("Pickup", car => {
+				car.AddComponent<Rigidbody>();
+				car.AddComponent<BoxCollider>();
+				car.AddComponent<mgCar>();
+				car.AddComponent<CarCam>();
+				CarParts(car, BulletPrefab());
+			});
+		}
+
+		// The Carrier map's network player: the jet itself (PhotonView, mgNetPlayer with its Player), which GameManager
+		// launches from its team's carrier, with its landing gear, engine glow and contrail; it fires rockets.
+		static GameObject JetPlayerPrefab() {
+			return Prefab("JetPlayer", jet => {
+				jet.AddComponent<Rigidbody>();
+				jet.AddComponent<BoxCollider>();
+				mgCar mg = jet.AddComponent<mgCar>();
+				mg.pentityType = PentityType.Jet;
+				mg.airTurboCoef = 3;
+				jet.AddComponent<CarCam>();
+				CarParts(jet, RocketPrefab());
+				jet.AddComponent<PhotonView>();
+				jet.AddComponent<mgNetPlayer>();
+				Obj("Gear", jet.transform, new Vector3(0, -0.5f, 0)).AddComponent<Animator>().gameObject.AddComponent<LandingGear>();
+				GameObject glow = Obj("Exhaust", jet.transform, new Vector3(0, 0, -2));
+				glow.AddComponent<ParticleSystem>();
+				glow.AddComponent<LensFlare>();
+				glow.AddComponent<Halo>();
+				glow.AddComponent<JetEffect>();
+				Obj("WingTip", jet.transform, new Vector3(3, 0, 0)).AddComponent<TrailRenderer>().gameObject.AddComponent<Contrail>();
+			});
+		}
+
+		// The Arena's pickup cars: one beside each team's spawn, the red one facing the lake to the west.
+		static void ArenaVehicles() {
+			GameObject spawns = Obj("CarSpawns");
+			Obj("CarSpawnRed", spawns.transform, new Vector3(-5, 1, 100)).transform.rotation = Quaternion.LookRotation(Vector3.left);
+			Obj("CarSpawnBlue", spawns.transform, new Vector3(5, 1, -100)).transform.rotation = Quaternion.LookRotation(Vector3.right);
+			CarManager cm = Obj("CarManager").AddComponent<CarManager>();
+			cm.carPrefabs = new[] { PickupPrefab() };
+			Set(cm, "carSpawnsObj", spawns);
+			// A flooded field: the water stands 1.5 above the ground, a car sinks at most 0.8 below it.
+			GameObject lake = Obj("Lake", null, new Vector3(-40, 0, 100));
+			lake.AddComponent<BoxCollider>().isTrigger = true;
+			lake.GetComponent<BoxCollider>().size = new Vector3(30, 4, 30);
+			Lake l = lake.AddComponent<Lake>();
+			l.waterSurfaceTF = Obj("WaterSurface", lake.transform, new Vector3(0, 1.5f, 0)).transform;
+			l.maxDepth = 0.8f;
+			Readout();
+		}
+
+		// The carriers (red at the middle heading south to the blue base, blue to the east heading north), a heart past
+		// the red runway, a cannon on the red deck and two bots, one at each base.
+		static void CarrierObjects() {
+			GameObject.Find("Game").GetComponent<GameManager>().playerPrefab = JetPlayerPrefab();
+			Carrier(TeamName.Red, new Vector3(0, 30, 40), Vector3.back);
+			Carrier(TeamName.Blue, new Vector3(60, 30, -40), Vector3.forward);
+			GameObject heart = Obj("Heart", null, new Vector3(0, 62, -40));
+			heart.AddComponent<SphereCollider>().radius = 3;
+			// Heart is internal to the game: added by its type's name, as the scene file names it.
+			Set(heart.AddComponent(typeof(Game).Assembly.GetType("Zalritor.Heart")), "detonator", Prefab("Detonator", null));
+			GameObject cannon = Obj("Cannon", null, new Vector3(-6, 61, 80));
+			Gun gun = cannon.AddComponent<Gun>();
+			Set(gun, "rotateObj", cannon);
+			Set(gun, "rotateObjAxis", Axis.Up);
+			Set(gun, "projectileObj", BulletPrefab());
+			Set(gun, "launchPosTF", Obj("Muzzle", cannon.transform, new Vector3(0, 0, 3)).transform);
+			// The blue base lies past where a jet from the red runway comes down: its bot is in the jet's sights.
+			GameObject.Find("BaseTeam-blue").transform.position = new Vector3(0, 0, -190);
+			Obj("BotManager").AddComponent<BotManager>().maxSpawnCount = 2;
+			Readout();
+		}
+
+		// A carrier 60 high, 100 long: its jet starts at "spawnPos" and is held on the "Runway" trigger along the deck.
+		static void Carrier(TeamName team, Vector3 pos, Vector3 heading) {
+			GameObject c = Obj("Carrier-" + team.ToString().ToLower(), null, pos);
+			c.transform.rotation = Quaternion.LookRotation(heading);
+			c.AddComponent<BoxCollider>().size = new Vector3(20, 60, 100);
+			Obj("spawnPos", c.transform, new Vector3(0, 31, -45));
+			GameObject runway = Obj("Runway", c.transform, new Vector3(0, 33, 0));
+			BoxCollider rc = runway.AddComponent<BoxCollider>();
+			rc.isTrigger = true;
+			rc.size = new Vector3(20, 6, 100);
+			AircraftCarrier ac = runway.AddComponent<AircraftCarrier>();
+			ac.teamName = team;
+			ac.runwaySnd = Clip("runway");
+		}
+
+		static void Readout() {
+			Transform canvas = Obj("VehicleReadout").AddComponent<Canvas>().transform;
+			VehicleReadout r = canvas.gameObject.AddComponent<VehicleReadout>();
+			r.vehicle = Txt("Vehicle", canvas);
+			r.fight = Txt("Fight", canvas);
+		}
+	}
+}
