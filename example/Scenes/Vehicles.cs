@@ -25,7 +25,6 @@ namespace Example {
 			mg.startTurboCost = 5;
 			mg.turboJuiceBurnRate = 20;
 			OffroadCarController drive = car.AddComponent<OffroadCarController>();
-			drive.dampAngVelOnWheelsOff = 0.4f;
 			drive.MotorPower = 500;
 			drive.Wheels = new Offroad_Wheel[4];
 			for (int i = 0; i < 4; i++) {

@@ -64,11 +64,11 @@ namespace Zalritor
 			}
 			if (col.transform.root.tag != "Player")
 				return;
-			// Only the car's NetSphere collider toggles the lake state.
+			// Only the client car's NetSphere collider toggles the lake state.
 			if (col.transform.name != "NetSphere")
 				return;
 			
-			if (!car)
+			if (!car || col.transform.root != car.tf.root)
 				return;
 			
 			car.isInLake = true;
@@ -78,7 +78,7 @@ namespace Zalritor
 		{
 			if (col.transform.root.tag != "Player")
 				return;
-			if (col.transform.name != "NetSphere")
+			if (col.transform.name != "NetSphere" || !car || col.transform.root != car.tf.root)
 				return;
 			
 			car.isInLake = false;
