@@ -77,13 +77,17 @@ namespace Tests {
 			Assert.True(!car.turboActive && car.turboJuice < 5);
 		}
 
-		// A drop onto the ground plays a crash sound and throws sparks.
+		// A tilted car in the air has its centre of mass lowered and its roll damped; its landing crashes and throws sparks.
 		[Fact]
 		public void ALandingCrashes() {
 			mgCar car = Join("Arena").drivingCar;
 			Host.Run(10);
 			car.tf.position += Vector3.up * 5;
-			Host.Run(40);
+			car.tf.rotation = Quaternion.Euler(0, 180, 20);
+			car.rb.angularVelocity = car.tf.forward * 2;
+			Host.Run(10);
+			Assert.True(car.rb.centerOfMass.y < -0.6f && car.rb.angularVelocity.magnitude < 1.5f);
+			Host.Run(30);
 			Assert.True(Played(car, "crashSnd9"));
 			Assert.Contains(Host.FindAll<GameObject>(), g => g.name == "Sparks(Clone)");
 		}
