@@ -72,8 +72,8 @@ namespace Example {
 					Obj("FlagSpawn" + i, spawns, new Vector3(i * 40 - 40, 0, 0));
 				}
 			}
-			BaseTeam(TeamName.Red, new Vector3(0, 0, 100));
-			BaseTeam(TeamName.Blue, new Vector3(0, 0, -100));
+			BaseTeam(TeamName.Red, new Vector3(0, 0, 40));
+			BaseTeam(TeamName.Blue, new Vector3(0, 0, -40));
 			// A beacon seen only from near by.
 			GameObject tower = Obj("Tower", null, new Vector3(60, 0, 0));
 			Obj("Beacon", tower.transform, new Vector3(0, 10, 0));
@@ -124,7 +124,9 @@ namespace Example {
 			hud.carDash = Obj("CarDash", canvas);
 			hud.healthBar = Obj("HealthBar", canvas);
 			hud.panelTeamInfo = Obj("TeamInfo", canvas);
+			Txt("RedLabel", hud.panelTeamInfo.transform, "RED");
 			hud.txtTeamRed = Txt("TeamRed", hud.panelTeamInfo.transform);
+			Txt("BlueLabel", hud.panelTeamInfo.transform, "BLUE");
 			hud.txtTeamBlue = Txt("TeamBlue", hud.panelTeamInfo.transform);
 			hud.panelChooseTeam = Obj("ChooseTeam", canvas);
 			Txt("ChooseTeamTitle", hud.panelChooseTeam.transform, "Choose your team");
@@ -132,9 +134,6 @@ namespace Example {
 			hud.btnTeamBlue = Btn("Blue", hud.panelChooseTeam.transform, "Blue Team");
 			hud.panelChooseTeam.SetActive(false);
 			Txt("Instructions", canvas, "W/S drive, A/D steer, mouse aims and shoots; Enter chats, Esc pauses").gameObject.AddComponent<InstructionsPanel>();
-			GameStateExclusiveObj offline = Txt("Offline", canvas, "Not logged in: XP is not saved").gameObject.AddComponent<GameStateExclusiveObj>();
-			Set(offline, "includeNetStatus", new[] { NetStatus.NotConnected }.ToList());
-			Set(offline, "excludeNetStatus", new[] { NetStatus.Connected }.ToList());
 			Admin admin = Obj("Admin", canvas).AddComponent<Admin>();
 			admin.console = Obj("Console", admin.transform);
 			admin.consoleTxt = Txt("ConsoleText", admin.console.transform);

@@ -20,7 +20,7 @@ namespace Example {
 		}
 
 		// The cars of settings.carPrefabs (car 0 is the garage's default; without a garage blue drives car 1 and red
-		// car 2): a body, the camera arm and a gun with its fire point.
+		// car 2): a body, the camera arm and a gun with its fire point and launcher.
 		public static GameObject[] CarPrefabs() {
 			string[] names = { "Car", "Buggy", "Truck" };
 			GameObject[] cars = new GameObject[names.Length];
@@ -32,6 +32,7 @@ namespace Example {
 					car.AddComponent<CarCam>();
 					mgGun gun = Obj("Gun", car.transform, new Vector3(0, 1, 0)).AddComponent<mgGun>();
 					gun.firePoint = Obj("FirePoint", gun.transform, new Vector3(0, 0, 2)).transform;
+					gun.gameObject.AddComponent<WeaponLauncher>().projectilePrefab = Prefab("Bullet", b => b.AddComponent<mgProjectile>());
 				});
 			}
 			return cars;

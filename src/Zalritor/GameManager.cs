@@ -141,7 +141,7 @@ namespace Zalritor{
 			// 4, so blue is returned. A tie (exactly 0) keeps the default team.
 			float badSide = avgXPdiff/50f + playerDiff*2 + flagDiff*2 + killDiff/2f;
 			if (badSide != 0){
-				defTeam = badSide < 0 ? TeamName.Blue : TeamName.Red;
+				defTeam = badSide > 0 ? TeamName.Blue : TeamName.Red;
 			}
 			return defTeam;
 		}
@@ -576,9 +576,10 @@ namespace Zalritor{
 		#endregion
 
 
+		Coroutine slowPhotonUpdateCoroutine;
 		public void startClock(){
 			StartCoroutine(startCountdown());
-			StartCoroutine(slowPhotonUpdate());
+			if (slowPhotonUpdateCoroutine == null){ slowPhotonUpdateCoroutine = StartCoroutine(slowPhotonUpdate()); }
 		}
 
 		private IEnumerator slowPhotonUpdate(){
@@ -874,6 +875,8 @@ namespace Zalritor{
 					//tell the master client to remove my name..  (kinda hacky)
 					photonView.RPC("roomNicknames_updateForLobby", PhotonTargets.MasterClient);
 				}
+				// A team switch comes back to this room, which stays while others are in it: then it is joined, not created.
+				if (doSwitchTeam){ GameData.s.choices.isHost = PhotonNetwork.room.PlayerCount <= 1; }
 				PhotonNetwork.LeaveRoom();
 			}
 			PhotonNetwork.SendMonoMessageTargets = null;

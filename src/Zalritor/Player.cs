@@ -44,10 +44,21 @@ namespace Zalritor {
 			assignTeam(team, true);
 		}
 
+		// The client is active while it gives input; idle too long, GameManager logs it out.
+		void Update() {
+			if (isClient && Input.anyKey) {
+				timeOfLastActivity = Time.time;
+			}
+		}
+
+		// The client's XP grows at once; a winning team's players get their round's XP once more when it is saved.
 		public void addXPearned(int xp) {
 			xpEarned += xp;
-			if (isClient && Game.isMultiplayer) {
-				GameManager.s.setMyCustomProp("xpEarned", "" + xpEarned);
+			if (isClient) {
+				assignLevel(curXP + xp);
+				if (Game.isMultiplayer) {
+					GameManager.s.setMyCustomProp("xpEarned", "" + xpEarned);
+				}
 			}
 		}
 		public int getXPearned() { return xpEarned; }

@@ -20,7 +20,7 @@ namespace Zalritor
         public float carLerpRate = 1f; // should be close to but smaller than sendRate in PhotonNetwork
         public float soldierLerpRate = 1f;
 
-        public bool currentlyNetworked { get { return PhotonNetwork.room != null || Game.isMultiplayer || !Game.netOff || PhotonNetwork.room.PlayerCount > 1; } }
+        public bool currentlyNetworked { get { return PhotonNetwork.room != null && Game.isMultiplayer && !Game.netOff && PhotonNetwork.room.PlayerCount > 1; } }
 
         public static int prevFlagGrabTimeBlue = 0;
         public static int prevFlagGrabTimeRed = 0;
