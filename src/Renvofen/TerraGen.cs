@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Renvofen {
+	/// <summary>
+	/// The terrain as a density field on the block grid, kept in UniCraft.marchingDensities: above zero is
+	/// ground, below is air. A point never set has the density of UniCraft's height map: zero on the top face
+	/// of the ground block. The sculpt tools change every grid point within their radius, most at the centre.
+	/// </summary>
+	public class TerraGen : MonoBehaviour {
+		public static TerraGen s;
+		public int chunkHeight = 32;
+
+		void Awake() {
+			s = this;
+			WorldMeshGenerator.offsetV = transform.position;
+		}
+
+		float densityAt(Vector3 p) {
+			float d = UniCraft.s.getMarchingDensityAt(p);
+			return d == -999999 ? UniCraft.s.getHeight(p) + 0.5f - p.y : d;
+		}
+		List<Vector3> pointsWithin(Vector3 pos, float radius) {
+			List<Vector3> points = new List<Vector3>();
+			int r = Mathf.CeilToInt(radius);
+			Vector3 c = new int3(pos).v();
+			for (int x = -r; x <= r; x++) {
+				for (int y = -r; y <= r; y++) {
+					for (int z = -r; z <= r; z++) {
+						Vector3 p = c + new Vector3(x, y, z);
+						if (Vector3.Distance(p, pos) < radius) {
+							points.Add(p);
+						}
+					}
+				}
+			}
+			return points;
+		}
+
+		public void modDensityAt(Vector3 pos, int density) {
+			UniCraft.s.addMarchingDensity(new int3(pos).v(), density);
+		}
+		public void addDensity(Vector3 pos, float radius, float strength) {
+			foreach (Vector3 p in pointsWithin(pos, radius)) {
+				UniCraft.s.addMarchingDensity(p, densityAt(p) + strength * (1 - Vector3.Distance(p, pos) / radius));
+			}
+		}
+		public void subtractDensity(Vector3 pos, float radius, float strength) {
+			addDensity(pos, radius, -strength);
+		}
+		// A bowl of air, depth deep at its centre.
+		public void digCrater(Vector3 pos, float radius, float depth) {
+			foreach (Vector3 p in pointsWithin(pos, radius)) {
+				UniCraft.s.addMarchingDensity(p, Mathf.Min(densityAt(p), -depth * (1 - Vector3.Distance(p, pos) / radius)));
+			}
+		}
+		// Eases the ground toward the level plane through pos, by strength per second.
+		public void flatten(Vector3 pos, float radius, float strength) {
+			foreach (Vector3 p in pointsWithin(pos, radius)) {
+				UniCraft.s.addMarchingDensity(p, Mathf.Lerp(densityAt(p), pos.y - p.y, Mathf.Clamp01(strength * Time.deltaTime)));
+			}
+		}
+	}
+}
