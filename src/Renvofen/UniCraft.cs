@@ -244,8 +244,10 @@ namespace Renvofen{
 				}
 			}
 		
-			foreach (Block b in allConnectedBlocks) {
-				removeBlock(b, false, false, true);
+			if (type != ChunkfabType.ToolGhost) {
+				foreach (Block b in allConnectedBlocks.ToArray()) {
+					removeBlock(b, false, false, true);
+				}
 			}
 			//redraw chunk without ConnectedBlocks:
 			chunk.redrawBlocks(false);		//true seemed to allow a lot of prefabs to load in async, and they had BlockObj.init() problems
@@ -357,6 +359,12 @@ namespace Renvofen{
 		}
 		//Main addBlock() used by TimeBehaviour.setBlockScapeHeights() too:
 		public void addBlock (Vector3 pos, Quaternion rot, ref Block newBlock, bool isPhysical, bool redrawChunk){
+			if (!isPhysical) {	//a tool ghost's block stays out of the world: it only joins nonPhysicalBlueprint
+				newBlock.pos = pos;
+				newBlock.rot = Block.getRotationNum(rot);
+				nonPhysicalBlueprint.addBlock(newBlock);
+				return;
+			}
 			bool shouldInstantiate = newBlock.isPrefab;
 			GameObject newObj=null;
 			Chunk _chunk = chunkManager.getChunkContaining(pos);
