@@ -55,6 +55,7 @@ namespace Example {
 				}
 				Host.Step();
 				break;
+			case "gui": GUI.Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 0); Host.Step(); break;
 			case "show":
 				Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
 				foreach (string t in UIHost.Texts()) {

@@ -12,6 +12,7 @@ namespace Example {
 			BackendHost = backendHost;
 			RegisterLobby();
 			RegisterDemo();
+			RegisterGarage();
 		}
 
 		// A plain object under a parent, at a local position.

@@ -12,7 +12,7 @@ namespace Zalritor {
 		public GameObject upgradesPanel;
 
 		void Awake(){
-			s = this;
+			SplashUI.s = s = this;
 			
 		}
 		void Start ()
