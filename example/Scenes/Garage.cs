@@ -40,6 +40,7 @@ namespace Example {
 
 			ui.upgradesPanel = Obj("Upgrades", garage);
 			UpgradesUI upgrades = ui.upgradesPanel.AddComponent<UpgradesUI>();
+			SetField(upgrades, "totalBucks", Txt("Bucks", ui.upgradesPanel.transform));
 			Transform costs = Obj("Costs", ui.upgradesPanel.transform).transform;
 			Transform dots = Obj("Dots", ui.upgradesPanel.transform).transform;
 			Transform plusMinus = Obj("PlusMinus", ui.upgradesPanel.transform).transform;
@@ -53,7 +54,6 @@ namespace Example {
 					b.AddComponent<UpgradeBtn>();
 				}
 			}
-			SetField(upgrades, "totalBucks", Txt("Bucks", ui.upgradesPanel.transform));
 			SetField(upgrades, "costsPanel", costs.gameObject);
 			SetField(upgrades, "dotsPanel", dots.gameObject);
 			SetField(upgrades, "plusMinusPanel", plusMinus.gameObject);

@@ -903,6 +903,7 @@ namespace Zalritor
 			{
 				Debug.LogError("OOPS: curMotorBucks = " + curMotorBucks);
 				resetCurUpgrades();
+				curMotorBucks = totalMotorBucks;
 			}
 
 			Game.curPlayerLevel = curLevel;
