@@ -10,7 +10,9 @@ namespace Example {
 
 		public static void RegisterAll(string backendHost) {
 			BackendHost = backendHost;
+			RegisterLobby();
 			RegisterDemo();
+			RegisterGarage();
 		}
 
 		// A plain object under a parent, at a local position.
