@@ -195,6 +195,24 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void ABlueprintsDriverSeatReplacesTheOneInTheWorld() {
+			World();
+			Add(12, 1, 12);
+			Add(12, 1, 13, BlockType.driver);
+			Host.Press("b");
+			Host.Run(2);
+			Host.LoadScene("Blocks");
+			Host.Run(2);
+			Block seat = Add(4, 1, 10, BlockType.driver);
+			Host.Press("5");
+			Aim(new Vector3(10, 0.5f, 12));
+			Click();
+			Assert.DoesNotContain(seat, uc.blocks.Values);
+			Assert.Equal(new Vector3(10, 1, 13), uc.uniPlayer.curDriverBlock.position);
+			Assert.Single(Host.FindAll<mgCar>());
+		}
+
+		[Fact]
 		public void BlocksWithADriverSeatBecomeACar() {
 			World();
 			Add(8, 1, 5);

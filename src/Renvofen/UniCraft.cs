@@ -617,7 +617,7 @@ namespace Renvofen{
 			return false;
 		}
 		public void removeBlockObj (Transform objTF) {	// from transform
-			removeBlock (objTF.GetComponent<Block> (), false, false, true);
+			removeBlock (getBlockAt(objTF.position), false, false, true);
 			Destroy (objTF.gameObject);
 		}
 
