@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using Renvofen;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Zalritor;
 
@@ -13,7 +11,8 @@ namespace Tests {
 		UniCraft uc;
 
 		// A one-chunk block world with ground at y=0 and the client standing at (8, 1.5, 8) in edit mode, its tools:
-		// 1 terraform, 2 cube, 3 driver seat, 4 wheel. The prefabs are blank cubes on the build layer.
+		// 1 terraform, 2 cube, 3 driver seat, 4 wheel. The prefabs are blank cubes on the build layer. (The example has no
+		// block map yet: it comes with the map scenes.)
 		void World() {
 			Host.RegisterScene("Blocks", () => {
 				int layer = LayerMask.NameToLayer("UniShape");
@@ -70,8 +69,8 @@ namespace Tests {
 			Camera.main.transform.LookAt(at);
 			Host.Step();
 		}
-		static void Click(int button = 0) {
-			Host.Press(KeyCode.Mouse0 + button);
+		static void Click() {
+			Host.Press(KeyCode.Mouse0);
 			Host.Run(2);
 		}
 		Block Add(float x, float y, float z, BlockType type = BlockType.cube) {
