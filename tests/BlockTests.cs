@@ -1,6 +1,7 @@
 using System.Linq;
 using Renvofen;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zalritor;
 
