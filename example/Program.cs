@@ -1,6 +1,7 @@
 using System;
 using Backend;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
@@ -11,6 +12,9 @@ namespace Example {
 		public static int Main(string[] args) {
 			using BackendServer backend = BackendServer.Start();
 			Console.WriteLine("backend: " + backend.Host);
+			// A chat moderator who last logged in 5 hours ago (level 5): the daily XP offer is due for "racer".
+			backend.AddAccount("racer", "racer1", "Racer", 2500).LastLogin = DateTime.UtcNow.AddHours(-5);
+			backend.Moderators.Add("racer");
 			Scenes.RegisterAll(backend.Host);
 			Host.LoadScene(args.Length > 0 ? args[0] : "Lobby");
 			Host.Step();
@@ -44,11 +48,22 @@ namespace Example {
 				Host.Step();
 				break;
 			case "click":
-				if (!UIHost.Click(line.Substring(6).Trim())) {
+				if (!UIHost.Click(line.Substring(6).Trim()) && !ClickLabel(line.Substring(6).Trim())) {
 					Console.WriteLine("no button: " + line.Substring(6).Trim());
 				}
 				Host.Step();
 				break;
+			case "hover":
+				UIHost.Hover(GameObject.Find(w[1]));
+				Host.Step();
+				Console.WriteLine("cursor: " + (Host.CursorTexture ? Host.CursorTexture.name : "default"));
+				break;
+			case "room":
+				string[] r = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				Scenes.RemoteRoom(r[1], r[2], r[3..]);
+				Host.Step();
+				break;
+			case "load": Host.LoadScene(w[1]); Host.Step(); break;
 			case "type":
 				if (!UIHost.Type(w[1], w.Length > 2 ? w[2] : "")) {
 					Console.WriteLine("no input field: " + w[1]);
@@ -67,6 +82,17 @@ namespace Example {
 			default: Console.WriteLine("unknown command: " + line); break;
 			}
 			return true;
+		}
+
+		// A click on the first active Button whose label (a Text under it) reads so, such as a listed room's.
+		static bool ClickLabel(string label) {
+			foreach (Button b in Host.FindAll<Button>()) {
+				if (b.isActiveAndEnabled && Array.Exists(b.GetComponentsInChildren<Text>(), t => t.text == label)) {
+					b.OnPointerClick(new PointerEventData(EventSystem.current));
+					return true;
+				}
+			}
+			return false;
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using ExitGames.Client.Photon;
 using Zalritor;
 using Zalritor.UI.LinksWebGL;
 
@@ -22,14 +23,30 @@ namespace Example {
 			data.settings.maps = MapNames.Select(n => { MapInfo m = ScriptableObject.CreateInstance<MapInfo>(); m.name = n; return m; }).ToArray();
 			data.settings.carPrefabs = new[] { Host.GetPrefab("Car") ?? Host.Prefab("Car", CarPrefab) };
 			MainCamera(new Vector3(0, 1, -10));
-			Obj("Game").AddComponent<Game>();
+			Obj("Game").AddComponent<Game>().cursorHover = new Texture2D(32, 32) { name = "CursorHover" };
 			Obj("EventSystem").AddComponent<EventSystem>();
 			Obj("phpLogin").AddComponent<phpLogin>();
+			Obj("PlayerActionTracking").AddComponent<PlayerActionTracking>();
+			Obj("RewardAd").AddComponent<RewardAd>();
+			Obj("CrazyLobbyAd").AddComponent<CrazyLobbyAd>();
+			// The sponsor's 3D logo button, in the middle of the view (mouse 960 540).
+			GameObject sponsor = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			sponsor.name = "SponsorLink";
+			sponsor.transform.position = new Vector3(0, 1, 0);
+			sponsor.AddComponent(typeof(Game).Assembly.GetType("Zalritor.BtnSponsorLink")); // an internal class
 			Transform canvas = Obj("Canvas").AddComponent<Canvas>().transform;
 			LobbyPanels(canvas);
 			LoginPanel(canvas);
 			LobbyChat(canvas);
 			WrongVersion(canvas);
+		}
+
+		// A room of other players as their GameManager lists it, in battle, with no level cap.
+		public static Room RemoteRoom(string name, string map, params string[] nicknames) {
+			var props = new Hashtable { { "levelName", map }, { "netVersion", GameData.s.getMapInfo(map)?.GetNetVersion() ?? 0 },
+				{ "curGameState", (int)GameState.Battle }, { "maxLevel", -1 }, { "roomNicknames", string.Concat(nicknames.Select(n => n + "  [0],")) } };
+			return PhotonHost.AddRemoteRoom(name, GameData.s.settings.maxPlayersPerRoom, props, props.Keys.Cast<string>().ToArray(),
+				nicknames.Select(n => (n, new Hashtable { { "nickname", n } })).ToArray());
 		}
 
 		// The placeholder car: the game's car prefabs come with the map scenes.
@@ -66,6 +83,7 @@ namespace Example {
 			ui.bEditNickname.onClick.AddListener(() => { newNickname.gameObject.SetActive(true); ui.bEditNickname.gameObject.SetActive(false); });
 			newNickname.onValueChanged.AddListener(_ => ui.newNicknameFieldOnChange());
 			newNickname.onEndEdit.AddListener(_ => ui.submitNickname());
+			DailyOffer(lobby);
 
 			Transform tabs = Obj("Tabs", lobby).transform;
 			ui.panel_Tabs = tabs.gameObject;
@@ -88,10 +106,26 @@ namespace Example {
 			ui.panel_news = Obj("PanelNews", lobby);
 			ui.newsText = Txt("NewsText", ui.panel_news.transform);
 			ui.panel_createRoom = Obj("PanelCreateRoom", lobby);
+			InputField maxLevel = Field("MaxLevel", ui.panel_createRoom.transform);
+			ReqLevelInput req = maxLevel.gameObject.AddComponent<ReqLevelInput>();
+			maxLevel.onEndEdit.AddListener(_ => req.setRoomMaxLevel(maxLevel));
 			for (int i = 0; i < MapNames.Length; i++) {
 				int mapIndex = i;
-				Btn("Map_" + MapNames[i], ui.panel_createRoom.transform, MapNames[i]).onClick.AddListener(() => ui.createRoom(mapIndex));
+				Button map = Btn("Map_" + MapNames[i], ui.panel_createRoom.transform, MapNames[i]);
+				map.gameObject.AddComponent<CreateMapBtn>();
+				map.onClick.AddListener(() => ui.createRoom(mapIndex));
 			}
+		}
+
+		// The daily XP offer: its button opens the offer, whose button starts the rewarded ad.
+		static void DailyOffer(Transform lobby) {
+			DailyEarnXP daily = Obj("DailyEarnXP", lobby).AddComponent<DailyEarnXP>();
+			daily.openBtn = Btn("EarnXP", daily.transform);
+			daily.offerRewardPanel = Obj("OfferPanel", daily.transform);
+			daily.offerDescriptionText = Txt("OfferText", daily.offerRewardPanel.transform);
+			daily.confirmBtn = Btn("WatchAd", daily.offerRewardPanel.transform, "Watch Ad");
+			daily.openBtn.onClick.AddListener(() => daily.offerRewardPanel.SetActive(true));
+			daily.offerRewardPanel.SetActive(false);
 		}
 
 		static void LoginPanel(Transform canvas) {

@@ -62,7 +62,7 @@ namespace Zalritor{
 
             loginIsQualified = true;
 
-            earnTxt = openBtn.GetComponentInChildren<Text>();
+            earnTxt = openBtn.GetComponentInChildren<Text>(true); // the button is still hidden here
             earnXP = 5000 + (phpLogin.curLevel * 75);
             earnTxt.text       = "EARN " +      earnXP.Commas() + " XP";
             offerDescriptionText.text = "Watch an Ad for " + earnXP.Commas() + " XP?";

@@ -101,13 +101,14 @@ namespace Zalritor {
 					panelInputLogin.SetActive(true);
 					panelInputPass.SetActive(true);
 					panelNewAccount.SetActive(false);
+					phpLogin.s.guiMode = "login";
 					phpLogin.s.formText = "Please Login or Create an Account";
 				break;
 
 				case LoginPanelMode.NewAccount:
 					panelLogin.SetActive(false);
 					panelNewAccount.SetActive(true);
-					// Creating an account sets guiMode here, and the Login case does not reset it.
+					// Creating an account sets guiMode here; the Login case sets it back.
 					phpLogin.s.guiMode = "newAccount";
 					phpLogin.s.formText = "Enter a new Login and Password.";
 				break;

@@ -145,8 +145,8 @@ namespace Zalritor
 		{
 			mgExtensions.DestroyChildren( splashUI.leaderBtnsParentTF );
 
-			// Each leader entry is "nickname,xp,flag". An entry with a single field is skipped. An
-			// entry with exactly two fields would throw on index 2.
+			// Each leader entry is "nickname,xp,flag". An entry with a single field is skipped; one
+			// without a flag is shown without one.
 			if ( leaders != null && leaders.Length > 0 ) {
 				int rank = 0;
 				foreach ( string l in leaders ) {
@@ -154,7 +154,7 @@ namespace Zalritor
 					if ( ++rank > 199 )
 						break;
 					if ( l.Split(","[0]).Length > 1 ) {
-						string flag = l.Split(","[0])[2];
+						string flag = l.Split(","[0]).Length > 2 ? l.Split(","[0])[2] : "";
 						string nickname = l.Split(","[0])[0];
 
 						Sprite flagSp = GameData.s.GetFlagSprite( flag );

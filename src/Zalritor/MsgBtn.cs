@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace Zalritor {
-	// A lobby chat line; its buttons send the moderator commands for it.
+	// A lobby chat line; its buttons send the moderator commands for it: kick and ban for moderators, delete for
+	// them and the sender, block for the others.
 	public class MsgBtn : MonoBehaviour {
 		public Button btnDelete, btnKick, btnBan, btnBlock;
 		[System.NonSerialized] public int id;
@@ -10,14 +11,16 @@ namespace Zalritor {
 		[System.NonSerialized] public bool ban;
 
 		void Start() {
-			addCmd(btnDelete, "delete");
-			addCmd(btnKick, "kick");
-			addCmd(btnBan, "ban");
-			addCmd(btnBlock, "block");
+			bool mine = login == phpLogin.formLogin;
+			addCmd(btnDelete, "delete", SuperChat.s.isMod || mine);
+			addCmd(btnKick, "kick", SuperChat.s.isMod);
+			addCmd(btnBan, "ban", SuperChat.s.isMod);
+			addCmd(btnBlock, "block", !mine);
 		}
 
-		void addCmd(Button btn, string command) {
+		void addCmd(Button btn, string command, bool allowed) {
 			if (btn) {
+				btn.gameObject.SetActive(allowed);
 				btn.onClick.AddListener(() => SuperChat.s.StartCoroutine(SuperChat.s.modCmd(this, command)));
 			}
 		}

@@ -48,7 +48,10 @@ namespace Zalritor {
 			});
 
 			phpLogin.OnLoggedOut.AddListener(()=>{
+				// The chat is fetched again from the first message at the next login.
 				lastMsgID = 0;
+				msgBtns.Clear();
+				mgExtensions.DestroyChildren(msgBtnContainer.transform);
 				chatPanel.SetActive(false);
 			});
 		}

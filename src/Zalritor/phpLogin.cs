@@ -703,6 +703,7 @@ namespace Zalritor
 						isGuest = false;
 						updateXPstats();
 						StartCoroutine(savePlayerCountryCode());
+						SuperChat.s.startAddLobbyPlayer();
 						break;
 					case "accountAlreadyExists":
 						formText = "PROBLEM!\nThat Login ID already exists!\n(Please choose another)";

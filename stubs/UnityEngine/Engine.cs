@@ -178,6 +178,7 @@ namespace UnityEngine {
 					Time.inFixed = false;
 				}
 				RunStarts();
+				MouseEvents();
 				Each(b => b.update);
 				Resume(Wait.Frame);
 				RunInvokes();
@@ -197,6 +198,8 @@ namespace UnityEngine {
 
 		// The render/audio/AI stand-ins' step after LateUpdate: agents move, OnGUI runs (Render/Frame.cs).
 		static partial void LateFrame();
+		// The mouse messages to colliders before Update (Physics/MouseEvents.cs).
+		static partial void MouseEvents();
 
 		static void RunStarts() {
 			while (toStart.Count > 0) {

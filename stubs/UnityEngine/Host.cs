@@ -82,6 +82,8 @@ namespace UnityEngine {
 		public static string ProductName { get => Application.productName; set => Application.productName = value; }
 		public static IReadOnlyList<string> OpenedURLs => Application.openedURLs;
 		public static bool QuitRequested => Application.quitRequested;
+		// The texture of the last Cursor.SetCursor (null: the default cursor).
+		public static Texture2D CursorTexture => Cursor.texture;
 
 		// Everything goes (without OnDisable/OnDestroy): objects, prefabs, scenes, input, time, PlayerPrefs in memory, the random seed, settings.
 		public static void Reset() {
