@@ -50,6 +50,7 @@ namespace Zalritor {
 			phpLogin.OnLoggedOut.AddListener(()=>{
 				// The chat is fetched again from the first message at the next login.
 				lastMsgID = 0;
+				isMod = false;
 				msgBtns.Clear();
 				mgExtensions.DestroyChildren(msgBtnContainer.transform);
 				chatPanel.SetActive(false);
