@@ -14,7 +14,6 @@ namespace Tests {
 	// The lobby's jobs, driven through the example's "Lobby" scene against the backend stand-in.
 	public class LobbyTests : GameTest {
 		void Lobby() {
-			Host.RegisterScene("Garage", null); // the garage's own scene is not needed here: only that it is loaded
 			Host.LoadScene("Lobby");
 			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
 			Host.Run(2);
@@ -299,18 +298,15 @@ namespace Tests {
 			Assert.False(Shown("EARN 5,375 XP"));
 		}
 
-		// The midgame ad comes on a lobby load after 90 s of play, but not within 10 s of leaving the garage.
+		// The midgame ad comes on a lobby load after 90 s of play, not at the start (its skip right after the garage:
+		// GarageTests).
 		[Fact]
-		public void LobbyAdSkippedRightAfterTheGarage() {
+		public void LobbyAdComesAfter90Seconds() {
 			Lobby();
+			Assert.Equal(0, CrazyEvents.Instance.happyTimes);
 			Time.fixedDeltaTime = 1;
 			Host.Run(90);
 			Time.fixedDeltaTime = 1 / 60f;
-			PlayerActionTracking.s.AddAction(PlayerActionTracking.ActionType.ClickedReturnToLobbyFromGarage);
-			Host.LoadScene("Lobby");
-			Host.Run(2);
-			Assert.Equal(0, CrazyEvents.Instance.happyTimes);
-			Host.Run(600);
 			Host.LoadScene("Lobby");
 			Host.Run(2);
 			Assert.Equal(1, CrazyEvents.Instance.happyTimes);
