@@ -28,11 +28,19 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
 		}
 
+		// Goes on from the garage to the chosen map.
+		static void Play() {
+			Assert.True(Host.RunUntil(() => Scene == "Garage", 120));
+			Host.Step();
+			UIHost.Click("Play");
+		}
+
 		// Creates a room on the Arena and picks a team there.
 		void Join(string team = "Red", float roundSecs = 300) {
 			Login(roundSecs);
 			UIHost.Click("RoomBtn(Clone)");
 			UIHost.Click("Map_Arena");
+			Play();
 			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
 			Assert.True(UIHost.Click(team));
 			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
@@ -92,6 +100,7 @@ namespace Tests {
 				("Cat", PlayerProps("Cat", "red", 0)), ("Dan", PlayerProps("Dan", "red", 0)));
 			Login(300);
 			UIHost.Click("RoomBtn(Clone)");
+			Play();
 			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));
 			Assert.Equal("blue", Game.s.client.teamName);
 			Assert.False(CanvasGame.s.panelChooseTeam.activeSelf);
@@ -425,6 +434,7 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
 			UIHost.Click("RoomBtn(Clone)");
+			Play();
 			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));
 			PhotonHost.LoseConnection(DisconnectCause.DisconnectByServer);
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -23,8 +22,6 @@ namespace Example {
 			data.settings.maps = MapNames.Select(n => { MapInfo m = ScriptableObject.CreateInstance<MapInfo>(); m.name = n; return m; }).ToArray();
 			data.settings.carPrefabs = CarPrefabs();
 			data.settings.dmgTxtPrefab = DmgTxtPrefab();
-			// No garage scene yet: a room goes straight to its map.
-			data.settings.hasGarage = false;
 			return data;
 		}
 
@@ -108,14 +105,14 @@ namespace Example {
 			Obj("Trail", flag.transform);
 			MeshRenderer cloth = Obj("Cloth", flag.transform, new Vector3(0, 3, 0)).AddComponent<MeshRenderer>();
 			cloth.sharedMaterial = new Material(Shader.Find("Standard"));
-			Set(f, "clothRenderer", cloth);
+			SetField(f, "clothRenderer", cloth);
 		}
 
 		// The round's HUD (CanvasGame), the instructions, the state-exclusive objects and the console (Admin).
 		static void Hud(Transform canvas) {
 			CanvasGame hud = canvas.gameObject.AddComponent<CanvasGame>();
 			hud.txtClock = Txt("Clock", canvas);
-			Set(hud.txtClock.gameObject.AddComponent<GameStateExclusiveObj>(), "includeStates", new[] { GameState.Battle, GameState.Racing }.ToList());
+			SetField(hud.txtClock.gameObject.AddComponent<GameStateExclusiveObj>(), "includeStates", new[] { GameState.Battle, GameState.Racing }.ToList());
 			hud.tInfoCenter = Txt("InfoCenter", canvas);
 			hud.tXPmsg = Txt("XPmsg", canvas);
 			hud.centeredReticle = Obj("Reticle", canvas);
@@ -194,11 +191,6 @@ namespace Example {
 			chat.scrollRect = chat.gameObject.AddComponent<ScrollRect>();
 			chat.scrollRect.verticalScrollbar = Obj("ChatScrollbar", chat.transform).AddComponent<Scrollbar>();
 			chat.inputField = Field("ChatField", chat.transform);
-		}
-
-		// A serialized private field, as the inspector sets it.
-		static void Set(object component, string field, object value) {
-			component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
 		}
 	}
 }

@@ -703,6 +703,7 @@ namespace Zalritor
 						isGuest = false;
 						updateXPstats();
 						StartCoroutine(savePlayerCountryCode());
+						SuperChat.s.startAddLobbyPlayer();
 						break;
 					case "accountAlreadyExists":
 						formText = "PROBLEM!\nThat Login ID already exists!\n(Please choose another)";
@@ -903,6 +904,7 @@ namespace Zalritor
 			{
 				Debug.LogError("OOPS: curMotorBucks = " + curMotorBucks);
 				resetCurUpgrades();
+				curMotorBucks = totalMotorBucks;
 			}
 
 			Game.curPlayerLevel = curLevel;
