@@ -90,15 +90,12 @@ namespace Tests {
 			Assert.Equal("Ann  [3],", PhotonNetwork.room.CustomProperties["roomNicknames"]);
 		}
 
-		// A joiner is put on the weaker team (here blue: red has two players) and takes the master's clock.
+		// A joiner is put on the weaker team (blue: red has two players of three) and takes the master's clock.
 		[Fact]
 		public void JoinerGoesToTheWeakerTeam() {
-			Hashtable room = new Hashtable { { "levelName", "Arena" }, { "netVersion", 1 }, { "curGameState", (int)GameState.Battle },
-				{ "maxLevel", -1 }, { "roomNicknames", "" }, { "blueKills", 0 }, { "redKills", 0 }, { "blueFlags", 0 }, { "redFlags", 0 },
-				{ "flagOwner_red", "" }, { "flagOwner_blue", "" }, { "curTimeLeft", 250.0 } };
-			PhotonHost.AddRemoteRoom("Red Room", 10, room, new[] { "levelName", "netVersion", "curGameState" },
-				("Cat", PlayerProps("Cat", "red", 0)), ("Dan", PlayerProps("Dan", "red", 0)));
 			Login(300);
+			Example.Scenes.RemoteRoom("Fun", "Arena", "Cat", "Dan", "Eve").CustomProperties["curTimeLeft"] = 250.0;
+			Host.Run(70);
 			UIHost.Click("RoomBtn(Clone)");
 			Play();
 			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));

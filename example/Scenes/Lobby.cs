@@ -38,12 +38,20 @@ namespace Example {
 			WrongVersion(canvas);
 		}
 
-		// A room of other players as their GameManager lists it, in battle, with no level cap.
+		// A room of other players as their GameManager lists and keeps it, in battle, with no level cap; its players
+		// are on red and blue in turn.
 		public static Room RemoteRoom(string name, string map, params string[] nicknames) {
 			var props = new Hashtable { { "levelName", map }, { "netVersion", GameData.s.getMapInfo(map)?.GetNetVersion() ?? 0 },
 				{ "curGameState", (int)GameState.Battle }, { "maxLevel", -1 }, { "roomNicknames", string.Concat(nicknames.Select(n => n + "  [0],")) } };
-			return PhotonHost.AddRemoteRoom(name, GameData.s.settings.maxPlayersPerRoom, props, props.Keys.Cast<string>().ToArray(),
-				nicknames.Select(n => (n, new Hashtable { { "nickname", n } })).ToArray());
+			string[] lobbyProps = props.Keys.Cast<string>().ToArray();
+			foreach (string team in new[] { "red", "blue" }) {
+				props.Add(team + "Kills", 0);
+				props.Add(team + "Flags", 0);
+				props.Add("flagOwner_" + team, "");
+			}
+			props.Add("curTimeLeft", (double)GameData.s.settings.totalTimePerRound);
+			return PhotonHost.AddRemoteRoom(name, GameData.s.settings.maxPlayersPerRoom, props, lobbyProps,
+				nicknames.Select((n, i) => (n, new Hashtable { { "nickname", n }, { "teamName", i % 2 == 0 ? "red" : "blue" } })).ToArray());
 		}
 
 		static void LobbyPanels(Transform canvas) {
