@@ -75,7 +75,7 @@ namespace Tests {
 			Assert.Equal("red", me.teamName);
 			Assert.Equal(Base.red.spawnTF.position, me.curEntity.tf.position);
 			Assert.Equal("Ann  [3],", PhotonNetwork.room.CustomProperties["roomNicknames"]);
-			me.netPlayer.showFireAim(Vector3.forward, Vector3.forward);
+			me.netPlayer.showFireAim(Vector3.forward, Vector3.forward); // alone: shown to nobody, nothing sent
 			Player bob = Remote("Bob", "blue", 2500);
 			me.netPlayer.showFireAim(Vector3.forward, Vector3.forward);
 			Assert.Single(PhotonHost.SentRPCs, r => r.method == "RPCshowFireAim");
