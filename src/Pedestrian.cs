@@ -31,7 +31,7 @@ public class Pedestrian : MonoBehaviour
 
     void Start()
     {
-        int childIndex = UnityEngine.Random.Range(0, transform.childCount-1);
+        int childIndex = UnityEngine.Random.Range(0, transform.childCount);
         childTypeObj = transform.GetChild(childIndex).gameObject;
         childTypeObj.SetActive(true);
         

@@ -44,6 +44,8 @@ public class ServiceDoor : MonoBehaviour {
 			playerInRange = true;
 			if (Input.GetKeyDown(KeyCode.E))
 			{
+				// A press while the door moves replaces that motion, so doorStatus flips once.
+				StopAllCoroutines();
 				if (doorStatus)
 				{
 					StartCoroutine(moveDoor(doorClosed));

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AI: no navmesh is baked; an agent moves straight toward its destination at its speed, and every point counts as on the navmesh.
+// Stand-in for UnityEngine.AI: the navmesh is the top of the static solid colliders (no Rigidbody), where no ground is every point; an agent moves straight toward its destination at its speed.
 using System;
 using System.Collections.Generic;
 
@@ -41,9 +41,17 @@ namespace UnityEngine.AI {
 
 	public static class NavMesh {
 		public const int AllAreas = -1;
-		// The nearest navmesh point is the point itself.
+		// The nearest navmesh point: at the point's x and z, the highest static top within maxDistance above or below it (where
+		// a ray down from maxDistance above meets the ground), else the point itself.
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) {
-			hit = new NavMeshHit { position = sourcePosition };
+			Vector3 p = sourcePosition;
+			float reach = Math.Min(maxDistance, 10000), top = float.NegativeInfinity;
+			foreach (var c in Physics.colliders) {
+				if (!c.enabled || c.isTrigger || c is WheelCollider || !Engine.Live(c.go) || c.attachedRigidbody != null) continue;
+				Bounds b = c.bounds;
+				if (p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z && Math.Abs(b.max.y - p.y) <= reach) top = Math.Max(top, b.max.y);
+			}
+			hit = new NavMeshHit { position = top > float.NegativeInfinity ? new Vector3(p.x, top, p.z) : p };
 			return true;
 		}
 	}
