@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AI: the navmesh is the top of the static solid colliders (no Rigidbody), where no ground is every point; an agent moves straight toward its destination at its speed.
+// Stand-in for UnityEngine.AI: the navmesh is the top of the static solid colliders (no Rigidbody), and every point where there is no ground; an agent moves straight toward the navmesh point nearest its destination at its speed.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +13,7 @@ namespace UnityEngine.AI {
 		// Without a destination, the agent's own position.
 		public Vector3 destination { get => hasPath ? target : transform.position; set => SetDestination(value); }
 
-		public bool SetDestination(Vector3 target) { this.target = target; hasPath = true; return true; }
+		public bool SetDestination(Vector3 target) { NavMesh.SamplePosition(target, out var hit, Mathf.Infinity, NavMesh.AllAreas); this.target = hit.position; hasPath = true; return true; }
 		// Moves the agent there and drops its destination.
 		public bool Warp(Vector3 newPosition) { transform.position = newPosition; hasPath = false; return true; }
 
@@ -41,17 +41,19 @@ namespace UnityEngine.AI {
 
 	public static class NavMesh {
 		public const int AllAreas = -1;
-		// The nearest navmesh point: at the point's x and z, the highest static top within maxDistance above or below it (where
-		// a ray down from maxDistance above meets the ground), else the point itself.
+		// The nearest navmesh point: at the point's x and z, the static top nearest in height within maxDistance, else the point itself.
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) {
 			Vector3 p = sourcePosition;
-			float reach = Math.Min(maxDistance, 10000), top = float.NegativeInfinity;
+			float best = maxDistance;
+			hit = new NavMeshHit { position = p };
 			foreach (var c in Physics.colliders) {
 				if (!c.enabled || c.isTrigger || c is WheelCollider || !Engine.Live(c.go) || c.attachedRigidbody != null) continue;
 				Bounds b = c.bounds;
-				if (p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z && Math.Abs(b.max.y - p.y) <= reach) top = Math.Max(top, b.max.y);
+				if (p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z && Math.Abs(b.max.y - p.y) <= best) {
+					best = Math.Abs(b.max.y - p.y);
+					hit = new NavMeshHit { position = new Vector3(p.x, b.max.y, p.z) };
+				}
 			}
-			hit = new NavMeshHit { position = top > float.NegativeInfinity ? new Vector3(p.x, top, p.z) : p };
 			return true;
 		}
 	}
