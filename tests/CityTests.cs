@@ -71,7 +71,7 @@ namespace Tests {
 			Assert.True(Sounds("announcement"));
 			float seat = me.tf.position.z - train.position.z;
 			Host.Run(500);
-			Assert.True(train.position.z < 90);
+			Assert.True(train.position.z - Base.red.spawnTF.position.z > 10);
 			Assert.Equal(seat, me.tf.position.z - train.position.z, 2);
 			me.tf.position += new Vector3(10, 0, 0);
 			Host.Run(2);
@@ -104,20 +104,23 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => f.All(a => a.enabled), 120));
 			Assert.Equal(4, WaypointManager.waypoints.Count);
 			CarCam.s.enabled = false;
+			Vector3 park = GameObject.Find("Park").transform.position;
 			Transform cam = Camera.main.transform;
-			cam.position = new Vector3(20, 1.7f, 60);
+			cam.position = park + new Vector3(0, 1.7f, 0);
 			cam.rotation = Quaternion.identity;
 			Host.Run(1500);
-			Vector3[] spread = { new Vector3(16, 0, 63), new Vector3(24, 0, 66), new Vector3(16, 0, 69) };
-			Assert.All(f, (a, i) => Assert.True(Vector3.Distance(spread[i], a.transform.position) < 0.1f, a.name + " at " + a.transform.position));
+			Vector3[] spread = { new Vector3(-4, 0, 3), new Vector3(4, 0, 6), new Vector3(-4, 0, 9) };
+			Assert.All(f, (a, i) => Assert.True(Vector3.Distance(park + spread[i], a.transform.position) < 0.1f, a.name + " at " + a.transform.position));
 		}
 
 		[Fact]
 		public void DataHoldersShownOnce() {
 			Enter();
-			string data = GameObject.Find("CityData").GetComponent<Text>().text;
-			Assert.Contains("carriage doors slide to (-1.5, 1.5, 19) and (1.5, 1.5, 21)", data);
-			Assert.Contains("trees 1000 x Tree", data);
+			LeftDoor left = Object.FindObjectOfType<LeftDoor>();
+			RightDoor right = Object.FindObjectOfType<RightDoor>();
+			Assert.Equal(left.transform.position - Vector3.forward, left.targetValue);
+			Assert.Equal(right.transform.position + Vector3.forward, right.targetValue);
+			Assert.Contains("trees 1000 x Tree", GameObject.Find("CityData").GetComponent<Text>().text);
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Example {
 		static void City() {
 			// The streets reach past where pedestrians wander: 200 from the centre, and up to 100 further.
 			Box("Streets", null, new Vector3(0, -0.5f, 0), new Vector3(700, 1, 700));
-			Vector3 stop = new Vector3(0, 0, 100);
+			Vector3 stop = GameObject.Find("BaseTeam-red").transform.position;
 
 			ServiceDoor door = Box("ServiceDoor", null, stop + new Vector3(2.5f, 1.5f, 0), new Vector3(0.2f, 3, 2)).AddComponent<ServiceDoor>();
 			door.openSound = Clip("doorOpen");
@@ -53,7 +53,7 @@ namespace Example {
 			});
 
 			// The carriage waits at the far station first, then runs to the stop and back.
-			GameObject train = Obj("Train", null, stop + new Vector3(0, 1.5f, -80));
+			GameObject train = Obj("Train", null, stop + new Vector3(0, 1.5f, 80));
 			BoxCollider carriage = train.AddComponent<BoxCollider>();
 			carriage.isTrigger = true;
 			carriage.size = new Vector3(3, 3, 8);
@@ -77,7 +77,7 @@ namespace Example {
 				p.AddComponent<Pedestrian>();
 			}
 
-			GameObject park = Obj("Park", null, new Vector3(20, 0, 60));
+			GameObject park = Obj("Park", null, stop + new Vector3(20, 0, 30));
 			DisableDist dd = park.AddComponent<DisableDist>();
 			dd.MaxDist = 70;
 			List<MonoBehaviour> followers = new List<MonoBehaviour>();
