@@ -17,6 +17,7 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 600));
 			UIHost.Click("RoomBtn(Clone)");
 			Assert.True(UIHost.Click("Map_City"));
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
 			UIHost.Click("Red");
 			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));

@@ -33,6 +33,7 @@ namespace Tests {
 			Login(roundSecs);
 			UIHost.Click("RoomBtn(Clone)");
 			UIHost.Click("Map_Arena");
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
 			Assert.True(UIHost.Click(team));
 			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
@@ -92,6 +93,7 @@ namespace Tests {
 				("Cat", PlayerProps("Cat", "red", 0)), ("Dan", PlayerProps("Dan", "red", 0)));
 			Login(300);
 			UIHost.Click("RoomBtn(Clone)");
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));
 			Assert.Equal("blue", Game.s.client.teamName);
 			Assert.False(CanvasGame.s.panelChooseTeam.activeSelf);
@@ -425,6 +427,7 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
 			UIHost.Click("RoomBtn(Clone)");
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));
 			PhotonHost.LoseConnection(DisconnectCause.DisconnectByServer);
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));

@@ -23,8 +23,6 @@ namespace Example {
 			data.settings.maps = MapNames.Select(n => { MapInfo m = ScriptableObject.CreateInstance<MapInfo>(); m.name = n; return m; }).ToArray();
 			data.settings.carPrefabs = CarPrefabs();
 			data.settings.dmgTxtPrefab = DmgTxtPrefab();
-			// No garage scene yet: a room goes straight to its map.
-			data.settings.hasGarage = false;
 			return data;
 		}
 

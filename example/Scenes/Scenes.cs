@@ -12,6 +12,7 @@ namespace Example {
 			BackendHost = backendHost;
 			RegisterLobby();
 			RegisterDemo();
+			RegisterGarage();
 			RegisterMaps();
 			RegisterCity();
 		}
