@@ -28,19 +28,12 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
 		}
 
-		// Goes on from the garage to the chosen map.
-		static void Play() {
-			Assert.True(Host.RunUntil(() => Scene == "Garage", 120));
-			Host.Step();
-			UIHost.Click("Play");
-		}
-
 		// Creates a room on the Arena and picks a team there.
 		void Join(string team = "Red", float roundSecs = 300) {
 			Login(roundSecs);
 			UIHost.Click("RoomBtn(Clone)");
 			UIHost.Click("Map_Arena");
-			Play();
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
 			Assert.True(UIHost.Click(team));
 			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
@@ -97,7 +90,7 @@ namespace Tests {
 			Example.Scenes.RemoteRoom("Fun", "Arena", "Cat", "Dan", "Eve").CustomProperties["curTimeLeft"] = 250.0;
 			Host.Run(70);
 			UIHost.Click("RoomBtn(Clone)");
-			Play();
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));
 			Assert.Equal("blue", Game.s.client.teamName);
 			Assert.False(CanvasGame.s.panelChooseTeam.activeSelf);
@@ -431,7 +424,7 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
 			UIHost.Click("RoomBtn(Clone)");
-			Play();
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));
 			PhotonHost.LoseConnection(DisconnectCause.DisconnectByServer);
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));

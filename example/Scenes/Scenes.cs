@@ -14,6 +14,7 @@ namespace Example {
 			RegisterDemo();
 			RegisterGarage();
 			RegisterMaps();
+			RegisterCity();
 		}
 
 		// A plain object under a parent, at a local position.
