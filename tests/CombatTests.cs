@@ -28,11 +28,12 @@ namespace Tests {
 			Assert.Contains("+25xp", UIHost.Texts());
 		}
 
-		// On the deck the turret turns to the mouse and the gun fires rockets while the button is held, shown to the others
-		// by RPCshowFireAim; the deck cannon turns to the mouse and fires once per click.
+		// On the deck the turret turns to the mouse and the gun fires rockets while the button is held, shown to the other
+		// player by RPCshowFireAim; the deck cannon turns to the mouse and fires once per click.
 		[Fact]
 		public void GunsAimAndFire() {
 			Player me = Join("Carrier");
+			Remote("Bob", "blue");
 			Host.Run(60);
 			Transform turret = me.curEntity.tf.Find("Turret"), cannon = GameObject.Find("Cannon").transform;
 			Vector3 target = me.curEntity.tf.position + new Vector3(-40, 5, -60);

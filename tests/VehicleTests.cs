@@ -7,7 +7,7 @@ using Xunit;
 using Zalritor;
 
 namespace Tests {
-	// The vehicle maps, joined from the lobby as Ann; other players are simulated by PhotonHost.
+	// The vehicle maps, joined from the lobby (through the garage) as Ann; other players are simulated by PhotonHost.
 	public abstract class VehicleTest : GameTest {
 		protected Player Join(string map, string team = "Red") {
 			backend.AddAccount("ann", "secret", "Ann", 1000);
@@ -21,6 +21,7 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 600));
 			UIHost.Click("RoomBtn(Clone)");
 			Assert.True(UIHost.Click("Map_" + map));
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
 			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
 			UIHost.Click(team);
 			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
@@ -175,10 +176,10 @@ namespace Tests {
 		public void AnotherCarInTheLakeLeavesTheClientsDry() {
 			Player me = Join("Arena");
 			Player bob = Remote("Bob", "blue");
-			PhotonHost.Deliver(bob.netPlayer.photonView, new Vector3(-40, 0.5f, 100), Quaternion.identity, Vector3.zero, Vector3.zero,
-				Vector3.zero, 0f, 0f, 0f, false);
+			Vector3 lake = GameObject.Find("Lake").transform.position;
+			PhotonHost.Deliver(bob.netPlayer.photonView, lake, Quaternion.identity, Vector3.zero, Vector3.zero, Vector3.zero, 0f, 0f, 0f, false);
 			Host.Run(5);
-			Assert.True(bob.drivingCar.tf.position.x < -30 && !me.drivingCar.isInLake);
+			Assert.True(Vector3.Distance(bob.drivingCar.tf.position, lake) < 2 && !me.drivingCar.isInLake);
 		}
 	}
 }

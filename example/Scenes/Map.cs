@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -24,8 +23,6 @@ namespace Example {
 			data.settings.maps = MapNames.Select(n => { MapInfo m = ScriptableObject.CreateInstance<MapInfo>(); m.name = n; return m; }).ToArray();
 			data.settings.carPrefabs = CarPrefabs();
 			data.settings.dmgTxtPrefab = DmgTxtPrefab();
-			// No garage scene yet: a room goes straight to its map.
-			data.settings.hasGarage = false;
 			return data;
 		}
 
@@ -73,8 +70,8 @@ namespace Example {
 					Obj("FlagSpawn" + i, spawns, new Vector3(i * 40 - 40, 0, 0));
 				}
 			}
-			BaseTeam(TeamName.Red, new Vector3(0, 0, 100));
-			BaseTeam(TeamName.Blue, new Vector3(0, 0, -100));
+			BaseTeam(TeamName.Red, new Vector3(0, 0, 40));
+			BaseTeam(TeamName.Blue, new Vector3(0, 0, -40));
 			// A beacon seen only from near by.
 			GameObject tower = Obj("Tower", null, new Vector3(60, 0, 0));
 			Obj("Beacon", tower.transform, new Vector3(0, 10, 0));
@@ -109,14 +106,14 @@ namespace Example {
 			Obj("Trail", flag.transform);
 			MeshRenderer cloth = Obj("Cloth", flag.transform, new Vector3(0, 3, 0)).AddComponent<MeshRenderer>();
 			cloth.sharedMaterial = new Material(Shader.Find("Standard"));
-			Set(f, "clothRenderer", cloth);
+			SetField(f, "clothRenderer", cloth);
 		}
 
 		// The round's HUD (CanvasGame), the instructions, the state-exclusive objects and the console (Admin).
 		static void Hud(Transform canvas) {
 			CanvasGame hud = canvas.gameObject.AddComponent<CanvasGame>();
 			hud.txtClock = Txt("Clock", canvas);
-			Set(hud.txtClock.gameObject.AddComponent<GameStateExclusiveObj>(), "includeStates", new[] { GameState.Battle, GameState.Racing }.ToList());
+			SetField(hud.txtClock.gameObject.AddComponent<GameStateExclusiveObj>(), "includeStates", new[] { GameState.Battle, GameState.Racing }.ToList());
 			hud.tInfoCenter = Txt("InfoCenter", canvas);
 			hud.tXPmsg = Txt("XPmsg", canvas);
 			hud.centeredReticle = Obj("Reticle", canvas);
@@ -125,7 +122,9 @@ namespace Example {
 			hud.carDash = Obj("CarDash", canvas);
 			hud.healthBar = Obj("HealthBar", canvas);
 			hud.panelTeamInfo = Obj("TeamInfo", canvas);
+			Txt("RedLabel", hud.panelTeamInfo.transform, "RED");
 			hud.txtTeamRed = Txt("TeamRed", hud.panelTeamInfo.transform);
+			Txt("BlueLabel", hud.panelTeamInfo.transform, "BLUE");
 			hud.txtTeamBlue = Txt("TeamBlue", hud.panelTeamInfo.transform);
 			hud.panelChooseTeam = Obj("ChooseTeam", canvas);
 			Txt("ChooseTeamTitle", hud.panelChooseTeam.transform, "Choose your team");
@@ -133,9 +132,6 @@ namespace Example {
 			hud.btnTeamBlue = Btn("Blue", hud.panelChooseTeam.transform, "Blue Team");
 			hud.panelChooseTeam.SetActive(false);
 			Txt("Instructions", canvas, "W/S drive, A/D steer, mouse aims and shoots; Enter chats, Esc pauses").gameObject.AddComponent<InstructionsPanel>();
-			GameStateExclusiveObj offline = Txt("Offline", canvas, "Not logged in: XP is not saved").gameObject.AddComponent<GameStateExclusiveObj>();
-			Set(offline, "includeNetStatus", new[] { NetStatus.NotConnected }.ToList());
-			Set(offline, "excludeNetStatus", new[] { NetStatus.Connected }.ToList());
 			Admin admin = Obj("Admin", canvas).AddComponent<Admin>();
 			admin.console = Obj("Console", admin.transform);
 			admin.consoleTxt = Txt("ConsoleText", admin.console.transform);
@@ -196,11 +192,6 @@ namespace Example {
 			chat.scrollRect = chat.gameObject.AddComponent<ScrollRect>();
 			chat.scrollRect.verticalScrollbar = Obj("ChatScrollbar", chat.transform).AddComponent<Scrollbar>();
 			chat.inputField = Field("ChatField", chat.transform);
-		}
-
-		// A serialized private field, as the inspector sets it.
-		static void Set(object component, string field, object value) {
-			component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
 		}
 	}
 }

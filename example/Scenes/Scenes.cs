@@ -12,7 +12,9 @@ namespace Example {
 			BackendHost = backendHost;
 			RegisterLobby();
 			RegisterDemo();
+			RegisterGarage();
 			RegisterMaps();
+			RegisterCity();
 		}
 
 		// A plain object under a parent, at a local position.

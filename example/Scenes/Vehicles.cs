@@ -107,16 +107,17 @@ namespace Example {
 			});
 		}
 
-		// The Arena's pickup cars: one beside each team's spawn, the red one facing the lake to the west.
+		// The Arena's pickup cars: one beside each team's spawn, the red one facing the lake to the west of the red base.
 		static void ArenaVehicles() {
+			Vector3 red = GameObject.Find("BaseTeam-red").transform.position, blue = GameObject.Find("BaseTeam-blue").transform.position;
 			GameObject spawns = Obj("CarSpawns");
-			Obj("CarSpawnRed", spawns.transform, new Vector3(-5, 1, 100)).transform.rotation = Quaternion.LookRotation(Vector3.left);
-			Obj("CarSpawnBlue", spawns.transform, new Vector3(5, 1, -100)).transform.rotation = Quaternion.LookRotation(Vector3.right);
+			Obj("CarSpawnRed", spawns.transform, red + new Vector3(-5, 1, 0)).transform.rotation = Quaternion.LookRotation(Vector3.left);
+			Obj("CarSpawnBlue", spawns.transform, blue + new Vector3(5, 1, 0)).transform.rotation = Quaternion.LookRotation(Vector3.right);
 			CarManager cm = Obj("CarManager").AddComponent<CarManager>();
 			cm.carPrefabs = new[] { PickupPrefab() };
-			Set(cm, "carSpawnsObj", spawns);
+			SetField(cm, "carSpawnsObj", spawns);
 			// A flooded field: the water stands 1.5 above the ground, a car sinks at most 0.8 below it.
-			GameObject lake = Obj("Lake", null, new Vector3(-40, 0, 100));
+			GameObject lake = Obj("Lake", null, red + new Vector3(-40, 0, 0));
 			lake.AddComponent<BoxCollider>().isTrigger = true;
 			lake.GetComponent<BoxCollider>().size = new Vector3(30, 4, 30);
 			Lake l = lake.AddComponent<Lake>();
@@ -125,24 +126,26 @@ namespace Example {
 			Readout();
 		}
 
-		// The carriers (red at the middle heading south to the blue base, blue to the east heading north), a heart past
-		// the red runway, a cannon on the red deck and two bots, one at each base.
+		// The red carrier heads south from the middle to the blue base, which lies past where its jets come down, the blue
+		// one heads north to the east; a heart floats past the red runway, a cannon stands on the red deck and a bot at
+		// each base, the red one west of the red carrier.
 		static void CarrierObjects() {
 			GameObject.Find("Game").GetComponent<GameManager>().playerPrefab = JetPlayerPrefab();
-			Carrier(TeamName.Red, new Vector3(0, 30, 40), Vector3.back);
+			GameObject.Find("BaseTeam-red").transform.position = new Vector3(-60, 0, 100);
+			GameObject.Find("BaseTeam-blue").transform.position = new Vector3(0, 0, -190);
+			Carrier(TeamName.Red, new Vector3(0, 30, 60), Vector3.back);
 			Carrier(TeamName.Blue, new Vector3(60, 30, -40), Vector3.forward);
-			GameObject heart = Obj("Heart", null, new Vector3(0, 62, -40));
+			GameObject heart = Obj("Heart", null, new Vector3(0, 62, -20));
 			heart.AddComponent<SphereCollider>().radius = 3;
 			// Heart is internal to the game: added by its type's name, as the scene file names it.
-			Set(heart.AddComponent(typeof(Game).Assembly.GetType("Zalritor.Heart")), "detonator", Prefab("Detonator", null));
-			GameObject cannon = Obj("Cannon", null, new Vector3(-6, 61, 80));
+			Component h = heart.AddComponent(typeof(Game).Assembly.GetType("Zalritor.Heart"));
+			h.GetType().GetField("detonator").SetValue(h, Prefab("Detonator", null));
+			GameObject cannon = Obj("Cannon", null, new Vector3(-6, 61, 100));
 			Gun gun = cannon.AddComponent<Gun>();
-			Set(gun, "rotateObj", cannon);
-			Set(gun, "rotateObjAxis", Axis.Up);
-			Set(gun, "projectileObj", BulletPrefab());
-			Set(gun, "launchPosTF", Obj("Muzzle", cannon.transform, new Vector3(0, 0, 3)).transform);
-			// The blue base lies past where a jet from the red runway comes down: its bot is in the jet's sights.
-			GameObject.Find("BaseTeam-blue").transform.position = new Vector3(0, 0, -190);
+			SetField(gun, "rotateObj", cannon);
+			SetField(gun, "rotateObjAxis", Axis.Up);
+			SetField(gun, "projectileObj", BulletPrefab());
+			SetField(gun, "launchPosTF", Obj("Muzzle", cannon.transform, new Vector3(0, 0, 3)).transform);
 			Obj("BotManager").AddComponent<BotManager>().maxSpawnCount = 2;
 			Readout();
 		}

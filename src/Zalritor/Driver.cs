@@ -1,10 +1,24 @@
 using UnityEngine;
 
 namespace Zalritor {
-	// The player's part that drives: E enters the nearest free pickup car within enterDist; in a pickup car, E gets out.
+	// The player's part that drives: the car it may enter, and getting out of the one it drives. E takes the nearest free
+	// pickup car within enterDist, and in a pickup car E gets out.
 	public class Driver : MonoBehaviour {
 		public float enterDist = 6;
 		[System.NonSerialized] public mgCar entryCar;
+
+		// A car's entry sphere (a trigger on the car, e.g. a built driver seat's) makes it the car to enter while the player is in it.
+		void OnTriggerEnter(Collider other) {
+			mgCar car = other.GetComponentInParent<mgCar>();
+			if (car) {
+				entryCar = car;
+			}
+		}
+		void OnTriggerExit(Collider other) {
+			if (entryCar && other.GetComponentInParent<mgCar>() == entryCar) {
+				entryCar = null;
+			}
+		}
 
 		void Update() {
 			Player p = GetComponent<Player>();
@@ -14,15 +28,14 @@ namespace Zalritor {
 			if (p.drivingCar && p.drivingCar.isPickUp) {
 				clientExitCar(false);
 			} else if (CarManager.s) {
-				entryCar = null;
-				float nearest = enterDist;
+				mgCar pickup = null;
 				foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {
-					if (Vector3.Distance(car.tf.position, p.tf.position) <= nearest) {
-						nearest = Vector3.Distance(car.tf.position, p.tf.position);
-						entryCar = car;
+					if (!pickup || Vector3.Distance(car.tf.position, p.tf.position) < Vector3.Distance(pickup.tf.position, p.tf.position)) {
+						pickup = car;
 					}
 				}
-				if (entryCar) {
+				if (pickup) {
+					entryCar = pickup;
 					clientEnterCar();
 				}
 			}
@@ -40,7 +53,6 @@ namespace Zalritor {
 				car.netcar.exitCar(car, carIsExploding);
 				car.ejectPlayer(carIsExploding);
 			}
-			entryCar = null;
 		}
 	}
 }

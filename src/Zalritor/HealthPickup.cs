@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Zalritor {
+	// A pickup (the vending machine's soda): the player entity that touches it gains its health, and it is gone.
+	public class HealthPickup : MonoBehaviour {
+		public float healthAmount = 25;
+		bool taken;
+
+		// Taken once, even when several colliders of the entity (a car's body and its NetSphere) touch it together.
+		void OnTriggerEnter(Collider other) {
+			PlayerEntity P = other.transform.root.GetComponent<PlayerEntity>();
+			if (P && P.isAlive && !taken) {
+				taken = true;
+				P.addHealth(healthAmount, PlayerEntity.InjuryCause.None);
+				Destroy(gameObject);
+			}
+		}
+	}
+}
