@@ -1,12 +1,16 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Zalritor {
 	// Bots that fill the round while this client plays alone; they leave when another human joins.
+	// They play the mode: in soccer each drives behind the ball and shoots it at the goal it attacks, in a race it drives to the finish,
+	// in defend (all of them the client's enemies) it drives to the nearest victim and abducts it.
 	public class BotManager : MonoBehaviour {
 		public static BotManager s;
 		public bool dbMode;
 		public int maxSpawnCount = 5;
+		public float botSpeed = 20, kickSpeed = 30, reach = 3;
 		[System.NonSerialized] public bool isActive;
 		[System.NonSerialized] public List<Player> bots = new List<Player>();
 
@@ -14,14 +18,15 @@ namespace Zalritor {
 			s = this;
 		}
 
-		// Bots join the teams in turn, each in the first car, at its base.
+		// In an arena bots join the teams in turn, elsewhere the client's enemy team; each in the first car, at its base.
 		public void startSpawnBots() {
 			isActive = true;
 			for (int i = bots.Count; i < maxSpawnCount; i++) {
 				Player bot = new GameObject("Bot " + (i + 1)).AddComponent<Player>();
 				bot.isBot = true;
 				bot.nickname = bot.name;
-				bot.init(false, -(i + 1), -(i + 1), i % 2 == 0 ? "red" : "blue", 0, false);
+				bot.init(false, -(i + 1), -(i + 1), Game.playMode != PlayMode.Arena ? Game.s.client.enemyTeamName : i % 2 == 0 ? "red" : "blue", 0, false);
+				bot.curEntity.OnDeath.AddListener(() => GameManager.s.playerKilledEnemy(bot));
 				if (bot.curEntity.homeBase) {
 					bot.curEntity.initPos(bot.curEntity.homeBase.spawnTF);
 				}
@@ -46,7 +51,49 @@ namespace Zalritor {
 		}
 
 		public void goalWon(PlayerEntity scorer) {
+			scorer.player.goalsWon++;
 			Game.s.addTeamGoal(scorer.player.teamNameEnum, scorer.player);
+		}
+
+		void FixedUpdate() {
+			if (!isActive || !Game.s.gameActive) {
+				return;
+			}
+			for (int i = 0; i < bots.Count; i++) {
+				if (bots[i].isAlive) {
+					play(bots[i], botSpeed * (1 - i * 0.05f));
+				}
+			}
+		}
+
+		void play(Player bot, float speed) {
+			PlayerEntity e = bot.curEntity;
+			Vector3 target;
+			if (GameData.s.settings.isSoccarGame) {
+				SoccarBall ball = SoccarBall.s;
+				Vector3 shot = (new Vector3(0, ball.tf.position.y, bot.teamNameEnum == TeamName.Red ? ball.goalZ : -ball.goalZ) - ball.tf.position).normalized;
+				target = ball.tf.position - shot * reach;
+				if (Vector3.Distance(e.tf.position, ball.tf.position) < reach * 1.5f) {
+					ball.rb.velocity = shot * kickSpeed;
+					ball.reportBotTouch(bot);
+				}
+			} else if (Game.playMode == PlayMode.Race && Game.s.gameState == GameState.Racing && bot.rankWon == 0) {
+				target = Game.s.finishBox.transform.position;
+			} else if (Game.playMode == PlayMode.Defend && GameManagerDefend.s.victims.Exists(v => v.gameObject.activeSelf)) {
+				Player victim = GameManagerDefend.s.victims.Where(v => v.gameObject.activeSelf).OrderBy(v => Vector3.Distance(v.transform.position, e.tf.position)).First();
+				target = victim.transform.position;
+				if (Vector3.Distance(e.tf.position, target) < reach) {
+					GameManagerDefend.s.abductVictim(victim);
+				}
+			} else {
+				return;
+			}
+			Vector3 to = target - e.tf.position;
+			to.y = 0;
+			if (to.magnitude > 0.1f) {
+				e.tf.rotation = Quaternion.LookRotation(to);
+			}
+			e.rb.velocity = to.normalized * speed + Vector3.up * e.rb.velocity.y;
 		}
 	}
 }

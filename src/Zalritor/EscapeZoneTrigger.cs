@@ -10,6 +10,8 @@ namespace Zalritor {
             if(!col.GetComponentInParent<Player>()) {
                 return;
             }
+            // A victim that reaches the zone is rescued.
+            GameManagerDefend.s.rescueVictim(col.GetComponentInParent<Player>());
        }
     }
 }

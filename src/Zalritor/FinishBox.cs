@@ -1,7 +1,7 @@
 using UnityEngine;
 
 namespace Zalritor {
-	// Fireworks of the winning base: its children show while active.
+	// Fireworks of the winning base, or a race's finish line: its children show while active.
 	public class FinishBox : MonoBehaviour {
 		public void activate() {
 			showChildren(true);
@@ -9,6 +9,19 @@ namespace Zalritor {
 
 		public void reset() {
 			showChildren(false);
+		}
+
+		// In a race the finish box is the finish line: the client's car ends its race there, a bot's car gets its place.
+		void OnTriggerEnter(Collider col) {
+			mgCar car = col.GetComponentInParent<mgCar>();
+			if (Game.playMode != PlayMode.Race || !car || !car.player || car.rankWon > 0 || Game.s.gameState != GameState.Racing && Game.s.gameState != GameState.FinishRace) {
+				return;
+			}
+			if (car.player.isClient) {
+				Game.s.startGameState(GameState.FinishRace);
+			} else if (car.player.isBot) {
+				car.netcar.rankWonBot(car.player.photonID);
+			}
 		}
 
 		void showChildren(bool show) {

@@ -70,6 +70,9 @@ namespace Zalritor {
 
             // CAPTURE THE FLAG
             if(Game.arenaMode == ArenaMode.CaptureTheFlag) {
+                // Each flag stands at the spawn its pos num names.
+                if(curPosNumRed >= 0 && curPosNumRed < spawns.Count) flagRed.tf.position = spawns[curPosNumRed];
+                if(curPosNumBlue >= 0 && curPosNumBlue < spawns.Count) flagBlue.tf.position = spawns[curPosNumBlue];
                 // Start positions are captured before attaching, so each flag's base is where it
                 // stands at game start.
                 flagRed.updateStartPos();

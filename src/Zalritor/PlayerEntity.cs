@@ -88,6 +88,20 @@ namespace Zalritor {
 			flag.attachTo(this, "grabFlag");
 		}
 
+		// Capture the flag, seen by the client: touching the enemy flag grabs it (if this kind of vehicle may), touching its own base with it scores.
+		void OnTriggerEnter(Collider col) {
+			if (Game.arenaMode != ArenaMode.CaptureTheFlag || !isAlive || !player || !player.isClient) {
+				return;
+			}
+			Flag flag = col.GetComponent<Flag>();
+			mgCar car = this as mgCar;
+			if (flag && flag.teamNameTxt == player.enemyTeamName && (!car || (car.pentityType == PentityType.Jet ? Game.s.jetsCanGrabFlag : Game.s.carsCanGrabFlag))) {
+				grabFlag(flag);
+			} else if (flagAttached && homeBase && col.GetComponentInParent<Base>() == homeBase) {
+				GameManager.s.ClientWonFlag();
+			}
+		}
+
 		public void showDamageBlast(PlayerEntity shooter, mgProjectile projectile, Vector3 pos) {
 			if (projectile && projectile.blastPrefab) {
 				Destroy(Instantiate(projectile.blastPrefab, pos, Quaternion.identity), 2);

@@ -122,7 +122,7 @@ namespace Zalritor
 				}
 				else if (BotManager.s.isActive && target == null)
 				{
-					Game.s.addTeamGoal(Game.s.client.teamNameEnum, null);
+					Game.s.addTeamGoal(goalColor == TeamName.Red ? TeamName.Blue : TeamName.Red, null);
 					// This returns before lockBall, so the ball is not parked here; FixedUpdate
 					// parks it once the game state leaves Battle.
 					return;
@@ -421,7 +421,7 @@ namespace Zalritor
 						{
 							db.p("toucherPhotonID doesn't exist:" + toucherPhotonID);
 						}
-						else if (getPlayer.photonID != toucherPhotonID) // sanity
+						else if (lastTouchedBy != getPlayer) // the room names another toucher
 						{
 							assignToucher(getPlayer);
 						}

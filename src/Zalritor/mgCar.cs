@@ -23,12 +23,14 @@ namespace Zalritor {
 		public Collider netSphereCol;
 		public UnityEvent OnPlayerInserted = new UnityEvent(), OnEngineTurnedOff = new UnityEvent();
 		[System.NonSerialized] public float throttle, engineThrottle, steer, prevSteerDir, recordSpeed, underwaterDepth;
-		[System.NonSerialized] public int wheelsOnGround, prevWheelsOnGround, cOnWater, rankWon;
-		[System.NonSerialized] public double rankWonElapsedTime;
+		[System.NonSerialized] public int wheelsOnGround, prevWheelsOnGround, cOnWater;
 		[System.NonSerialized] public bool turboActive, optimized, isInLake, isUniCar;
 		[System.NonSerialized] public NetCar netcar;
 		[System.NonSerialized] public CarSound carSound;
 
+		// A race place and time belong to the driver.
+		public int rankWon { get { return player.rankWon; } set { player.rankWon = value; } }
+		public double rankWonElapsedTime { get { return player.rankWonElapsedTime; } set { player.rankWonElapsedTime = value; } }
 		public Vector3 relativeVelocity { get { return tf.InverseTransformDirection(rb.velocity); } }
 		public Vector3 apparentVel { get { return rb.velocity; } }
 		public float curSpeed { get { return relativeVelocity.z; } }

@@ -911,7 +911,7 @@ namespace Zalritor
         }
 
         [PunRPC]
-        void RPCrankWon(string rankWonCarName, double elapsedTime) //passed along for debug
+        void RPCrankWon(int rankWonCarName, double elapsedTime) //passed along for debug
         {
             print("MasterClient=> RPCrankWon: " + rankWonCarName+" ... elapsedTime:"+ elapsedTime);
             if(elapsedTime <g.elapsedTime )
