@@ -82,7 +82,7 @@ namespace Example {
 			dd.MaxDist = 150;
 
 			Transform canvas = Obj("CanvasGame").AddComponent<Canvas>().transform;
-			Hud(canvas);
+			Hud(canvas, playMode);
 			Results(canvas);
 			PauseMenu(canvas);
 			GameChat(canvas);
@@ -112,8 +112,9 @@ namespace Example {
 		}
 
 		// The round's HUD (CanvasGame), the instructions, the state-exclusive objects and the console (Admin).
-		static void Hud(Transform canvas) {
-			CanvasGame hud = canvas.gameObject.AddComponent<CanvasGame>();
+		static void Hud(Transform canvas, PlayMode playMode) {
+			// Defend has its own HUD (CanvasDefender, filled by its map variant).
+			CanvasGame hud = (CanvasGame)canvas.gameObject.AddComponent(playMode == PlayMode.Defend ? typeof(CanvasDefender) : typeof(CanvasGame));
 			hud.txtClock = Txt("Clock", canvas);
 			Set(hud.txtClock.gameObject.AddComponent<GameStateExclusiveObj>(), "includeStates", new[] { GameState.Battle, GameState.Racing }.ToList());
 			hud.tInfoCenter = Txt("InfoCenter", canvas);

@@ -20,7 +20,7 @@ namespace Example {
 		}
 
 		// The cars of settings.carPrefabs (car 0 is the garage's default; without a garage blue drives car 1 and red
-		// car 2): a body, the camera arm and a gun with its fire point.
+		// car 2): a body, the camera arm, the race's NetCar and a gun with its fire point.
 		public static GameObject[] CarPrefabs() {
 			string[] names = { "Car", "Buggy", "Truck" };
 			GameObject[] cars = new GameObject[names.Length];
@@ -30,6 +30,7 @@ namespace Example {
 					car.AddComponent<BoxCollider>();
 					car.AddComponent<mgCar>();
 					car.AddComponent<CarCam>();
+					car.AddComponent<NetCar>();
 					mgGun gun = Obj("Gun", car.transform, new Vector3(0, 1, 0)).AddComponent<mgGun>();
 					gun.firePoint = Obj("FirePoint", gun.transform, new Vector3(0, 0, 2)).transform;
 				});

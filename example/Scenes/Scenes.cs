@@ -13,6 +13,7 @@ namespace Example {
 			RegisterLobby();
 			RegisterDemo();
 			RegisterMaps();
+			RegisterModes();
 		}
 
 		// A plain object under a parent, at a local position.

@@ -648,7 +648,7 @@ namespace Zalritor{
 			}
 			countingToNextRound = false;
 			CanvasGame.s.tInfoCenter.text = "";
-			if (g.gameState != GameState.Battle){ g.startGameState(GameState.Battle); }
+			if (g.gameState != GameState.Battle && g.gameState != GameState.Results){ g.startGameState(GameState.Battle); }
 			g.client.drivingCar.stopFreezeMode();
 			foreach(Player bot in BotManager.s.bots){
 				bot.drivingCar.stopFreezeMode();
