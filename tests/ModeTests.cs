@@ -1,0 +1,189 @@
+using System.Linq;
+using ExitGames.Client.Photon;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Zalritor;
+
+namespace Tests {
+	// The modes: capture the flag (Arena), soccer (Soccar), race (Race), defend (Defend), and the bots that fill them.
+	// Cars are put where they would drive to.
+	public class ModeTests : GameTest {
+		// A guest creates a room on the map in the lobby and picks a team (a race has no choice); the battle has begun.
+		static Player Join(string map, string team = "Red") {
+			Host.LoadScene("Lobby");
+			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
+			Host.Run(2);
+			UIHost.Click("PlayAsGuest");
+			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
+			UIHost.Click("RoomBtn(Clone)");
+			Assert.True(UIHost.Click("Map_" + map));
+			if (map != "Race") {
+				Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
+				UIHost.Click(team);
+			}
+			Assert.True(Host.RunUntil(() => Game.s.hasClient && Game.s.gameState == GameState.Battle, 300));
+			return Game.s.client;
+		}
+
+		static Player Remote(string nickname, string team) {
+			PhotonPlayer p = PhotonHost.AddRemotePlayer(nickname, new Hashtable {
+				{ "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "flagsWon", "0" }, { "goalsWon", "0" }, { "xp", "0" },
+				{ "login", nickname }, { "nickname", nickname }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } });
+			return PhotonHost.InstantiateRemote(p, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>();
+		}
+
+		static void DriveTo(Player p, Vector3 pos) {
+			p.curEntity.tf.position = pos;
+			Host.Run(2);
+		}
+
+		static string[] ResultNames() {
+			return ResultsScreen.s.playerResultsParentTF.GetComponentsInChildren<Transform>().Where(t => t.name == "Text_Name").Select(t => t.GetComponent<Text>().text).ToArray();
+		}
+
+		[Fact]
+		public void FlagIsGrabbedAtItsSpawnAndCapturedAtHome() {
+			Player me = Join("Arena");
+			Flag blue = FlagManager.s.flagBlue, red = FlagManager.s.flagRed;
+			Assert.Equal(GameObject.Find("FlagSpawns").transform.GetChild((int)PhotonNetwork.room.CustomProperties["flagPosNum_blue"]).position, blue.tf.position);
+			DriveTo(me, blue.tf.position);
+			Assert.Same(blue, me.curEntity.flagAttached);
+			Assert.Equal("" + me.photonID, PhotonNetwork.room.CustomProperties["flagOwner_blue"]);
+			Host.Run(5 * 60);
+			DriveTo(me, red.tf.position);
+			Assert.Equal(1, Game.s.teamRedFlags);
+			Assert.Equal(1, me.flagsWon);
+			Assert.True(me.getXPearned() > 0);
+			Assert.True(blue.attachedToBase);
+			Assert.Equal("", PhotonNetwork.room.CustomProperties["flagOwner_blue"]);
+		}
+
+		// An enemy carrying our flag drops it after 200 s (we are told) and when he dies; a teammate's capture gives assist XP.
+		[Fact]
+		public void CarriedFlagDropsOnTimeoutAndDeath() {
+			Player me = Join("Arena");
+			Player bob = Remote("Bob", "blue"), tim = Remote("Tim", "red");
+			Flag red = FlagManager.s.flagRed;
+			PhotonView bobView = bob.netPlayer.photonView;
+			PhotonHost.RemoteRPC(bobView, bobView.owner, "RPCgrabFlag", PhotonNetwork.ServerTimestamp, bob.photonID, "red");
+			Assert.Same(red, bob.curEntity.flagAttached);
+			Host.Run(100 * 60);
+			me.timeOfLastActivity = Time.time; // driving about, not idle
+			Assert.True(Host.RunUntil(() => !bob.curEntity.flagAttached, 100 * 60 + 10));
+			Assert.Equal("red Flag has Returned To Base!", Game.s.lastInformMsg);
+			PhotonHost.RemoteRPC(bobView, bobView.owner, "RPCgrabFlag", PhotonNetwork.ServerTimestamp + 1, bob.photonID, "red");
+			PhotonHost.RemoteRPC(bobView, bobView.owner, "RPCselfDestruct", bob.photonID, "self destructed!");
+			Assert.Null(bob.curEntity.flagAttached);
+			Assert.True(red.attachedToBase);
+
+			me.damageICausedSinceCapture = 10;
+			PhotonView timView = tim.netPlayer.photonView;
+			PhotonHost.RemoteRPC(timView, timView.owner, "RPCgrabFlag", PhotonNetwork.ServerTimestamp + 2, tim.photonID, "blue");
+			PhotonHost.RemoteRPC(timView, timView.owner, "RPCflagWon", tim.photonID, "Tim captured the flag!");
+			Assert.Equal(1, Game.s.teamRedFlags);
+			Assert.Equal(30, me.getXPearned());
+			Assert.True(FlagManager.s.flagBlue.attachedToBase);
+		}
+
+		[Fact]
+		public void BotsScoreGoalsAndTheNextRoundResetsBallAndCars() {
+			Player me = Join("Soccar");
+			MeshRenderer net = GameObject.Find("GoalBlue").GetComponent<MeshRenderer>();
+			Color white = net.materials[0].color;
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.GoalWon, 1200));
+			Player scorer = BotManager.s.bots.Single(b => b.goalsWon == 1);
+			Assert.Equal(1, scorer.teamNameEnum == TeamName.Red ? Game.s.teamRedGoals : Game.s.teamBlueGoals);
+			Assert.Equal(Game.s.teamRedGoals, (int)PhotonNetwork.room.CustomProperties["redGoals"]);
+			Assert.Equal(Color.yellow, net.materials[0].color);
+			DriveTo(me, new Vector3(30, 1, 30));
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Battle, 600));
+			Assert.Equal(white, net.materials[0].color);
+			Assert.Equal(new Vector3(0, 1, 0), SoccarBall.s.tf.position);
+			Assert.Equal(Base.red.spawnTF.position, me.curEntity.tf.position);
+		}
+
+		// A ball nobody of the scoring side touched, into the red goal, counts for blue; a goal just before the end
+		// of the round does not take the results screen back to battle.
+		[Fact]
+		public void GoalScoresForTheSideOppositeTheGoal() {
+			Join("Soccar");
+			SoccarBall.s.rb.position = SoccarBall.s.tf.position = new Vector3(0, 1, -119);
+			SoccarBall.s.rb.velocity = new Vector3(0, 0, -30);
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.GoalWon, 30));
+			Assert.Equal(1, Game.s.teamBlueGoals);
+			Assert.Equal(0, Game.s.teamRedGoals);
+			Game.s.beganTimeLeft = Time.time - Game.s.startTime + 2;
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 200));
+			Host.Run(9 * 60);
+			Assert.Equal(GameState.Results, Game.s.gameState);
+		}
+
+		// Bots race to the finish line and take places 1 to 3; the client's car comes 4th, ranked by the master with its time.
+		[Fact]
+		public void RaceRanksEachCarAtTheFinishWithItsTime() {
+			Player me = Join("Race");
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Racing, 300));
+			Assert.True(Host.RunUntil(() => BotManager.s.bots.All(b => b.rankWon > 0), 1500));
+			Assert.Equal(new[] { 1, 2, 3 }, BotManager.s.bots.Select(b => b.rankWon));
+			DriveTo(me, Game.s.finishBox.transform.position);
+			Assert.Equal(GameState.FinishRace, Game.s.gameState);
+			Assert.Equal(4, me.rankWon);
+			Assert.True(me.rankWonElapsedTime > BotManager.s.bots.Max(b => b.rankWonElapsedTime));
+			Assert.Equal(60, me.getXPearned());
+			Assert.Equal(new[] { "Bot 1", "Bot 2", "Bot 3", me.nickname }, ResultNames());
+		}
+
+		// The cows run for the escape zone while the bots take some; rescues pay at once, the rest at the results; Continue goes to the lobby.
+		[Fact]
+		public void DefendPaysRescuesAndSurvivorsAndContinuesToTheLobby() {
+			Join("Defend");
+			GameManagerDefend gm = GameManagerDefend.s;
+			CanvasDefender hud = (CanvasDefender)CanvasGame.s;
+			Assert.Equal(4, gm.totalVictims);
+			Assert.True(Host.RunUntil(() => gm.numVictimsRescued == 1, 3000));
+			Assert.Equal(50, ClientData.s.Bucks);
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 3000));
+			Assert.Equal(2, gm.totalVictimsAbducted);
+			Assert.Equal("You Defended 2 Cows!", hud.resultTxt.text);
+			Assert.Equal(1200, ClientData.s.Bucks);
+			Assert.Equal("+$1,200", hud.scoreTxt.text);
+			Assert.True(UIHost.Click("ResultsContinue"));
+			Host.Run(2);
+			Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+		}
+
+		// Each life lost brings the vehicle back at the escape vehicle's spawn; the last one ends the round.
+		[Fact]
+		public void DefendEndsWhenTheLastLifeIsLost() {
+			Player me = Join("Defend");
+			Player bot = BotManager.s.bots[0];
+			GameManager.s.botKill(bot, me);
+			Assert.Equal(2, GameManagerDefend.s.playerLivesRemaining);
+			Assert.Equal(GameObject.Find("EscapeVehicleSpawn").transform.position, me.curEntity.tf.position);
+			Assert.Equal("2", ((CanvasDefender)CanvasGame.s).numLifesTxt.text);
+			GameManager.s.botKill(bot, me);
+			GameManager.s.botKill(bot, me);
+			Host.Run(2);
+			Assert.Equal(GameState.Results, Game.s.gameState);
+			Assert.Equal("All your trucks were destroyed!", ((CanvasDefender)CanvasGame.s).resultTxt.text);
+			Assert.Equal(0, ClientData.s.Bucks);
+		}
+
+		// Bots fill the room while the client is alone, leave when a human joins and come back when he leaves.
+		[Fact]
+		public void BotsLeaveWhenAHumanJoins() {
+			Join("Soccar");
+			Assert.Equal(3, BotManager.s.bots.Count);
+			Assert.Equal(3, Game.s.otherPlayers.Count);
+			Player bob = Remote("Bob", "blue");
+			Host.Run(2);
+			Assert.Empty(BotManager.s.bots);
+			Assert.Equal(new[] { bob }, Game.s.otherPlayers);
+			PhotonHost.RemoveRemotePlayer(PhotonNetwork.otherPlayers[0]);
+			Host.Run(2);
+			Assert.Equal(3, BotManager.s.bots.Count);
+		}
+	}
+}
