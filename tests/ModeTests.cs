@@ -27,10 +27,13 @@ namespace Tests {
 			return Game.s.client;
 		}
 
-		static Player Remote(string nickname, string team) {
-			PhotonPlayer p = PhotonHost.AddRemotePlayer(nickname, new Hashtable {
-				{ "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "flagsWon", "0" }, { "goalsWon", "0" }, { "xp", "0" },
-				{ "login", nickname }, { "nickname", nickname }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } });
+		static Hashtable Props(string nickname, string team) {
+			return new Hashtable { { "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "flagsWon", "0" }, { "goalsWon", "0" }, { "xp", "0" },
+				{ "login", nickname }, { "nickname", nickname }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } };
+		}
+
+		static Player Remote(string nickname, string team, PhotonPlayer p = null) {
+			p = p ?? PhotonHost.AddRemotePlayer(nickname, Props(nickname, team));
 			return PhotonHost.InstantiateRemote(p, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>();
 		}
 
@@ -118,6 +121,27 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 200));
 			Host.Run(9 * 60);
 			Assert.Equal(GameState.Results, Game.s.gameState);
+		}
+
+		// A joiner (not the master) takes the ball's last toucher from the room.
+		[Fact]
+		public void JoinerTakesTheBallsToucherFromTheRoom() {
+			Hashtable room = new Hashtable { { "levelName", "Soccar" }, { "netVersion", 1 }, { "maxLevel", -1 }, { "curGameState", (int)GameState.Battle },
+				{ "curTimeLeft", 200.0 }, { "redFlags", 0 }, { "blueFlags", 0 }, { "redKills", 0 }, { "blueKills", 0 }, { "redGoals", 0 }, { "blueGoals", 0 },
+				{ "flagOwner_red", "" }, { "flagOwner_blue", "" }, { "SoccarBallToucher", 0 } };
+			PhotonHost.AddRemoteRoom("Max's room", 10, room, new[] { "levelName", "netVersion", "maxLevel", "curGameState" }, ("Max", Props("Max", "blue")));
+			Host.LoadScene("Lobby");
+			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
+			Host.Run(2);
+			UIHost.Click("PlayAsGuest");
+			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
+			UIHost.Click("RoomBtn(Clone)");
+			Assert.True(Host.RunUntil(() => Game.s.hasClient && Game.s.gameState == GameState.Battle, 300));
+			Assert.False(PhotonNetwork.isMasterClient);
+			Player max = Remote("Max", "blue", PhotonNetwork.masterClient);
+			PhotonNetwork.room.SetCustomProperties(new Hashtable { { "SoccarBallToucher", max.photonID } });
+			Host.Run(12);
+			Assert.Same(max, SoccarBall.s.lastTouchedBy);
 		}
 
 		// Bots race to the finish line and take places 1 to 3; the client's car comes 4th, ranked by the master with its time.
