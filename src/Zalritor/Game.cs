@@ -954,7 +954,7 @@ namespace Zalritor {
 				return client;
 			}
 			foreach (Player p in otherPlayers) {
-				if (!p.isBot && p.photonID == _photonID) {
+				if (p.photonID == _photonID) {
 					return p;
 				}
 			}

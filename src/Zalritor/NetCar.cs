@@ -128,8 +128,8 @@ namespace Zalritor {
 			//mark the player's rank
 			print(Game.rankCount+". rankWonBot:"+rankWonPhotonID);
 			 
-			// Fails if no player has this photonID or that player has no driving car; bots are looked up too.
-			mgCar theCar = g.getAllPlayers().Find(p => p.photonID == rankWonPhotonID).drivingCar;
+			// Fails if no player has this photonID or that player has no driving car.
+			mgCar theCar = g.getPlayerWithPhotonID(rankWonPhotonID).drivingCar;
 			theCar.player.rankWon = Game.rankCount;
 			//update this player's info for game manager to make board ranking up-to-date
 		 	theCar.player.rankWonElapsedTime = g.elapsedTime;
