@@ -14,12 +14,12 @@ namespace Zalritor {
 		// In a race the finish box is the finish line: the client's car ends its race there, a bot's car gets its place.
 		void OnTriggerEnter(Collider col) {
 			mgCar car = col.GetComponentInParent<mgCar>();
-			if (Game.playMode != PlayMode.Race || !car || !car.player || car.rankWon > 0 || Game.s.gameState != GameState.Racing && Game.s.gameState != GameState.FinishRace) {
+			if (Game.playMode != PlayMode.Race || !car || !car.player || car.rankWon > 0) {
 				return;
 			}
-			if (car.player.isClient) {
+			if (car.player.isClient && Game.s.gameState == GameState.Racing) {
 				Game.s.startGameState(GameState.FinishRace);
-			} else if (car.player.isBot) {
+			} else if (car.player.isBot && Game.s.gameActive) {
 				car.netcar.rankWonBot(car.player.photonID);
 			}
 		}

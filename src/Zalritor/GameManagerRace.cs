@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 
 namespace Zalritor {
-	// The race mode's game manager: racers choose no team; each round a 3-2-1 countdown starts the race for every car at once,
-	// the clock shows the race time until the car finishes, and each place earns XP.
+	// The race mode's game manager: racers choose no team; each round the bots go back to the start, a 3-2-1 countdown starts
+	// the race for every car at once, the clock shows the race time until the car finishes, and each place earns XP.
 	public class GameManagerRace : GameManager {
 		public int xpPerPlace = 20;
 		bool timing;
@@ -35,6 +35,11 @@ namespace Zalritor {
 				yield return null;
 			}
 			g.client.curEntity.startFreezeMode();
+			if (BotManager.s) {
+				foreach (Player bot in BotManager.s.bots) {
+					bot.curEntity.beginNextRound();
+				}
+			}
 			for (int i = 3; i > 0; i--) {
 				CanvasGame.s.tInfoCenter.text = "" + i;
 				yield return new WaitForSeconds(1);
