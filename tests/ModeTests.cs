@@ -3,6 +3,7 @@ using ExitGames.Client.Photon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Example;
 using Xunit;
 using Zalritor;
 
@@ -10,16 +11,18 @@ namespace Tests {
 	// The modes: capture the flag (Arena), soccer (Soccar), race (Race), defend (Defend), and the bots that fill them.
 	// Cars are put where they would drive to.
 	public class ModeTests : GameTest {
-		// A guest creates a room on the map in the lobby and picks a team (a race has no choice); the battle has begun.
-		static Player Join(string map, string team = "Red") {
+		// A guest goes into a new room on the map (or the room listed under that name) through the garage, and picks a team
+		// (a race or a room of others has no choice); the battle has begun.
+		static Player Join(string map, string team = "Red", string room = "RoomBtn(Clone)") {
 			Host.LoadScene("Lobby");
 			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
 			Host.Run(2);
 			UIHost.Click("PlayAsGuest");
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
-			UIHost.Click("RoomBtn(Clone)");
-			Assert.True(UIHost.Click("Map_" + map));
-			if (map != "Race") {
+			Program.Command("click " + room);
+			UIHost.Click("Map_" + map);
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
+			if (map != "Race" && room == "RoomBtn(Clone)") {
 				Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
 				UIHost.Click(team);
 			}
@@ -126,20 +129,14 @@ namespace Tests {
 		// A joiner (not the master) takes the ball's last toucher from the room.
 		[Fact]
 		public void JoinerTakesTheBallsToucherFromTheRoom() {
-			Hashtable room = new Hashtable { { "levelName", "Soccar" }, { "netVersion", 1 }, { "maxLevel", -1 }, { "curGameState", (int)GameState.Battle },
-				{ "curTimeLeft", 200.0 }, { "redFlags", 0 }, { "blueFlags", 0 }, { "redKills", 0 }, { "blueKills", 0 }, { "redGoals", 0 }, { "blueGoals", 0 },
-				{ "flagOwner_red", "" }, { "flagOwner_blue", "" }, { "SoccarBallToucher", 0 } };
-			PhotonHost.AddRemoteRoom("Max's room", 10, room, new[] { "levelName", "netVersion", "maxLevel", "curGameState" }, ("Max", Props("Max", "blue")));
 			Host.LoadScene("Lobby");
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			Host.Run(2);
-			UIHost.Click("PlayAsGuest");
-			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
-			UIHost.Click("RoomBtn(Clone)");
-			Assert.True(Host.RunUntil(() => Game.s.hasClient && Game.s.gameState == GameState.Battle, 300));
+			Scenes.RemoteRoom("Fun", "Soccar", "Max");
+			Join("Soccar", room: "Fun");
 			Assert.False(PhotonNetwork.isMasterClient);
-			Player max = Remote("Max", "blue", PhotonNetwork.masterClient);
-			PhotonNetwork.room.SetCustomProperties(new Hashtable { { "SoccarBallToucher", max.photonID } });
+			PhotonHost.SetRemotePlayerProperties(PhotonNetwork.masterClient, Props("Max", "red"));
+			Player max = Remote("Max", "red", PhotonNetwork.masterClient);
+			PhotonNetwork.room.CustomProperties["SoccarBallToucher"] = max.photonID; // as the master writes it
+			PhotonNetwork.room.SetCustomProperties(PhotonNetwork.room.CustomProperties);
 			Host.Run(12);
 			Assert.Same(max, SoccarBall.s.lastTouchedBy);
 		}

@@ -29,7 +29,7 @@ namespace Example {
 		// Red defends the red goal at -z and scores in the blue one at +z; a goal turns its net to the goal colour.
 		static void SoccarObjects() {
 			Bots(3, 20);
-			Set(Object.FindObjectOfType<GameManager>(), "sndCountGetReady", AudioClip.Create("GetReady", 44100, 1, 44100, false));
+			SetField(Object.FindObjectOfType<GameManager>(), "sndCountGetReady", AudioClip.Create("GetReady", 44100, 1, 44100, false));
 			MoveBase("red", new Vector3(0, 0, -60), Vector3.forward);
 			MoveBase("blue", new Vector3(0, 0, 60), Vector3.back);
 			GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);

@@ -12,8 +12,10 @@ namespace Example {
 			BackendHost = backendHost;
 			RegisterLobby();
 			RegisterDemo();
+			RegisterGarage();
 			RegisterMaps();
 			RegisterModes();
+			RegisterCity();
 		}
 
 		// A plain object under a parent, at a local position.
