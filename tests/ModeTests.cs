@@ -175,21 +175,26 @@ namespace Tests {
 			Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
 		}
 
-		// Each life lost brings the vehicle back at the escape vehicle's spawn; the last one ends the round.
+		// An enemy destroyed pays at once; each life lost brings the vehicle back at the escape vehicle's spawn; the last one
+		// ends the round, which then pays nothing more.
 		[Fact]
 		public void DefendEndsWhenTheLastLifeIsLost() {
 			Player me = Join("Defend");
+			CanvasDefender hud = (CanvasDefender)CanvasGame.s;
 			Player bot = BotManager.s.bots[0];
+			bot.curEntity.updateHealth(0, PlayerEntity.InjuryCause.Projectile);
+			Assert.Equal(50, ClientData.s.Bucks);
+			Assert.Equal("1/3", hud.numEnemiesDestroyedTxt.text);
 			GameManager.s.botKill(bot, me);
 			Assert.Equal(2, GameManagerDefend.s.playerLivesRemaining);
 			Assert.Equal(GameObject.Find("EscapeVehicleSpawn").transform.position, me.curEntity.tf.position);
-			Assert.Equal("2", ((CanvasDefender)CanvasGame.s).numLifesTxt.text);
+			Assert.Equal("2", hud.numLifesTxt.text);
 			GameManager.s.botKill(bot, me);
 			GameManager.s.botKill(bot, me);
 			Host.Run(2);
 			Assert.Equal(GameState.Results, Game.s.gameState);
-			Assert.Equal("All your trucks were destroyed!", ((CanvasDefender)CanvasGame.s).resultTxt.text);
-			Assert.Equal(0, ClientData.s.Bucks);
+			Assert.Equal("All your trucks were destroyed!", hud.resultTxt.text);
+			Assert.Equal(50, ClientData.s.Bucks);
 		}
 
 		// Bots fill the room while the client is alone, leave when a human joins and come back when he leaves.
