@@ -16,6 +16,7 @@ namespace Example {
 			backend.AddAccount("racer", "racer1", "Racer", 2500).LastLogin = DateTime.UtcNow.AddHours(-5);
 			backend.Moderators.Add("racer");
 			Scenes.RegisterAll(backend.Host);
+			Host.SetMouse(Screen.width / 2f, Screen.height / 2f);
 			Host.LoadScene(args.Length > 0 ? args[0] : "Lobby");
 			Host.Step();
 			string line;
@@ -38,6 +39,7 @@ namespace Example {
 			case "key": Host.Press(w[1]); Host.Step(); break;
 			case "hold": Host.Hold(w[1]); Host.Step(); break;
 			case "release": Host.Release(w[1]); Host.Step(); break;
+			case "scroll": Host.Scroll(float.Parse(w[1])); Host.Step(); break;
 			case "mouse":
 				string[] m = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				if (m.Length > 3) {

@@ -6,69 +6,36 @@ using Xunit;
 using Zalritor;
 
 namespace Tests {
-	// Block building: blocks placed on the grid into their chunk, support and falling, heat, terrain density,
-	// blueprints and cars from blocks.
+	// Block building on the Craft map: blocks placed on the grid into their chunk, support and falling, heat, terrain density,
+	// cars built from blocks and driven, blueprints.
 	public class BlockTests : GameTest {
 		UniCraft uc;
 
-		// A one-chunk block world with ground at y=0 and the client standing at (8, 1.5, 8) in edit mode, its tools:
-		// 1 terraform, 2 cube, 3 driver seat, 4 wheel. The prefabs are blank cubes on the build layer. (The example has no
-		// block map yet: it comes with the map scenes.)
-		void World() {
-			Host.RegisterScene("Blocks", () => {
-				int layer = LayerMask.NameToLayer("UniShape");
-				new GameObject("GameData").AddComponent<GameData>();
-				GameObject player = Example.Scenes.Obj("Player", null, new Vector3(8, 1.5f, 8));
-				player.AddComponent<Rigidbody>().isKinematic = true;
-				player.AddComponent<CapsuleCollider>();
-				player.AddComponent<Driver>();
-				Example.Scenes.MainCamera(new Vector3(8, 2.1f, 8)).transform.SetParent(player.transform, true);
-				Game game = new GameObject("Game").AddComponent<Game>();
-				game.isPlayLevel = true;
-				GameObject[] prefabs = new GameObject[14];
-				prefabs[(int)BlockType.cube - 1] = BlockPrefab("Cube", BlockType.cube, layer, null);
-				prefabs[(int)BlockType.wheel - 1] = BlockPrefab("Wheel", BlockType.wheel, layer, g => g.AddComponent<SuperWheel>());
-				prefabs[(int)BlockType.driver - 1] = BlockPrefab("Driver", BlockType.driver, layer, g => {
-					g.AddComponent<Rigidbody>();
-					g.AddComponent<mgCar>();
-					SphereCollider entry = Example.Scenes.Obj("EntrySphere", g.transform).AddComponent<SphereCollider>();
-					entry.isTrigger = true;
-					entry.radius = 3;
-					entry.enabled = false;
-				});
-				prefabs[(int)BlockType.terraform - 1] = BlockPrefab("Terraform", BlockType.terraform, layer, null);
-				UniCanvas bar = new GameObject("UniCanvas").AddComponent<UniCanvas>();
-				bar.slotTxts = Enumerable.Range(1, 10).Select(i => Example.Scenes.Txt("Slot" + i, bar.transform)).ToArray();
-				UniPlayer up = player.AddComponent<UniPlayer>();
-				up.startInventoryBlocks = new[] { BlockType.terraform, BlockType.cube, BlockType.driver, BlockType.wheel }.Select(t => prefabs[(int)t - 1].GetComponent<BlockObj>()).ToList();
-				up.rayFX = new GameObject("RayFX");
-				up.rayFX.SetActive(false);
-				up.toolGhostMat = new Material(Shader.Find("Standard"));
-				game.client = player.AddComponent<Player>();
-				GameObject world = new GameObject("World");
-				world.AddComponent<ChunkManager>();
-				uc = world.AddComponent<UniCraft>();
-				uc.worldSizeLimit = 1;
-				uc.blockPrefabs = prefabs;
-				world.AddComponent<BlockStateManager>();
-				new GameObject("TerraGen").AddComponent<TerraGen>();
-			});
-			Host.LoadScene("Blocks");
-			Host.SetMouse(Screen.width / 2f, Screen.height / 2f);
+		// A guest makes a room on the Craft map and spawns on foot at the red base, (8, 1.5, 3) facing +z, its view at
+		// (8, 2.1, 3) over ground blocks at y 0; Tab opens the build tools: 1 terraform (selected), 2 cube, 3 driver seat, 4 wheel.
+		void Enter() {
+			Host.SetMouse(960, 540);
+			Host.LoadScene("Lobby");
+			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
+			UIHost.Click("PlayAsGuest");
+			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 600));
+			UIHost.Click("RoomBtn(Clone)");
+			Assert.True(UIHost.Click("Map_Craft"));
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
+			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
+			UIHost.Click("Red");
+			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
+			Host.Run(30);
+			Host.Press("tab");
 			Host.Run(2);
+			uc = UniCraft.s;
 		}
-		static GameObject BlockPrefab(string name, BlockType type, int layer, System.Action<GameObject> more) => Host.Prefab(name, g => {
-			g.AddComponent<BoxCollider>();
-			g.AddComponent<MeshRenderer>();
-			g.AddComponent<BlockObj>().type = type;
-			g.layer = layer;
-			more?.Invoke(g);
-		});
 
-		// The camera looks at a world point; the next frame aims there.
+		// The view turns to a world point: the mouse moves 10 pixels per degree from the screen's centre.
 		static void Aim(Vector3 at) {
-			Camera.main.transform.LookAt(at);
-			Host.Step();
+			Vector3 d = at - Camera.main.transform.position;
+			Host.SetMouse(960 + Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg * 10, 540 - Mathf.Atan2(-d.y, new Vector2(d.x, d.z).magnitude) * Mathf.Rad2Deg * 10);
+			Host.Run(2);
 		}
 		static void Click() {
 			Host.Press(KeyCode.Mouse0);
@@ -86,24 +53,23 @@ namespace Tests {
 
 		[Fact]
 		public void PlacedBlocksAreInTheirChunkRotatedAndNineOnTheCoarseGrid() {
-			World();
+			Enter();
 			Assert.Contains("[1:terraform]", UIHost.Texts());
 			Host.Press("2");
-			Aim(new Vector3(8, 0.5f, 10));
+			Aim(new Vector3(11, 0.5f, 8));
 			Host.Scroll(1);
-			Host.Step();
 			Click();
-			Vector3 at = new Vector3(8, 1, 10);
+			Vector3 at = new Vector3(11, 1, 8);
 			Assert.Equal(BlockType.cube, uc.getBlockAt(at).type);
 			Assert.Equal(1, uc.getBlockAt(at).rot);
 			Assert.Same(uc.getBlockAt(at), uc.chunkManager.getChunkContaining(at).blocks[at]);
 			Assert.True(Block.RotationTypes[1] == Drawn(at).transform.rotation);
 
 			uc.uniPlayer.quantizeGrid = 2;
-			Aim(new Vector3(4, 0.5f, 12));
+			Aim(new Vector3(4, 0.5f, 10));
 			Click();
 			foreach (Vector3 v in Block.flatDirection9Vs) {
-				Assert.NotNull(Drawn(new Vector3(4, 1, 12) + v));
+				Assert.NotNull(Drawn(new Vector3(4, 1, 10) + v));
 			}
 			Assert.Equal(256 + 10, uc.blocks.Count);
 			Assert.Null(uc.chunkManager.getChunkContaining(new Vector3(-1, 1, 8)));
@@ -112,43 +78,43 @@ namespace Tests {
 
 		[Fact]
 		public void AHeatedBlockMeltsAndTheBlocksItHeldFall() {
-			World();
+			Enter();
 			for (int y = 1; y <= 3; y++) {
-				Add(4, y, 12);
+				Add(11, y, 8);
 			}
-			Add(5, 3, 12);
-			Add(6, 3, 12);
+			Add(12, 3, 8);
+			Add(13, 3, 8);
 			Host.Press("2");
-			Aim(new Vector3(4, 3, 11.5f));
+			Aim(new Vector3(11, 3, 7.5f));
 			Host.Hold(KeyCode.Mouse1);
 			Host.Run(30);
-			Assert.InRange(uc.getBlockAt(new Vector3(4, 3, 12)).temperature, 400, 999);
+			Assert.InRange(uc.getBlockAt(new Vector3(11, 3, 8)).temperature, 400, 999);
 			Host.Run(40);
 			Host.Release(KeyCode.Mouse1);
-			Assert.Null(uc.getBlockAt(new Vector3(4, 3, 12)));
-			Assert.NotNull(uc.getBlockAt(new Vector3(4, 2, 12)));
-			Assert.Null(uc.getBlockAt(new Vector3(5, 3, 12)));
-			Assert.Null(uc.getBlockAt(new Vector3(6, 3, 12)));
+			Assert.Null(uc.getBlockAt(new Vector3(11, 3, 8)));
+			Assert.NotNull(uc.getBlockAt(new Vector3(11, 2, 8)));
+			Assert.Null(uc.getBlockAt(new Vector3(12, 3, 8)));
+			Assert.Null(uc.getBlockAt(new Vector3(13, 3, 8)));
 			Host.Run(60);
 			Assert.Equal(2, Host.FindAll<Rigidbody>().Count(r => r.GetComponent<BlockObj>() && !r.isKinematic && r.transform.position.y < 1.1f));
-			Assert.Null(Drawn(new Vector3(5, 3, 12)));
+			Assert.Null(Drawn(new Vector3(12, 3, 8)));
 		}
 
 		[Fact]
 		public void ABlockUpToFourStepsFromTheGroundHoldsAndTheFifthFalls() {
-			World();
-			Add(4, 1, 4);
-			Add(4, 2, 4);
+			Enter();
+			Add(4, 1, 10);
+			Add(4, 2, 10);
 			for (int x = 5; x <= 8; x++) {
-				Assert.NotNull(Add(x, 2, 4));
+				Assert.NotNull(Add(x, 2, 10));
 			}
-			Assert.Null(Add(9, 2, 4));
+			Assert.Null(Add(9, 2, 10));
 			Assert.Single(Host.FindAll<Rigidbody>(), r => r.GetComponent<BlockObj>() && r.transform.position.x == 9);
 		}
 
 		[Fact]
 		public void SculptingChangesTheDensityWhereAimed() {
-			World();
+			Enter();
 			Vector3 at = new Vector3(8, 0, 11);
 			Aim(at + new Vector3(0, 0.5f, 0));
 			float ground = 0.5f;
@@ -171,15 +137,55 @@ namespace Tests {
 			Assert.InRange(uc.getMarchingDensityAt(at), 0.3f, 0.5f);
 		}
 
+		// A seat with a cube on it and wheels set on both sides (aimed at the faces of two cubes two cells out) becomes a car
+		// when B is pressed in the seat's entry sphere; the car is blueprint 0, which places a new seat of its own; E enters
+		// the car, which puts the build tools away, and W drives it off the block world.
+		[Fact]
+		public void BlocksWithASeatAndWheelsBecomeACarThatIsDriven() {
+			Enter();
+			Add(8, 1, 5, BlockType.driver);
+			Add(8, 2, 5);
+			Add(5, 1, 5);
+			Add(11, 1, 5);
+			Host.Press("4");
+			Aim(new Vector3(5.5f, 1, 5));
+			Click();
+			Aim(new Vector3(10.5f, 1, 5));
+			Click();
+			Host.Press("b");
+			Host.Step();
+			mgCar car = Host.FindAll<mgCar>().Single(c => c.isBuilt);
+			Assert.True(car.isUniCar);
+			Assert.Equal("Car", car.name);
+			Assert.Equal(2, car.GetComponentsInChildren<SuperWheel>().Length);
+			Assert.Single(car.transform.Find("Body").GetComponentsInChildren<BlockObj>());
+			Assert.Null(uc.getBlockAt(new Vector3(8, 2, 5)));
+			Assert.NotNull(uc.getBlockAt(new Vector3(5, 1, 5)));
+			Assert.Contains(JsonUtility.FromJson<Blueprint>(PlayerPrefs.GetString("blueprint0")).blocks, b => b.type == BlockType.driver && b.pos == Vector3.zero);
+
+			Host.Press("5");
+			Aim(new Vector3(4, 0.5f, 11));
+			Click();
+			Assert.Equal(BlockType.driver, uc.getBlockAt(new Vector3(4, 1, 11)).type);
+			Assert.Equal(BlockType.wheel, uc.getBlockAt(new Vector3(3, 1, 11)).type);
+			Host.Press("e");
+			Host.Step();
+			Assert.Same(car, Game.s.client.drivingCar);
+			Assert.Null(GameObject.Find("UniCanvas"));
+			Host.Hold("w");
+			Host.Run(120);
+			Assert.True(car.tf.position.z > 20);
+		}
+
 		[Fact]
 		public void ABlueprintIsSavedPlacedAgainAndErased() {
-			World();
-			Add(3, 1, 3);
-			Add(4, 1, 3);
-			Add(4, 2, 3);
+			Enter();
+			Add(3, 1, 9);
+			Add(4, 1, 9);
+			Add(4, 2, 9);
 			Host.Press("b");
 			Host.Run(2);
-			Assert.Null(uc.getBlockAt(new Vector3(4, 2, 3)));
+			Assert.Null(uc.getBlockAt(new Vector3(4, 2, 9)));
 			Assert.Equal(3, GameObject.Find("Blueprint").GetComponentsInChildren<BlockObj>().Length);
 			Assert.Contains("5:blueprint 0", UIHost.Texts());
 			Host.Press("5");
@@ -194,43 +200,22 @@ namespace Tests {
 			Assert.Equal("", PlayerPrefs.GetString("blueprint0"));
 		}
 
+		// A blueprint saved with a seat, placed again, takes the place of the seat standing in the world.
 		[Fact]
 		public void ABlueprintsDriverSeatReplacesTheOneInTheWorld() {
-			World();
+			Enter();
 			Add(12, 1, 12);
 			Add(12, 1, 13, BlockType.driver);
 			Host.Press("b");
 			Host.Run(2);
-			Host.LoadScene("Blocks");
-			Host.Run(2);
 			Block seat = Add(4, 1, 10, BlockType.driver);
+			Transform seatObj = uc.uniPlayer.curDriverBlock;
 			Host.Press("5");
-			Aim(new Vector3(10, 0.5f, 12));
+			Aim(new Vector3(10, 0.5f, 10));
 			Click();
 			Assert.DoesNotContain(seat, uc.blocks.Values);
-			Assert.Equal(new Vector3(10, 1, 13), uc.uniPlayer.curDriverBlock.position);
-			Assert.Single(Host.FindAll<mgCar>());
-		}
-
-		[Fact]
-		public void BlocksWithADriverSeatBecomeACar() {
-			World();
-			Add(8, 1, 5);
-			Add(7, 1, 5);
-			Add(8, 1, 6, BlockType.driver);
-			Block wheel = new Block(1, BlockType.wheel);
-			uc.addBlock(new Vector3(9, 1, 5), Quaternion.identity, ref wheel, true, false);
-			Host.Run(2);
-			Host.Press("b");
-			Host.Step();
-			mgCar car = uc.uniPlayer.curDriverBlock.GetComponent<mgCar>();
-			Assert.True(car.isUniCar && car.isBuilt);
-			Assert.Equal("Car", car.name);
-			Assert.Equal(4, car.transform.position.y);
-			Assert.Equal(2, car.transform.Find("Body").GetComponentsInChildren<BlockObj>().Length);
-			Assert.Single(car.GetComponentsInChildren<SuperWheel>());
-			Assert.Null(uc.getBlockAt(new Vector3(8, 1, 5)));
-			Assert.Contains(JsonUtility.FromJson<Blueprint>(PlayerPrefs.GetString("blueprint0")).blocks, b => b.type == BlockType.driver && b.pos == Vector3.zero);
+			Assert.False(seatObj);
+			Assert.Equal(new Vector3(10, 1, 11), uc.uniPlayer.curDriverBlock.position);
 		}
 	}
 }

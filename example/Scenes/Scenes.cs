@@ -15,6 +15,7 @@ namespace Example {
 			RegisterGarage();
 			RegisterMaps();
 			RegisterCity();
+			RegisterCraft();
 		}
 
 		// A plain object under a parent, at a local position.

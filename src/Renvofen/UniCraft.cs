@@ -85,7 +85,6 @@ namespace Renvofen{
 			if (!worldIsInfinite) {
 				buildWalls();
 			}
-			uniPlayer.init();
 			chunkManager.init();
 		}
 		public void enableWalls (bool _bool) {
@@ -186,8 +185,8 @@ namespace Renvofen{
 				return true;
 			} else if (blockType == BlockType.wheel) {
 				// A wheel needs a solid block two steps back along the hit normal and a yaw of
-				// exactly 0 or 180 degrees.
-				return (getSolidBlock(pos - hitNorm * 2) != null) && (eulerAng.y == 0 || eulerAng.y == 180);
+				// 0 or 180 degrees (rounded: eulerAngles gives 179.99998 for 180).
+				return (getSolidBlock(pos - hitNorm * 2) != null) && Mathf.Round(eulerAng.y) % 180 == 0;
 			} else if (blockType == BlockType.driver) {
 				return uniPlayer.curDriverBlock==null;
 			} else {

@@ -98,6 +98,7 @@ namespace Renvofen {
 			if(CanvasGame.s) {
 				txtPressKey = CanvasGame.s.tInfoCenter;
 			}
+			init();	//the networked player spawns after UniCraft.Start, and is the client once Player.init ran
 		}
 
 		Chunk inChunk;
@@ -109,6 +110,7 @@ namespace Renvofen {
 				Destroy(this);
 				return;
 			}
+			uc.uniPlayer = this;
 			terraGen = TerraGen.s;
 			// Terrain sculpting is enabled only when a TerraGen exists and is active at init time.
 			// It is not re-checked later.
@@ -245,6 +247,7 @@ namespace Renvofen {
 				newBlueprint.transform.localPosition = Vector3.zero;
 				uc.chunkCollapseToPrefab(inChunk, newBlueprint, UniCraft.ChunkfabType.Blueprint, true);
 			}
+			curDriverBlock = null;	//the seat went into the build: the next seat is a new one
 			updateInventory();
 		}
 

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 namespace Zalritor {
-	// The player's part that drives: on foot, E enters the nearest free pickup car within enterDist; in a pickup car, E gets out.
+	// The player's part that drives: on foot, E enters the car whose entry sphere it stands in, else the nearest free pickup car
+	// within enterDist; in a pickup car, E gets out.
 	public class Driver : MonoBehaviour {
 		public float enterDist = 6;
 		[System.NonSerialized] public mgCar entryCar;
@@ -26,13 +27,14 @@ namespace Zalritor {
 			}
 			if (p.drivingCar && p.drivingCar.isPickUp) {
 				clientExitCar(false);
-			} else if (!p.isInCar && CarManager.s) {
-				entryCar = null;
+			} else if (!p.isInCar && (entryCar || CarManager.s)) {
 				float nearest = enterDist;
-				foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {
-					if (Vector3.Distance(car.tf.position, p.tf.position) <= nearest) {
-						nearest = Vector3.Distance(car.tf.position, p.tf.position);
-						entryCar = car;
+				if (!entryCar) {	//in no car's entry sphere: the nearest pickup car
+					foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {
+						if (Vector3.Distance(car.tf.position, p.tf.position) <= nearest) {
+							nearest = Vector3.Distance(car.tf.position, p.tf.position);
+							entryCar = car;
+						}
 					}
 				}
 				if (entryCar) {
@@ -41,10 +43,15 @@ namespace Zalritor {
 			}
 		}
 
-		// The client takes the wheel here, then the master decides for everyone (NetCar.enterCar).
+		// The client takes the wheel here, then the master decides for everyone (NetCar.enterCar); a car built from blocks is
+		// this client's own test drive: its build tools are put away.
 		public void clientEnterCar() {
 			entryCar.insertPlayer(GetComponent<Player>(), false);
-			entryCar.netcar.enterCar(entryCar);
+			if (entryCar.isUniCar) {
+				GetComponent<Renvofen.UniPlayer>().enterCar();
+			} else {
+				entryCar.netcar.enterCar(entryCar);
+			}
 		}
 
 		public void clientExitCar(bool carIsExploding) {

@@ -38,10 +38,15 @@ namespace Zalritor {
 		// Height above the ground below.
 		public float altitude { get { return Physics.Raycast(tf.position, Vector3.down, out RaycastHit hit) ? hit.distance : tf.position.y; } }
 
+		// A car built from blocks drives on the wheels it was built with, and is let go (its seat was held still as a block).
 		public override void init() {
 			base.init();
 			netcar = GetComponent<NetCar>();
 			carSound = GetComponent<CarSound>();
+			if (isUniCar) {
+				GetComponent<OffroadCarController>().Wheels = System.Array.ConvertAll(GetComponentsInChildren<WheelCollider>(), w => new Offroad_Wheel { wheelCollider = w });
+				stopFreezeMode();
+			}
 		}
 
 		void Start() {

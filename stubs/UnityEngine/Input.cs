@@ -40,7 +40,8 @@ namespace UnityEngine {
 		public static bool anyKey => held.Count > 0;
 		public static bool anyKeyDown => down.Count > 0;
 		public static string inputString => typed;
-		public static Vector3 mousePosition => mouse;
+		// A locked cursor stays at the screen's centre; its moves still come as the mouse axes.
+		public static Vector3 mousePosition => Cursor.lockState == CursorLockMode.Locked ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0) : mouse;
 		public static Vector2 mouseScrollDelta => scroll;
 
 		// Set by the host, or: Horizontal/Vertical from the arrows and WASD, mouse axes from this frame's movement.

@@ -1,0 +1,34 @@
+using System.Linq;
+using Renvofen;
+using UnityEngine;
+using UnityEngine.UI;
+using Zalritor;
+
+namespace Example {
+	// The Craft scene's readout: each frame it writes what the block world holds into its Texts, so `show` prints it: where the
+	// view aims, the placed blocks (with their heat), the loose ones that fell, the terrain's density where aimed and the built car.
+	public class CraftReadout : MonoBehaviour {
+		public Text aim, blocks, terrain, car;
+
+		static string V(Vector3 v) => "(" + v.x.ToString("0.#") + ", " + v.y.ToString("0.#") + ", " + v.z.ToString("0.#") + ")";
+
+		void LateUpdate() {
+			UniCraft uc = UniCraft.s;
+			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+			bool hits = Physics.Raycast(ray, out RaycastHit hit, 64, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
+			UniPlayer up = uc.uniPlayer;
+			aim.text = "view from " + V(Camera.main.transform.position) + (hits ? " aims at " + hit.collider.name + " " + V(hit.point) : " aims at nothing") +
+				(up && up.editMode ? "; tool " + up.curBlockType + (up.curRotationNum > 1 ? " turned " + (up.curRotationNum - 1) * 90 : "") : "");
+			blocks.text = "placed " + string.Join(", ", uc.blocks.Values.Where(b => b.isPlayerCreated).Select(b => b.type + " " + V(b.pos) + (b.rot > 0 ? " turned " + b.rot * 90 : "") +
+				(b.temperature > 0 ? " at " + b.temperature.ToString("0") + " deg" : ""))) + "; fallen " +
+				string.Join(", ", FindObjectsOfType<BlockObj>().Where(o => o.GetComponent<Rigidbody>() && !o.GetComponent<Rigidbody>().isKinematic && !o.GetComponent<mgCar>())
+				.Select(o => o.type + " at " + V(o.transform.position)));
+			Vector3 cell = new int3(hit.point - WorldMeshGenerator.offsetV).v();
+			terrain.text = "terrain: " + uc.marchingDensities.Count + " points set" + (hits ? "; density at " + V(cell) + " " + (uc.marchingDensities.ContainsKey(cell) ? uc.marchingDensities[cell].ToString("0.00") : "as the ground") : "");
+			mgCar built = FindObjectsOfType<mgCar>().FirstOrDefault(c => c.isBuilt);
+			car.text = built ? "car at " + V(built.tf.position) + " of " + built.GetComponentsInChildren<BlockObj>().Length + " blocks, " +
+				built.GetComponentsInChildren<SuperWheel>().Length + " wheels, driven by " + (built.player ? built.player.nickname : "nobody") +
+				", speed " + built.curVelMag.ToString("0.0") : "no car built";
+		}
+	}
+}
