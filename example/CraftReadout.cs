@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Renvofen;
 using UnityEngine;
@@ -10,6 +11,7 @@ namespace Example {
 	public class CraftReadout : MonoBehaviour {
 		public Text aim, blocks, terrain, car;
 
+		static string L(IEnumerable<string> items) => items.Any() ? string.Join(", ", items) : "none";
 		static string V(Vector3 v) => "(" + v.x.ToString("0.#") + ", " + v.y.ToString("0.#") + ", " + v.z.ToString("0.#") + ")";
 
 		void LateUpdate() {
@@ -19,9 +21,9 @@ namespace Example {
 			UniPlayer up = uc.uniPlayer;
 			aim.text = "view from " + V(Camera.main.transform.position) + (hits ? " aims at " + hit.collider.name + " " + V(hit.point) : " aims at nothing") +
 				(up && up.editMode ? "; tool " + up.curBlockType + (up.curRotationNum > 1 ? " turned " + (up.curRotationNum - 1) * 90 : "") : "");
-			blocks.text = "placed " + string.Join(", ", uc.blocks.Values.Where(b => b.isPlayerCreated).Select(b => b.type + " " + V(b.pos) + (b.rot > 0 ? " turned " + b.rot * 90 : "") +
+			blocks.text = "placed " + L(uc.blocks.Values.Where(b => b.isPlayerCreated).Select(b => b.type + " " + V(b.pos) + (b.rot > 0 ? " turned " + b.rot * 90 : "") +
 				(b.temperature > 0 ? " at " + b.temperature.ToString("0") + " deg" : ""))) + "; fallen " +
-				string.Join(", ", FindObjectsOfType<BlockObj>().Where(o => o.GetComponent<Rigidbody>() && !o.GetComponent<Rigidbody>().isKinematic && !o.GetComponent<mgCar>())
+				L(FindObjectsOfType<BlockObj>().Where(o => o.GetComponent<Rigidbody>() && !o.GetComponent<Rigidbody>().isKinematic && !o.GetComponent<mgCar>())
 				.Select(o => o.type + " at " + V(o.transform.position)));
 			Vector3 cell = new int3(hit.point - WorldMeshGenerator.offsetV).v();
 			terrain.text = "terrain: " + uc.marchingDensities.Count + " points set" + (hits ? "; density at " + V(cell) + " " + (uc.marchingDensities.ContainsKey(cell) ? uc.marchingDensities[cell].ToString("0.00") : "as the ground") : "");
