@@ -1,8 +1,8 @@
 using UnityEngine;
 
 namespace Zalritor {
-	// The player's part that drives: on foot, E enters the car whose entry sphere it stands in, else the nearest free pickup car
-	// within enterDist; in a pickup car, E gets out.
+	// The player's part that drives: on foot in a car's entry sphere, E enters that car; else E enters the nearest free pickup
+	// car within enterDist; in a pickup car, E gets out.
 	public class Driver : MonoBehaviour {
 		public float enterDist = 6;
 		[System.NonSerialized] public mgCar entryCar;
@@ -27,14 +27,15 @@ namespace Zalritor {
 			}
 			if (p.drivingCar && p.drivingCar.isPickUp) {
 				clientExitCar(false);
-			} else if (!p.isInCar && (entryCar || CarManager.s)) {
+			} else if (entryCar && !p.isInCar) {
+				clientEnterCar();
+			} else if (!p.isInCar && CarManager.s) {
+				entryCar = null;
 				float nearest = enterDist;
-				if (!entryCar) {	//in no car's entry sphere: the nearest pickup car
-					foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {
-						if (Vector3.Distance(car.tf.position, p.tf.position) <= nearest) {
-							nearest = Vector3.Distance(car.tf.position, p.tf.position);
-							entryCar = car;
-						}
+				foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {
+					if (Vector3.Distance(car.tf.position, p.tf.position) <= nearest) {
+						nearest = Vector3.Distance(car.tf.position, p.tf.position);
+						entryCar = car;
 					}
 				}
 				if (entryCar) {
