@@ -16,6 +16,7 @@ namespace Example {
 			RegisterMaps();
 			RegisterModes();
 			RegisterCity();
+			RegisterCraft();
 		}
 
 		// A plain object under a parent, at a local position.
