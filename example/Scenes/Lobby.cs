@@ -38,8 +38,8 @@ namespace Example {
 			WrongVersion(canvas);
 		}
 
-		// A room of other players as their GameManager lists and keeps it, in battle, with no level cap; its players
-		// are on red and blue in turn.
+		// A room of other players as their GameManager lists and keeps it (with the goals and the ball's toucher on the
+		// Soccar map), in battle, with no level cap; its players are on red and blue in turn.
 		public static Room RemoteRoom(string name, string map, params string[] nicknames) {
 			var props = new Hashtable { { "levelName", map }, { "netVersion", GameData.s.getMapInfo(map)?.GetNetVersion() ?? 0 },
 				{ "curGameState", (int)GameState.Battle }, { "maxLevel", -1 }, { "roomNicknames", string.Concat(nicknames.Select(n => n + "  [0],")) } };
@@ -50,6 +50,11 @@ namespace Example {
 				props.Add("flagOwner_" + team, "");
 			}
 			props.Add("curTimeLeft", (double)GameData.s.settings.totalTimePerRound);
+			if (map == "Soccar") {
+				props.Add("redGoals", 0);
+				props.Add("blueGoals", 0);
+				props.Add("SoccarBallToucher", 0);
+			}
 			return PhotonHost.AddRemoteRoom(name, GameData.s.settings.maxPlayersPerRoom, props, lobbyProps,
 				nicknames.Select((n, i) => (n, new Hashtable { { "nickname", n }, { "teamName", i % 2 == 0 ? "red" : "blue" } })).ToArray());
 		}

@@ -22,7 +22,7 @@ namespace Example {
 		}
 
 		// The cars of settings.carPrefabs (car 0 is the garage's default; without a garage blue drives car 1 and red
-		// car 2): a body, the camera arm, and the wheels, sounds and gun turret of CarParts.
+		// car 2): a body, the camera arm, and the wheels, sounds, NetCar and gun turret of CarParts.
 		public static GameObject[] CarPrefabs() {
 			string[] names = { "Car", "Buggy", "Truck" };
 			GameObject[] cars = new GameObject[names.Length];

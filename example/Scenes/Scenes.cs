@@ -14,7 +14,9 @@ namespace Example {
 			RegisterDemo();
 			RegisterGarage();
 			RegisterMaps();
+			RegisterModes();
 			RegisterCity();
+			RegisterCraft();
 		}
 
 		// A plain object under a parent, at a local position.

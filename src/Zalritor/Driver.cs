@@ -1,8 +1,8 @@
 using UnityEngine;
 
 namespace Zalritor {
-	// The player's part that drives: the car it may enter, and getting out of the one it drives. E takes the nearest free
-	// pickup car within enterDist, and in a pickup car E gets out.
+	// The player's part that drives: on foot in a car's entry sphere, E enters that car; else E enters the nearest free pickup
+	// car within enterDist; in a pickup car, E gets out.
 	public class Driver : MonoBehaviour {
 		public float enterDist = 6;
 		[System.NonSerialized] public mgCar entryCar;
@@ -27,24 +27,32 @@ namespace Zalritor {
 			}
 			if (p.drivingCar && p.drivingCar.isPickUp) {
 				clientExitCar(false);
+			} else if (entryCar && !p.isInCar) {
+				clientEnterCar();
 			} else if (CarManager.s) {
-				mgCar pickup = null;
+				entryCar = null;
+				float nearest = enterDist;
 				foreach (mgCar car in CarManager.s.getPickupCarsInRadius(enterDist, p.tf.position)) {
-					if (!pickup || Vector3.Distance(car.tf.position, p.tf.position) < Vector3.Distance(pickup.tf.position, p.tf.position)) {
-						pickup = car;
+					if (Vector3.Distance(car.tf.position, p.tf.position) <= nearest) {
+						nearest = Vector3.Distance(car.tf.position, p.tf.position);
+						entryCar = car;
 					}
 				}
-				if (pickup) {
-					entryCar = pickup;
+				if (entryCar) {
 					clientEnterCar();
 				}
 			}
 		}
 
-		// The client takes the wheel here, then the master decides for everyone (NetCar.enterCar).
+		// The client takes the wheel here, then the master decides for everyone (NetCar.enterCar); a car built from blocks is
+		// this client's own test drive: its build tools are put away.
 		public void clientEnterCar() {
 			entryCar.insertPlayer(GetComponent<Player>(), false);
-			entryCar.netcar.enterCar(entryCar);
+			if (entryCar.isUniCar) {
+				GetComponent<Renvofen.UniPlayer>().enterCar();
+			} else {
+				entryCar.netcar.enterCar(entryCar);
+			}
 		}
 
 		public void clientExitCar(bool carIsExploding) {
@@ -53,6 +61,7 @@ namespace Zalritor {
 				car.netcar.exitCar(car, carIsExploding);
 				car.ejectPlayer(carIsExploding);
 			}
+			entryCar = null;
 		}
 	}
 }

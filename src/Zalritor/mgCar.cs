@@ -25,13 +25,15 @@ namespace Zalritor {
 		public Collider netSphereCol;
 		public UnityEvent OnPlayerInserted = new UnityEvent(), OnEngineTurnedOff = new UnityEvent();
 		[System.NonSerialized] public float throttle, engineThrottle, steer, prevSteerDir, recordSpeed, underwaterDepth;
-		[System.NonSerialized] public int wheelsOnGround, prevWheelsOnGround, cOnWater, rankWon;
-		[System.NonSerialized] public double rankWonElapsedTime;
+		[System.NonSerialized] public int wheelsOnGround, prevWheelsOnGround, cOnWater;
 		[System.NonSerialized] public bool turboActive, optimized, isInLake, isUniCar;
 		[System.NonSerialized] public NetCar netcar;
 		[System.NonSerialized] public CarSound carSound;
 		[System.NonSerialized] public mgCar ownCar;
 
+		// A race place and time belong to the driver.
+		public int rankWon { get { return player.rankWon; } set { player.rankWon = value; } }
+		public double rankWonElapsedTime { get { return player.rankWonElapsedTime; } set { player.rankWonElapsedTime = value; } }
 		public Vector3 relativeVelocity { get { return tf.InverseTransformDirection(rb.velocity); } }
 		public Vector3 apparentVel { get { return rb.velocity; } }
 		public float curSpeed { get { return relativeVelocity.z; } }
@@ -39,10 +41,15 @@ namespace Zalritor {
 		// Height above the ground below.
 		public float altitude { get { return Physics.Raycast(tf.position, Vector3.down, out RaycastHit hit) ? hit.distance : tf.position.y; } }
 
+		// A car built from blocks drives on the wheels it was built with, and is let go (its seat was held still as a block).
 		public override void init() {
 			base.init();
 			netcar = GetComponent<NetCar>();
 			carSound = GetComponent<CarSound>();
+			if (isUniCar) {
+				GetComponent<OffroadCarController>().Wheels = System.Array.ConvertAll(GetComponentsInChildren<WheelCollider>(), w => new Offroad_Wheel { wheelCollider = w });
+				stopFreezeMode();
+			}
 		}
 
 		void Start() {
