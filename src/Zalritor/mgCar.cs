@@ -29,7 +29,7 @@ namespace Zalritor {
 		[System.NonSerialized] public bool turboActive, optimized, isInLake, isUniCar;
 		[System.NonSerialized] public NetCar netcar;
 		[System.NonSerialized] public CarSound carSound;
-		[System.NonSerialized] public mgCar ownCar;
+		mgCar ownCar;
 
 		// A race place and time belong to the driver.
 		public int rankWon { get { return player.rankWon; } set { player.rankWon = value; } }
