@@ -314,8 +314,10 @@ namespace Tests {
 			Join();
 			Player bob = Remote("Bob");
 			SpeedHackDetector.Callback();
-			Assert.True(Host.RunUntil(() => Posted("reportPlayer").Any(), 120));
-			Assert.Equal(("SpeedHack", "ann", ""), (Posted("reportPlayer")[0].Get("type"), Posted("reportPlayer")[0].Get("reportLogin"), Posted("reportPlayer")[0].Get("previousLogin")));
+			// HackOff times speed by the wall clock, which frames here outrun: a "Speeding" report may come too.
+			Assert.True(Host.RunUntil(() => Posted("reportPlayer").Any(r => r.Get("type") == "SpeedHack"), 120));
+			Request hack = Posted("reportPlayer").First(r => r.Get("type") == "SpeedHack");
+			Assert.Equal(("ann", ""), (hack.Get("reportLogin"), hack.Get("previousLogin")));
 			Assert.Equal("ann", PlayerPrefs.GetString("PL"));
 			PhotonHost.ClearSentRPCs();
 			bob.GetComponent<HackOff>().analyze();
