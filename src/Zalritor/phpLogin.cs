@@ -283,8 +283,12 @@ namespace Zalritor
 			{
 				showWelcome();
 			}
-			// A missing key returns an empty string, leaving the login field blank.
-			formLogin = PlayerPrefs.GetString("savedLogin");
+			// A missing key returns an empty string, leaving the login field blank; a player already
+			// logged in (back from a game) keeps its login, a guest's included.
+			if (!logged)
+			{
+				formLogin = PlayerPrefs.GetString("savedLogin");
+			}
 			LoginPanel.s.inputLogin.text = formLogin;
 			
 			// Range with ints excludes the upper bound, so nicknames run from "Noob 1000" to "Noob
