@@ -15,16 +15,7 @@ namespace Tests {
 		// (8, 2.1, 3) over ground blocks at y 0; Tab opens the build tools: 1 terraform (selected), 2 cube, 3 driver seat, 4 wheel.
 		void Enter() {
 			Host.SetMouse(960, 540);
-			Host.LoadScene("Lobby");
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			UIHost.Click("PlayAsGuest");
-			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 600));
-			UIHost.Click("RoomBtn(Clone)");
-			Assert.True(UIHost.Click("Map_Craft"));
-			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
-			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
-			UIHost.Click("Red");
-			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
+			Join("Craft", guest: true);
 			Host.Run(30);
 			Host.Press("tab");
 			Host.Run(2);

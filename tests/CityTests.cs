@@ -10,17 +10,8 @@ namespace Tests {
 	// camera, waypoints and the data holders.
 	public class CityTests : GameTest {
 		// A guest makes a room on the City map and spawns at the red base, the train's stop, beside the door and the machine.
-		static PlayerEntity Enter() {
-			Host.LoadScene("Lobby");
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			UIHost.Click("PlayAsGuest");
-			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 600));
-			UIHost.Click("RoomBtn(Clone)");
-			Assert.True(UIHost.Click("Map_City"));
-			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
-			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
-			UIHost.Click("Red");
-			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
+		PlayerEntity Enter() {
+			Join("City", guest: true);
 			Host.Run(30);
 			return Game.s.client.curEntity;
 		}

@@ -14,55 +14,15 @@ namespace Tests {
 	// The game scene: a room made in the lobby, the player at its base, rounds, XP, chat, menus, reports, hotkeys and
 	// the idle kick.
 	public class GameSceneTests : GameTest {
-		// Logs in as Ann (xp 1000) in the lobby until the room list shows.
-		void Login(float roundSecs) {
-			backend.AddAccount("ann", "secret", "Ann", 1000);
-			Host.LoadScene("Lobby");
-			GameData.s.settings.totalTimePerRound = roundSecs;
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			Host.Run(2);
-			UIHost.Type("LoginField", "ann");
-			UIHost.Type("PasswordField", "secret");
-			Host.Step();
-			UIHost.Click("Login");
-			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
-		}
-
-		// Creates a room on the Arena and picks a team there.
-		void Join(string team = "Red", float roundSecs = 300) {
-			Login(roundSecs);
-			UIHost.Click("RoomBtn(Clone)");
-			UIHost.Click("Map_Arena");
-			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
-			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
-			Assert.True(UIHost.Click(team));
-			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
-		}
-
-		static Hashtable PlayerProps(string nickname, string team, int xp) => new Hashtable {
-			{ "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "flagsWon", "0" }, { "xp", "" + xp },
-			{ "login", nickname.ToLower() }, { "nickname", nickname }, { "upgrades", "0.0.0.0.0.0.0." },
-			{ "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } };
-
-		// Another player joins the room and spawns its car.
-		static Player Remote(string nickname, string team = "blue", int xp = 0) {
-			PhotonPlayer p = PhotonHost.AddRemotePlayer(nickname, PlayerProps(nickname, team, xp));
-			return PhotonHost.InstantiateRemote(p, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>();
-		}
-
-		static void RemoteRPC(Player from, string method, params object[] args) =>
-			PhotonHost.RemoteRPC(from.netPlayer.photonView, from.netPlayer.photonView.owner, method, args);
-
 		static string Scene => SceneManager.GetActiveScene().name;
 		static string Row(int i, string text) => ResultsScreen.s.playerResultsParentTF.GetChild(i).Find(text).GetComponent<Text>().text;
-		Request[] Posted(string file) => backend.Requests.Where(r => r.File == file).ToArray();
 		static string Informed => string.Join("|", GameObject.FindGameObjectsWithTag("informTxt").Select(t => t.GetComponent<TextMesh>().text));
 
 		// ---- 1. Join
 
 		[Fact]
 		public void JoinSpawnsAtTheTeamBaseAndOthersComeAndGo() {
-			Join();
+			Join("Arena");
 			Player me = Game.s.client;
 			Assert.Equal("Arena", Scene);
 			Assert.Equal("red", me.teamName);
@@ -86,12 +46,10 @@ namespace Tests {
 		// A joiner is put on the weaker team (blue: red has two players of three) and takes the master's clock.
 		[Fact]
 		public void JoinerGoesToTheWeakerTeam() {
-			Login(300);
+			Lobby();
 			Example.Scenes.RemoteRoom("Fun", "Arena", "Cat", "Dan", "Eve").CustomProperties["curTimeLeft"] = 250.0;
-			Host.Run(70);
-			UIHost.Click("RoomBtn(Clone)");
-			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
-			Assert.True(Host.RunUntil(() => Scene == "Arena" && Game.s.hasClient, 300));
+			Join("Arena", null, room: "Fun");
+			Assert.Equal("Arena", Scene);
 			Assert.Equal("blue", Game.s.client.teamName);
 			Assert.False(CanvasGame.s.panelChooseTeam.activeSelf);
 			Host.Run(70);
@@ -109,10 +67,10 @@ namespace Tests {
 
 		[Fact]
 		public void RoundEndsInResultsSortedByScoreThenTheNextRoundStarts() {
-			Join(roundSecs: 5);
+			Join("Arena", roundSecs: 5);
 			Player bob = Remote("Bob");
 			PhotonHost.SetRemotePlayerProperties(PhotonNetwork.otherPlayers[0], new Hashtable { { "xpEarned", "40" } });
-			RemoteRPC(bob, "RPCnewKill", bob.photonID, Game.s.client.photonID);
+			From(bob, "RPCnewKill", bob.photonID, Game.s.client.photonID);
 			Assert.Equal(1, (int)PhotonNetwork.room.CustomProperties["blueKills"]);
 			Assert.Equal("Kills: 1  Flags: 0", CanvasGame.s.txtTeamBlue.text);
 			Assert.True(Host.RunUntil(() => ResultsScreen.s.mainPanel.activeSelf, 400));
@@ -135,9 +93,9 @@ namespace Tests {
 		// The winners' XP counts twice; what a later round earns is saved on top.
 		[Fact]
 		public void XPEarnedIsSavedWithTheWinnersBonus() {
-			Join(roundSecs: 5);
+			Join("Arena", roundSecs: 5);
 			Player bob = Remote("Bob", "blue", 2500);
-			RemoteRPC(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
+			From(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
 			Assert.Equal(1038, Game.s.client.curXP);
 			Assert.Equal("+38xp", CanvasGame.s.tXPmsg.text);
 			Assert.True(Host.RunUntil(() => Posted("playerUpdate").Length > 0, 400));
@@ -148,7 +106,7 @@ namespace Tests {
 			Assert.Equal(1076, backend.Accounts.Single(a => a.Login == "ann").XP);
 			GameData.s.settings.totalTimePerRound = 300;
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Battle, 700));
-			RemoteRPC(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
+			From(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
 			GameManager.s.LeaveRoom();
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));
 			Assert.Equal(1114, backend.Accounts.Single(a => a.Login == "ann").XP);
@@ -157,7 +115,7 @@ namespace Tests {
 		// A guest's XP is not sent; a second save in the same round is refused; without a gain nothing is sent.
 		[Fact]
 		public void XPIsNotSentForGuestsTwiceOrWithoutGain() {
-			Join(roundSecs: 5);
+			Join("Arena", roundSecs: 5);
 			Game.s.saveClientXP();
 			Assert.Empty(Posted("playerUpdate"));
 			Assert.True(Game.s.client.savedClientXP);
@@ -177,7 +135,7 @@ namespace Tests {
 
 		[Fact]
 		public void ChatLineGoesToEveryPlayer() {
-			Join();
+			Join("Arena");
 			Player bob = Remote("Bob");
 			PhotonHost.ClearSentRPCs();
 			Host.Press(KeyCode.Return);
@@ -188,7 +146,7 @@ namespace Tests {
 			Host.Step();
 			Assert.Equal("[Ann] hello all\n", mgChat.s.chatText.text);
 			Assert.Contains(PhotonHost.SentRPCs, r => r.method == "ReceiveProtectedChatMessage" && (string)r.args[0] == "[Ann] hello all");
-			RemoteRPC(bob, "ReceiveProtectedChatMessage", "[Bob] hi", "bob", "");
+			From(bob, "ReceiveProtectedChatMessage", "[Bob] hi", "bob", "");
 			Assert.EndsWith("[Bob] hi\n", mgChat.s.chatText.text);
 		}
 
@@ -196,12 +154,12 @@ namespace Tests {
 		[Fact]
 		public void ChatFiltersKeepsTheLast25AndTakesCommands() {
 			backend.AddAccount("ann", "secret", "Ann", 1000).BlockedLogins.Add("eve");
-			Join();
+			Join("Arena");
 			Player eve = Remote("Eve");
-			RemoteRPC(eve, "ReceiveProtectedChatMessage", "[Eve] spam", "eve", "");
+			From(eve, "ReceiveProtectedChatMessage", "[Eve] spam", "eve", "");
 			Assert.Empty(mgChat.s.messages);
 			for (int i = 0; i < 30; i++) {
-				RemoteRPC(eve, "ReceiveProtectedChatMessage", "line " + i, "bob", "");
+				From(eve, "ReceiveProtectedChatMessage", "line " + i, "bob", "");
 			}
 			Assert.Equal(25, mgChat.s.messages.Count);
 			Assert.Equal("line 5", mgChat.s.messages[0]);
@@ -221,7 +179,7 @@ namespace Tests {
 
 		[Fact]
 		public void PauseMenuShowsPlayerInfoAndGoesBackToTheLobby() {
-			Join();
+			Join("Arena");
 			Host.Press(KeyCode.Escape);
 			Host.Step();
 			Assert.True(PauseMenuPanel.s.isVisible);
@@ -240,12 +198,12 @@ namespace Tests {
 		// Switching team is offered only toward the weaker team and brings the player back on the other team.
 		[Fact]
 		public void SwitchTeamGoesToTheWeakerTeam() {
-			Join();
+			Join("Arena");
 			Player bob = Remote("Bob");
 			Game.s.updateTeamStats();
 			Assert.False(PauseMenuPanel.s.btnSwitchTeam.interactable);
 			for (int i = 0; i < 5; i++) {
-				RemoteRPC(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
+				From(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
 			}
 			Assert.True(PauseMenuPanel.s.btnSwitchTeam.interactable);
 			Assert.Equal("Switch Team", PauseMenuPanel.s.btnSwitchTeam.GetComponentInChildren<Text>(true).text);
@@ -259,7 +217,7 @@ namespace Tests {
 		// A report from the pause menu goes to reportPlayer.php with the reported player's login.
 		[Fact]
 		public void ReportAPlayer() {
-			Join();
+			Join("Arena");
 			Remote("Bob");
 			Host.Press(KeyCode.Escape);
 			Host.Step();
@@ -275,7 +233,7 @@ namespace Tests {
 
 		[Fact]
 		public void InstructionsHideOnInputAndFarObjectsHide() {
-			Join();
+			Join("Arena");
 			GameObject instructions = GameObject.Find("Instructions");
 			Host.Run(60);
 			Assert.True(instructions.activeSelf);
@@ -296,7 +254,7 @@ namespace Tests {
 
 		[Fact]
 		public void SpeedingPlayerIsReported() {
-			Join();
+			Join("Arena");
 			Player bob = Remote("Bob");
 			for (int i = 1; i <= 24 && !Posted("reportPlayer").Any(r => r.Get("reportLogin") == "bob"); i++) {
 				PhotonHost.Deliver(bob.netPlayer.photonView, new Vector3(0, 1, 200 * i), Quaternion.identity, Vector3.zero, Vector3.zero, Vector3.zero, 1f, 1f, 0f, false);
@@ -311,7 +269,7 @@ namespace Tests {
 		// The speed-hack detector's callback reports this player; analyze() asks the owner, whose answer is posted.
 		[Fact]
 		public void SpeedHackAndAnalysisAreReported() {
-			Join();
+			Join("Arena");
 			Player bob = Remote("Bob");
 			SpeedHackDetector.Callback();
 			// HackOff times speed by the wall clock, which frames here outrun: a "Speeding" report may come too.
@@ -322,10 +280,10 @@ namespace Tests {
 			PhotonHost.ClearSentRPCs();
 			bob.GetComponent<HackOff>().analyze();
 			Assert.Contains(PhotonHost.SentRPCs, r => r.method == "RPCanalyzePlayer" && r.target == PhotonNetwork.otherPlayers[0]);
-			RemoteRPC(bob, "RPCreceiveAnalysis", "== Bob ==", "bob");
+			From(bob, "RPCreceiveAnalysis", "== Bob ==", "bob");
 			Assert.True(Host.RunUntil(() => Posted("analyzePlayer").Any(), 120));
 			Assert.Equal(("bob", "== Bob =="), (Posted("analyzePlayer")[0].Get("analyzeLogin"), Posted("analyzePlayer")[0].Get("analysis")));
-			RemoteRPC(Game.s.client, "RPCanalyzePlayer", PhotonNetwork.otherPlayers[0]);
+			From(Game.s.client, "RPCanalyzePlayer", PhotonNetwork.otherPlayers[0]);
 			var answer = PhotonHost.SentRPCs.Last();
 			Assert.Equal("RPCreceiveAnalysis", answer.method);
 			Assert.StartsWith("============ Ann ============", (string)answer.args[0]);
@@ -343,7 +301,7 @@ namespace Tests {
 		[Fact]
 		public void TestBuildHotkeys() {
 			Host.ProductName = "Auto Arena TEST";
-			Join();
+			Join("Arena");
 			PlayerEntity car = Game.s.client.curEntity;
 			Shift(KeyCode.I);
 			Shift(KeyCode.K);
@@ -363,7 +321,7 @@ namespace Tests {
 
 		[Fact]
 		public void HotkeysDoNothingInAReleaseBuild() {
-			Join();
+			Join("Arena");
 			Shift(KeyCode.Q);
 			Shift(KeyCode.K);
 			Assert.Equal(GameState.Battle, Game.s.gameState);
@@ -372,7 +330,7 @@ namespace Tests {
 
 		[Fact]
 		public void RecordingLogsEachReceivedState() {
-			Join();
+			Join("Arena");
 			Player bob = Remote("Bob");
 			GameManager.s.isRecording = true;
 			StringWriter log = new StringWriter();
@@ -394,7 +352,7 @@ namespace Tests {
 		// Other idle players are kicked once a second, also after the first round (one idle watch, not one per round).
 		[Fact]
 		public void IdlePlayersAreKickedOnceASecond() {
-			Join(roundSecs: 5);
+			Join("Arena", roundSecs: 5);
 			GameData.s.settings.waitBetweenRounds = 1;
 			Player bob = Remote("Bob");
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 400));
@@ -410,7 +368,7 @@ namespace Tests {
 
 		[Fact]
 		public void IdleClientIsWarnedThenLeaves() {
-			Join();
+			Join("Arena");
 			Host.Run(186 * 60);
 			Assert.StartsWith("[INACTIVE] You will be logged out in:", Informed);
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 10 * 60));
@@ -420,9 +378,9 @@ namespace Tests {
 		// logged there.
 		[Fact]
 		public void KickAndLostConnectionGoBackToTheLobby() {
-			Join();
+			Join("Arena");
 			Player bob = Remote("Bob");
-			RemoteRPC(bob, "RPCkickPlayer", Game.s.client.photonID, bob.photonID);
+			From(bob, "RPCkickPlayer", Game.s.client.photonID, bob.photonID);
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));
 			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
 			UIHost.Click("RoomBtn(Clone)");

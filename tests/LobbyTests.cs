@@ -13,18 +13,6 @@ using Zalritor;
 namespace Tests {
 	// The lobby's jobs, driven through the example's "Lobby" scene against the backend stand-in.
 	public class LobbyTests : GameTest {
-		void Lobby() {
-			Host.LoadScene("Lobby");
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			Host.Run(2);
-		}
-
-		void Fill(string login, string pass) {
-			UIHost.Type("LoginField", login);
-			UIHost.Type("PasswordField", pass);
-			Host.Step();
-		}
-
 		void LogIn(string login, string pass) {
 			Fill(login, pass);
 			UIHost.Click("Login");
@@ -42,7 +30,6 @@ namespace Tests {
 			Host.Run(60);
 		}
 
-		Request[] Sent(string file) => backend.Requests.Where(r => r.File == file).ToArray();
 		static bool Shown(string text) => UIHost.Texts().Contains(text);
 
 		// ---- account
@@ -88,7 +75,7 @@ namespace Tests {
 			UIHost.Click("Login");
 			Host.Run(60);
 			Assert.Equal("Please enter your Password!", LoginPanel.s.txtInfo.text);
-			Assert.Empty(Sent("playerLogin"));
+			Assert.Empty(Posted("playerLogin"));
 
 			UIHost.Click("Register");
 			Fill("bob", "abc");
@@ -102,14 +89,14 @@ namespace Tests {
 			Fill("bob", "secret1");
 			UIHost.Click("Login");
 			Assert.True(Host.RunUntil(() => LoginPanel.s.txtInfo.text.Contains("We cannot find that Login."), 60));
-			Assert.Equal("login", Sent("playerLogin").Single().Get("guiMode"));
+			Assert.Equal("login", Posted("playerLogin").Single().Get("guiMode"));
 			Assert.Empty(backend.Accounts);
 
 			UIHost.Click("Login");
 			Host.Run(150);
-			Assert.Single(Sent("playerLogin"));
+			Assert.Single(Posted("playerLogin"));
 			Host.Run(90);
-			Assert.Equal(2, Sent("playerLogin").Length);
+			Assert.Equal(2, Posted("playerLogin").Length);
 		}
 
 		// A connection lost in a map (GameManager sets the cause) is logged from the lobby.
@@ -118,7 +105,7 @@ namespace Tests {
 			phpLogin.disconnectCause = "ConnectionFail: timeout";
 			Lobby();
 			Host.Run(10);
-			Assert.Equal("ConnectionFail: timeout", Sent("log").Single().Get("cause"));
+			Assert.Equal("ConnectionFail: timeout", Posted("log").Single().Get("cause"));
 			Assert.Equal("", phpLogin.disconnectCause);
 		}
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using ExitGames.Client.Photon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -11,33 +10,12 @@ namespace Tests {
 	// The modes: capture the flag (Arena), soccer (Soccar), race (Race), defend (Defend), and the bots that fill them.
 	// Cars are put where they would drive to.
 	public class ModeTests : GameTest {
-		// A guest goes into a new room on the map (or the room listed under that name) through the garage, and picks a team
-		// (a race or a room of others has no choice); the battle has begun.
-		static Player Join(string map, string team = "Red", string room = "RoomBtn(Clone)") {
-			Host.LoadScene("Lobby");
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			Host.Run(2);
-			UIHost.Click("PlayAsGuest");
-			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
-			Program.Command("click " + room);
-			UIHost.Click("Map_" + map);
-			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
-			if (map != "Race" && room == "RoomBtn(Clone)") {
-				Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
-				UIHost.Click(team);
-			}
-			Assert.True(Host.RunUntil(() => Game.s.hasClient && Game.s.gameState == GameState.Battle, 300));
+		// A guest in a new room on the map, red where the map offers a team (not in a race), or in the listed room of others;
+		// the battle has begun.
+		Player Join(string map, string room = null) {
+			base.Join(map, map == "Race" || room != null ? null : "Red", true, room);
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Battle, 300));
 			return Game.s.client;
-		}
-
-		static Hashtable Props(string nickname, string team) {
-			return new Hashtable { { "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "flagsWon", "0" }, { "goalsWon", "0" }, { "xp", "0" },
-				{ "login", nickname }, { "nickname", nickname }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } };
-		}
-
-		static Player Remote(string nickname, string team, PhotonPlayer p = null) {
-			p = p ?? PhotonHost.AddRemotePlayer(nickname, Props(nickname, team));
-			return PhotonHost.InstantiateRemote(p, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>();
 		}
 
 		static void DriveTo(Player p, Vector3 pos) {
@@ -72,22 +50,20 @@ namespace Tests {
 			Player me = Join("Arena");
 			Player bob = Remote("Bob", "blue"), tim = Remote("Tim", "red");
 			Flag red = FlagManager.s.flagRed;
-			PhotonView bobView = bob.netPlayer.photonView;
-			PhotonHost.RemoteRPC(bobView, bobView.owner, "RPCgrabFlag", PhotonNetwork.ServerTimestamp, bob.photonID, "red");
+			From(bob, "RPCgrabFlag", PhotonNetwork.ServerTimestamp, bob.photonID, "red");
 			Assert.Same(red, bob.curEntity.flagAttached);
 			Host.Run(100 * 60);
 			me.timeOfLastActivity = Time.time; // driving about, not idle
 			Assert.True(Host.RunUntil(() => !bob.curEntity.flagAttached, 100 * 60 + 10));
 			Assert.Equal("red Flag has Returned To Base!", Game.s.lastInformMsg);
-			PhotonHost.RemoteRPC(bobView, bobView.owner, "RPCgrabFlag", PhotonNetwork.ServerTimestamp + 1, bob.photonID, "red");
-			PhotonHost.RemoteRPC(bobView, bobView.owner, "RPCselfDestruct", bob.photonID, "self destructed!");
+			From(bob, "RPCgrabFlag", PhotonNetwork.ServerTimestamp + 1, bob.photonID, "red");
+			From(bob, "RPCselfDestruct", bob.photonID, "self destructed!");
 			Assert.Null(bob.curEntity.flagAttached);
 			Assert.True(red.attachedToBase);
 
 			me.damageICausedSinceCapture = 10;
-			PhotonView timView = tim.netPlayer.photonView;
-			PhotonHost.RemoteRPC(timView, timView.owner, "RPCgrabFlag", PhotonNetwork.ServerTimestamp + 2, tim.photonID, "blue");
-			PhotonHost.RemoteRPC(timView, timView.owner, "RPCflagWon", tim.photonID, "Tim captured the flag!");
+			From(tim, "RPCgrabFlag", PhotonNetwork.ServerTimestamp + 2, tim.photonID, "blue");
+			From(tim, "RPCflagWon", tim.photonID, "Tim captured the flag!");
 			Assert.Equal(1, Game.s.teamRedFlags);
 			Assert.Equal(30, me.getXPearned());
 			Assert.True(FlagManager.s.flagBlue.attachedToBase);
@@ -133,8 +109,7 @@ namespace Tests {
 			Scenes.RemoteRoom("Fun", "Soccar", "Max");
 			Join("Soccar", room: "Fun");
 			Assert.False(PhotonNetwork.isMasterClient);
-			PhotonHost.SetRemotePlayerProperties(PhotonNetwork.masterClient, Props("Max", "red"));
-			Player max = Remote("Max", "red", PhotonNetwork.masterClient);
+			Player max = Remote("Max", "red", p: PhotonNetwork.masterClient);
 			PhotonNetwork.room.CustomProperties["SoccarBallToucher"] = max.photonID; // as the master writes it
 			PhotonNetwork.room.SetCustomProperties(PhotonNetwork.room.CustomProperties);
 			Host.Run(12);

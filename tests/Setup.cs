@@ -7,7 +7,10 @@ using Backend;
 using Example;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 using Xunit;
+using Zalritor;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // The engine stand-in is one static world: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -36,6 +39,62 @@ namespace Tests {
 			backend = BackendServer.Start();
 			Scenes.RegisterAll(backend.Host);
 		}
+
+		// The lobby, loaded until Photon is connected.
+		protected static void Lobby() {
+			Host.LoadScene("Lobby");
+			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
+			Host.Run(2);
+		}
+
+		// The login panel's fields filled in.
+		protected static void Fill(string login, string pass) {
+			UIHost.Type("LoginField", login);
+			UIHost.Type("PasswordField", pass);
+			Host.Step();
+		}
+
+		// From the lobby into the map as Ann (xp 1000) or as a guest: a new room on the map (or the listed room of that name),
+		// the garage's Play, the team where the map offers a choice (null: none, as in a race or a room of others), until the
+		// client is there. A round lasts roundSecs.
+		protected Player Join(string map, string team = "Red", bool guest = false, string room = null, float roundSecs = 300) {
+			if (!guest) backend.AddAccount("ann", "secret", "Ann", 1000);
+			Lobby();
+			GameData.s.settings.totalTimePerRound = roundSecs;
+			if (guest) {
+				UIHost.Click("PlayAsGuest");
+			} else {
+				Fill("ann", "secret");
+				UIHost.Click("Login");
+			}
+			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
+			Program.Command("click " + (room ?? "RoomBtn(Clone)"));
+			if (room == null) Assert.True(UIHost.Click("Map_" + map));
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
+			if (team != null) {
+				Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
+				Assert.True(UIHost.Click(team));
+			}
+			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
+			return Game.s.client;
+		}
+
+		// Another player joins the room (or p, one already in it, takes its properties) with the properties
+		// GameManager.startClient writes, and spawns its car.
+		protected static Player Remote(string nickname, string team = "blue", int xp = 0, PhotonPlayer p = null) {
+			Hashtable props = new Hashtable { { "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "goalsWon", "0" },
+				{ "flagsWon", "0" }, { "xp", "" + xp }, { "login", nickname.ToLower() }, { "nickname", nickname },
+				{ "upgrades", "0.0.0.0.0.0.0." }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } };
+			if (p == null) p = PhotonHost.AddRemotePlayer(nickname, props); else PhotonHost.SetRemotePlayerProperties(p, props);
+			return PhotonHost.InstantiateRemote(p, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>();
+		}
+
+		// An RPC from another player's view, as that player's game sends it.
+		protected static void From(Player p, string method, params object[] args) =>
+			PhotonHost.RemoteRPC(p.netPlayer.photonView, p.netPlayer.photonView.owner, method, args);
+
+		// The requests the game sent to a backend file.
+		protected Request[] Posted(string file) => backend.Requests.Where(r => r.File == file).ToArray();
 
 		public void Dispose() {
 			backend.Dispose();

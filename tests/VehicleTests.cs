@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ExitGames.Client.Photon;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,36 +8,6 @@ using Zalritor;
 namespace Tests {
 	// The vehicle maps, joined from the lobby (through the garage) as Ann; other players are simulated by PhotonHost.
 	public abstract class VehicleTest : GameTest {
-		protected Player Join(string map, string team = "Red") {
-			backend.AddAccount("ann", "secret", "Ann", 1000);
-			Host.LoadScene("Lobby");
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			Host.Run(2);
-			UIHost.Type("LoginField", "ann");
-			UIHost.Type("PasswordField", "secret");
-			Host.Step();
-			UIHost.Click("Login");
-			Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 600));
-			UIHost.Click("RoomBtn(Clone)");
-			Assert.True(UIHost.Click("Map_" + map));
-			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
-			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
-			UIHost.Click(team);
-			Assert.True(Host.RunUntil(() => Game.s.hasClient, 60));
-			return Game.s.client;
-		}
-
-		protected static Player Remote(string nickname, string team) {
-			PhotonPlayer p = PhotonHost.AddRemotePlayer(nickname, new Hashtable {
-				{ "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "flagsWon", "0" }, { "xp", "0" }, { "login", nickname },
-				{ "nickname", nickname }, { "upgrades", "0.0.0.0.0.0.0." }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } });
-			return PhotonHost.InstantiateRemote(p, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>();
-		}
-
-		// An RPC from another player's view, as that player's game sends it.
-		protected static void From(Player p, string method, params object[] args) =>
-			PhotonHost.RemoteRPC(p.netPlayer.photonView, p.netPlayer.photonView.owner, method, args);
-
 		protected static bool Sent(string method, params object[] args) =>
 			PhotonHost.SentRPCs.Any(r => r.method == method && r.args.Take(args.Length).SequenceEqual(args));
 

@@ -37,10 +37,7 @@ namespace Example {
 			door.closeSound = Clip("doorClose");
 
 			GameObject vm = Obj("VendingMachine", null, stop + new Vector3(-3, 1, 0));
-			BoxCollider zone = vm.AddComponent<BoxCollider>();
-			zone.isTrigger = true;
-			zone.center = new Vector3(2.5f, 0, 0);
-			zone.size = new Vector3(6, 3, 4);
+			TriggerBox(vm, new Vector3(6, 3, 4)).center = new Vector3(2.5f, 0, 0);
 			Box("Body", vm.transform, Vector3.zero, new Vector3(1, 2, 1));
 			Obj("SpawnPos", vm.transform, new Vector3(3, 2, 0));
 			VendingMachine machine = vm.AddComponent<VendingMachine>();
@@ -54,9 +51,7 @@ namespace Example {
 
 			// The carriage waits at the far station first, then runs to the stop and back.
 			GameObject train = Obj("Train", null, stop + new Vector3(0, 1.5f, 80));
-			BoxCollider carriage = train.AddComponent<BoxCollider>();
-			carriage.isTrigger = true;
-			carriage.size = new Vector3(3, 3, 8);
+			TriggerBox(train, new Vector3(3, 3, 8));
 			Train_PA pa = train.AddComponent<Train_PA>();
 			pa.announcement = Clip("announcement", 5);
 			pa.ambient = train.AddComponent<AudioSource>();

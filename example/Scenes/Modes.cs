@@ -54,9 +54,7 @@ namespace Example {
 			MoveBase("red", new Vector3(-5, 0, -150), Vector3.forward);
 			MoveBase("blue", new Vector3(5, 0, -150), Vector3.forward);
 			GameObject finish = Obj("Finish", null, new Vector3(0, 0, 150));
-			BoxCollider line = finish.AddComponent<BoxCollider>();
-			line.isTrigger = true;
-			line.size = new Vector3(60, 10, 2);
+			TriggerBox(finish, new Vector3(60, 10, 2));
 			Obj("Sparks", finish.transform).SetActive(false);
 			Object.FindObjectOfType<Game>().finishBox = finish.AddComponent<FinishBox>();
 		}
@@ -77,9 +75,7 @@ namespace Example {
 				gm.victimHomes.Add(Obj("Barn", null, new Vector3(x, 0, 60)).transform);
 			}
 			GameObject zone = Obj("EscapeZone", null, new Vector3(0, 0, -120));
-			BoxCollider zc = zone.AddComponent<BoxCollider>();
-			zc.isTrigger = true;
-			zc.size = new Vector3(20, 10, 20);
+			TriggerBox(zone, new Vector3(20, 10, 20));
 			zone.AddComponent<EscapeZoneTrigger>();
 			gm.escapeZone = zone.transform;
 			Obj("EscapeVehicleSpawn", null, new Vector3(0, 1, -100)).AddComponent<EscapeVehicleSpawn>();

@@ -29,6 +29,14 @@ namespace Example {
 			return go;
 		}
 
+		// A trigger box of that size on an object.
+		public static BoxCollider TriggerBox(GameObject go, Vector3 size) {
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = size;
+			return box;
+		}
+
 		// A main camera, as every scene has one.
 		public static Camera MainCamera(Vector3 pos) {
 			GameObject go = Obj("Main Camera", null, pos);

@@ -118,8 +118,7 @@ namespace Example {
 			SetField(cm, "carSpawnsObj", spawns);
 			// A flooded field: the water stands 1.5 above the ground, a car sinks at most 0.8 below it.
 			GameObject lake = Obj("Lake", null, red + new Vector3(-40, 0, 0));
-			lake.AddComponent<BoxCollider>().isTrigger = true;
-			lake.GetComponent<BoxCollider>().size = new Vector3(30, 4, 30);
+			TriggerBox(lake, new Vector3(30, 4, 30));
 			Lake l = lake.AddComponent<Lake>();
 			l.waterSurfaceTF = Obj("WaterSurface", lake.transform, new Vector3(0, 1.5f, 0)).transform;
 			l.maxDepth = 0.8f;
@@ -157,9 +156,7 @@ namespace Example {
 			c.AddComponent<BoxCollider>().size = new Vector3(20, 60, 100);
 			Obj("spawnPos", c.transform, new Vector3(0, 31, -45));
 			GameObject runway = Obj("Runway", c.transform, new Vector3(0, 33, 0));
-			BoxCollider rc = runway.AddComponent<BoxCollider>();
-			rc.isTrigger = true;
-			rc.size = new Vector3(20, 6, 100);
+			TriggerBox(runway, new Vector3(20, 6, 100));
 			AircraftCarrier ac = runway.AddComponent<AircraftCarrier>();
 			ac.teamName = team;
 			ac.runwaySnd = Clip("runway");
