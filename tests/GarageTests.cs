@@ -60,6 +60,26 @@ namespace Tests {
 			Assert.Equal(bucks, phpLogin.curMotorBucks);
 		}
 
+		// Back in the lobby a guest keeps its login, so its upgrades are read under the same keys.
+		[Fact]
+		public void GuestUpgradesOutliveTheWayBackToTheLobby() {
+			Lobby();
+			UIHost.Click("PlayAsGuest");
+			for (int visit = 0; visit < 2; visit++) {
+				Assert.True(Host.RunUntil(() => GameObject.Find("RoomBtn(Clone)"), 300));
+				UIHost.Click("RoomBtn(Clone)");
+				UIHost.Click("Map_Arena");
+				Assert.True(Host.RunUntil(() => GameObject.Find("ExitToLobby"), 10));
+				Host.Run(2);
+				if (visit == 0) {
+					UIHost.Click("SpeedPlus");
+					UIHost.Click("ExitToLobby");
+				}
+			}
+			Assert.Equal("1", Dots("Speed"));
+			Assert.Contains("$900", UIHost.Texts());
+		}
+
 		// A room capped below the player's level wipes the garage's upgrades; so does spending more than the bucks.
 		[Fact]
 		public void RoomLevelCapOrDebtResetsUpgrades() {
