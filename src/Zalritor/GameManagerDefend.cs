@@ -13,11 +13,12 @@ namespace Zalritor {
 		public int victimsPerHome = 2;
 		public float victimSpeed = 3;
 		public Transform escapeZone;
-		[System.NonSerialized] public int totalVictims, totalVictimsAbducted, numVictimsRescued, playerLivesRemaining, totalBucksEarnedForRescues, totalEnemiesKilled;
+		[System.NonSerialized] public int totalVictims, totalVictimsAbducted, numVictimsRescued, playerLivesRemaining;
 		[System.NonSerialized] public List<Player> victims = new List<Player>();
 		[System.NonSerialized] public Transform escapeVehicleSpawn;
 
 		CanvasDefender canvas { get { return CanvasGame.s as CanvasDefender; } }
+		public int totalBucksEarnedForRescues { get { return numVictimsRescued * canvas.bucksPerVictimRescued; } }
 
 		void Awake() {
 			s = this;
@@ -72,7 +73,6 @@ namespace Zalritor {
 			}
 			victim.gameObject.SetActive(false);
 			numVictimsRescued++;
-			totalBucksEarnedForRescues += canvas.bucksPerVictimRescued;
 			pay(canvas.bucksPerVictimRescued);
 			canvas.showInfo(victim.nickname + " rescued!", 2, Color.green);
 		}
@@ -87,7 +87,6 @@ namespace Zalritor {
 
 		// Kills pay as they happen.
 		public void incrementTotalEnemiesKIlled(int total) {
-			totalEnemiesKilled = total;
 			pay(canvas.bucksPerEnemy);
 		}
 

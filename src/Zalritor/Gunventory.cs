@@ -4,10 +4,8 @@ namespace Zalritor {
 	// A soldier's guns: one of them is in hand.
 	public class Gunventory : MonoBehaviour {
 		public mgGun[] guns;
-		[System.NonSerialized] public int curGunID;
 
 		public void changeGun(int gunID) {
-			curGunID = gunID;
 			for (int i = 0; i < guns.Length; i++) {
 				guns[i].gameObject.SetActive(i == gunID);
 			}

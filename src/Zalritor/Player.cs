@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Zalritor {
 	// A player of the round (the local client, another human or a bot): team, score, XP and the entity it plays.
 	public class Player : MonoBehaviour {
-		[System.NonSerialized] public bool isClient, isBot, isInCar, isEnemy, isTesting, canExitCar = true, savedClientXP, killedHoldingFlag, reported;
+		[System.NonSerialized] public bool isClient, isBot, isEnemy, canExitCar = true, savedClientXP, killedHoldingFlag, reported;
 		[System.NonSerialized] public int photonID, actorID, curXP, curLevel, xpEarned, rankWon, killsWon, flagsWon, goalsWon;
 		[System.NonSerialized] public double rankWonElapsedTime;
 		[System.NonSerialized] public string nickname = "", teamName = "", enemyTeamName = "";
@@ -20,6 +20,7 @@ namespace Zalritor {
 
 		public Transform tf { get { return curEntity ? curEntity.tf : transform; } }
 		public bool isAlive { get { return curEntity && curEntity.isAlive; } }
+		public bool isInCar { get { return drivingCar != null; } }
 		public int netID { get { return photonID; } }
 
 		// The entity is the one on this object or its children (the player prefab's car), else the chosen car prefab.
@@ -30,7 +31,6 @@ namespace Zalritor {
 			}
 			photonID = viewID;
 			this.actorID = actorID;
-			isTesting = testing;
 			timeOfLastActivity = Time.time;
 			netPlayer = GetComponent<mgNetPlayer>();
 			curEntity = GetComponentInChildren<PlayerEntity>();
@@ -39,8 +39,7 @@ namespace Zalritor {
 			}
 			curEntity.player = this;
 			drivingCar = curEntity as mgCar;
-			isInCar = drivingCar != null;
-			if (isInCar) {
+			if (drivingCar) {
 				drivingCar.insertPlayer(this, false);
 			}
 			soldier = GetComponentInChildren<mgSoldier>();

@@ -113,7 +113,6 @@ namespace Zalritor {
 			}
 			player = p;
 			p.curEntity = p.drivingCar = this;
-			p.isInCar = true;
 			if (carSound) {
 				carSound.enabled = true;
 			}
@@ -125,7 +124,6 @@ namespace Zalritor {
 		public void ejectPlayer(bool carIsExploding) {
 			if (player) {
 				player.drivingCar = null;
-				player.isInCar = false;
 				if (player.soldier) {
 					player.curEntity = player.soldier;
 					player.soldier.tf.position = tf.position - tf.right * 3;
