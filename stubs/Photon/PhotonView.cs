@@ -93,7 +93,6 @@ public class PhotonStream {
 	int next;
 	internal PhotonStream(bool write, object[] values) { isWriting = write; data = new List<object>(values ?? new object[0]); }
 	public bool isWriting { get; }
-	public bool isReading => !isWriting;
 	internal int Count => data.Count;
 	internal object[] ToArray() => data.ToArray();
 	public void SendNext(object obj) {

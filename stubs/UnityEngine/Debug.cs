@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Debug: log lines go to standard output; lines and rays are not drawn.
+// Stand-in for UnityEngine's Debug: log lines go to standard output; lines are not drawn.
 using System;
 
 namespace UnityEngine {
@@ -6,11 +6,9 @@ namespace UnityEngine {
 		static string Text(object m) => m == null ? "Null" : m.ToString();
 		public static void Log(object message) => Console.WriteLine(Text(message));
 		public static void Log(object message, Object context) => Log(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Console.WriteLine("Warning: " + Text(message));
 		public static void LogError(object message) => Console.WriteLine("Error: " + Text(message));
 		public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
 	}
 }

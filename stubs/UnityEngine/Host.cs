@@ -70,11 +70,8 @@ namespace UnityEngine {
 			Input.mouseMove += p - Input.mouse;
 			Input.mouse = p;
 		}
-		public static void MouseButton(int button, bool down) { if (down) Hold(KeyCode.Mouse0 + button); else Release(KeyCode.Mouse0 + button); }
 		public static void Click(float x, float y, int button = 0) { SetMouse(x, y); Press(KeyCode.Mouse0 + button); }
 		public static void Scroll(float y) => Input.scroll += new Vector2(0, y);
-		// A value for GetAxis/GetAxisRaw; null goes back to the keys.
-		public static void SetAxis(string axis, float? value) { if (value.HasValue) Input.axes[axis] = value.Value; else Input.axes.Remove(axis); }
 		public static void Type(string text) => Input.typed += text;
 
 		// ---- what the game asked of the application

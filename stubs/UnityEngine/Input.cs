@@ -38,8 +38,6 @@ namespace UnityEngine {
 		public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
 		public static bool anyKey => held.Count > 0;
-		public static bool anyKeyDown => down.Count > 0;
-		public static string inputString => typed;
 		// A locked cursor stays at the screen's centre; its moves still come as the mouse axes.
 		public static Vector3 mousePosition => Cursor.lockState == CursorLockMode.Locked ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0) : mouse;
 		public static Vector2 mouseScrollDelta => scroll;

@@ -21,11 +21,5 @@ namespace UnityEngine {
 			for (i = 8; i < 32; i++) if (names[i] == null) { names[i] = layerName; return i; }
 			return -1;
 		}
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-		public static int GetMask(params string[] layerNames) {
-			int m = 0;
-			foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
-		}
 	}
 }

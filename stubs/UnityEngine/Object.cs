@@ -37,7 +37,6 @@ namespace UnityEngine {
 
 		// Happens at the end of the frame (after t seconds of game time).
 		public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
 
 		// Active objects of loaded scenes only (not prefabs).

@@ -72,8 +72,6 @@ namespace UnityEngine {
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-
 		public Transform parent { get => parentTf; set => SetParent(value, true); }
 		public Transform root { get { var t = this; while (t.parentTf != null) t = t.parentTf; return t; } }
 		public void SetParent(Transform p) => SetParent(p, true);
@@ -96,8 +94,6 @@ namespace UnityEngine {
 			}
 			if (was != Engine.Live(go)) Engine.RefreshTree(go);
 		}
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentTf) if (t == p) return true; return false; }
 
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];

@@ -27,7 +27,6 @@ namespace UnityEngine.EventSystems {
 		void OnEnable() => systems.Add(this);
 		void OnDisable() => systems.Remove(this);
 
-		public GameObject currentSelectedGameObject => selected;
 		// The old selection gets OnDeselect, the new one OnSelect.
 		public void SetSelectedGameObject(GameObject selected) {
 			if (selecting) { Debug.LogError("SetSelectedGameObject was called while a selection was going on."); return; }

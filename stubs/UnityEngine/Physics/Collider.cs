@@ -50,7 +50,6 @@ namespace UnityEngine {
 		public float radius { get; set; } = 0.5f;
 		public float suspensionDistance { get; set; } = 0.3f;
 		[field: NonSerialized] public float motorTorque { get; set; }
-		[field: NonSerialized] public float brakeTorque { get; set; }
 		[field: NonSerialized] public float steerAngle { get; set; }
 		internal override Physics.Shape World() => Physics.Ball(transform, center, radius);
 

@@ -24,15 +24,11 @@ namespace UnityEngine {
 		// The other body's velocity minus this one's.
 		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
-		public int contactCount => contacts.Length;
 	}
 
 	// The normal points from the other collider toward this one.
 	public struct ContactPoint {
-		internal Collider self, other;
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
-		public Collider thisCollider => self;
-		public Collider otherCollider => other;
 	}
 }

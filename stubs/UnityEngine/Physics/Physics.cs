@@ -201,12 +201,12 @@ namespace UnityEngine {
 				return;
 			}
 			Vector3 rel = phase == 2 ? Vel(p.rb) - Vel(p.ra) : p.rel;
-			Send(p.a, p.ra, collisionMsg[phase], Describe(p.b, p.rb, p.a, rel, p.n, p.point, phase));
-			Send(p.b, p.rb, collisionMsg[phase], Describe(p.a, p.ra, p.b, -rel, -p.n, p.point, phase));
+			Send(p.a, p.ra, collisionMsg[phase], Describe(p.b, p.rb, rel, p.n, p.point, phase));
+			Send(p.b, p.rb, collisionMsg[phase], Describe(p.a, p.ra, -rel, -p.n, p.point, phase));
 		}
-		static Collision Describe(Collider other, Rigidbody body, Collider self, Vector3 rel, Vector3 n, Vector3 point, int phase) => new Collision {
+		static Collision Describe(Collider other, Rigidbody body, Vector3 rel, Vector3 n, Vector3 point, int phase) => new Collision {
 			col = other, body = body, relativeVelocity = rel,
-			contacts = phase == 2 ? new ContactPoint[0] : new[] { new ContactPoint { self = self, other = other, normal = n, point = point } }
+			contacts = phase == 2 ? new ContactPoint[0] : new[] { new ContactPoint { normal = n, point = point } }
 		};
 		static void Send(Collider c, Rigidbody r, string message, object arg) {
 			c.go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);

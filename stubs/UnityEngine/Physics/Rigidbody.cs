@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and its enums (ForceMode, RigidbodyConstraints, RigidbodyInterpolation, CollisionDetectionMode): velocity, mass, drag and forces, moved each fixed step.
+// Stand-in for UnityEngine's Rigidbody and its enums (ForceMode, RigidbodyConstraints, RigidbodyInterpolation): velocity, mass, drag and forces, moved each fixed step.
 using System;
 
 namespace UnityEngine {
@@ -9,7 +9,6 @@ namespace UnityEngine {
 		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
 	}
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
 
 	public class Rigidbody : Component {
 		float m = 1;
@@ -26,7 +25,6 @@ namespace UnityEngine {
 		public Vector3 centerOfMass { get; set; } // local; the body turns about it
 		public RigidbodyConstraints constraints { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 

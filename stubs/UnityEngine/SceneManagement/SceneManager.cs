@@ -15,8 +15,6 @@ namespace UnityEngine.SceneManagement {
 		internal SceneInfo info;
 		public string name => info?.name;
 		public int buildIndex => info?.buildIndex ?? -1;
-		public bool isLoaded => info != null && info.loaded;
-		public bool IsValid() => info != null;
 		public static bool operator ==(Scene a, Scene b) => a.info == b.info;
 		public static bool operator !=(Scene a, Scene b) => a.info != b.info;
 		public override bool Equals(object o) => o is Scene s && s.info == info;
@@ -88,7 +86,6 @@ namespace UnityEngine.SceneManagement {
 				foreach (var s in loaded) s.loaded = false;
 				loaded.Clear();
 				active = info;
-				Time.levelD = Time.timeD;
 			}
 			loaded.Add(info);
 			var outer = building;
