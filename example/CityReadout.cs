@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using Zalritor;
+using static Example.Scenes;
 
 namespace Example {
 	// The City scene's readout: each frame it writes what the props and people do into its Texts, so `show` prints it.
@@ -13,8 +14,6 @@ namespace Example {
 		readonly HashSet<HealthPickup> sodas = new HashSet<HealthPickup>();
 		readonly Dictionary<Pedestrian, Vector3> last = new Dictionary<Pedestrian, Vector3>();
 		float walked;
-
-		static string V(Vector3 v) => "(" + v.x.ToString("0.#") + ", " + v.y.ToString("0.#") + ", " + v.z.ToString("0.#") + ")";
 
 		void Start() {
 			LeftDoor left = FindObjectOfType<LeftDoor>();

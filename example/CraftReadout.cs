@@ -4,6 +4,7 @@ using Renvofen;
 using UnityEngine;
 using UnityEngine.UI;
 using Zalritor;
+using static Example.Scenes;
 
 namespace Example {
 	// The Craft scene's readout: each frame it writes what the block world holds into its Texts, so `show` prints it: where the
@@ -12,8 +13,6 @@ namespace Example {
 		public Text aim, blocks, terrain, car;
 
 		static string L(IEnumerable<string> items) => items.Any() ? string.Join(", ", items) : "none";
-		static string V(Vector3 v) => "(" + v.x.ToString("0.#") + ", " + v.y.ToString("0.#") + ", " + v.z.ToString("0.#") + ")";
-
 		void LateUpdate() {
 			UniCraft uc = UniCraft.s;
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);

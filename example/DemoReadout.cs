@@ -12,7 +12,7 @@ namespace Example {
 		public InputField nickname;
 		AudioClip beep;
 
-		static string V(Vector3 v) => "(" + v.x.ToString("0.##") + ", " + v.y.ToString("0.##") + ", " + v.z.ToString("0.##") + ")";
+		static string V(Vector3 v) => Scenes.V(v, "0.##");
 
 		void Start() {
 			beep = AudioClip.Create("beep", 44100, 1, 44100, false);

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Zalritor;
+using static Example.Scenes;
 
 namespace Example {
 	// The vehicle maps' readout: each frame it writes into its Texts what the client drives (position, speed, health,
@@ -9,8 +10,6 @@ namespace Example {
 	// fight (kills, XP earned, every player's health), so `show` prints it.
 	public class VehicleReadout : MonoBehaviour {
 		public Text vehicle, fight;
-
-		static string V(Vector3 v) => "(" + v.x.ToString("0.#") + ", " + v.y.ToString("0.#") + ", " + v.z.ToString("0.#") + ")";
 		static string Health(Player p) => p.nickname + " " + (p.curEntity ? p.curEntity.health.ToString("0") : "-") + " hp " + p.killsWon + " kills";
 
 		void Update() {

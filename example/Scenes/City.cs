@@ -13,20 +13,6 @@ namespace Example {
 			Host.RegisterScene("City", () => Map("City", PlayMode.Arena, ArenaMode.TeamDeathMatch, false, typeof(GameManager), City));
 		}
 
-		static AudioClip Clip(string name, float secs = 2) {
-			return AudioClip.Create(name, (int)(44100 * secs), 1, 44100, false);
-		}
-
-		// A solid box under a parent, at a local position.
-		static GameObject Box(string name, Transform parent, Vector3 pos, Vector3 size) {
-			GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
-			go.name = name;
-			go.transform.SetParent(parent, false);
-			go.transform.localPosition = pos;
-			go.transform.localScale = size;
-			return go;
-		}
-
 		static void City() {
 			// The streets reach past where pedestrians wander: 200 from the centre, and up to 100 further.
 			Box("Streets", null, new Vector3(0, -0.5f, 0), new Vector3(700, 1, 700));

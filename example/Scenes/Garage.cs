@@ -25,7 +25,7 @@ namespace Example {
 			Obj("EventSystem").AddComponent<EventSystem>();
 			Obj("PlayerActionTracking").AddComponent<PlayerActionTracking>();
 			MTAvatar driver = Obj("Driver").AddComponent<MTAvatar>();
-			driver.allFabs = Host.GetPrefab("AvatarParts") ?? Host.Prefab("AvatarParts", AvatarParts);
+			driver.allFabs = Prefab("AvatarParts", AvatarParts);
 
 			Transform garage = Obj("Garage", Obj("Canvas").AddComponent<Canvas>().transform).transform;
 			GarageUI ui = garage.gameObject.AddComponent<GarageUI>();

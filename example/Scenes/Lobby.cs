@@ -27,10 +27,7 @@ namespace Example {
 			Obj("RewardAd").AddComponent<RewardAd>();
 			Obj("CrazyLobbyAd").AddComponent<CrazyLobbyAd>();
 			// The sponsor's 3D logo button, in the middle of the view (mouse 960 540).
-			GameObject sponsor = GameObject.CreatePrimitive(PrimitiveType.Cube);
-			sponsor.name = "SponsorLink";
-			sponsor.transform.position = new Vector3(0, 1, 0);
-			sponsor.AddComponent(typeof(Game).Assembly.GetType("Zalritor.BtnSponsorLink")); // an internal class
+			Box("SponsorLink", null, new Vector3(0, 1, 0), Vector3.one).AddComponent(typeof(Game).Assembly.GetType("Zalritor.BtnSponsorLink")); // an internal class
 			Transform canvas = Obj("Canvas").AddComponent<Canvas>().transform;
 			LobbyPanels(canvas);
 			LoginPanel(canvas);
@@ -99,10 +96,10 @@ namespace Example {
 			ui.panel_RoomListing = Obj("PanelRooms", lobby);
 			ui.roomBtnsParentTF = Obj("Rooms", ui.panel_RoomListing.transform).transform;
 			ui.playersRoomsTxt = Txt("PlayersRooms", ui.panel_RoomListing.transform);
-			ui.roomBtnPrefab = Host.GetPrefab("RoomBtn") ?? Host.Prefab("RoomBtn", b => Row(b, true, "Text_Room", "Text_Players", "Text_Map", "Text_Mode"));
+			ui.roomBtnPrefab = Prefab("RoomBtn", b => Row(b, true, "Text_Room", "Text_Players", "Text_Map", "Text_Mode"));
 			ui.panel_leaders = Obj("PanelLeaders", lobby);
 			ui.leaderBtnsParentTF = Obj("LeaderRows", ui.panel_leaders.transform).transform;
-			ui.leaderBtnPrefab = Host.GetPrefab("LeaderBtn") ?? Host.Prefab("LeaderBtn", b => {
+			ui.leaderBtnPrefab = Prefab("LeaderBtn", b => {
 				Row(b, false, "Text_Rank", "Text_Name", "Text_XP", "Text_Level");
 				Obj("Image_Flag", b.transform).AddComponent<Image>();
 			});
@@ -160,7 +157,7 @@ namespace Example {
 			chat.scrollRect = chat.chatPanel.AddComponent<ScrollRect>();
 			chat.msgBtnContainer = Obj("ChatLines", chat.chatPanel.transform);
 			chat.inputField = Field("ChatField", chat.chatPanel.transform);
-			chat.msgBtnPrefab = Host.GetPrefab("MsgBtn") ?? Host.Prefab("MsgBtn", m => {
+			chat.msgBtnPrefab = Prefab("MsgBtn", m => {
 				Txt("Msg", m.transform);
 				MsgBtn msg = m.AddComponent<MsgBtn>();
 				msg.btnDelete = Btn("Delete", m.transform);

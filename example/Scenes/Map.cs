@@ -59,10 +59,7 @@ namespace Example {
 			}
 			Obj("EventSystem").AddComponent<EventSystem>();
 
-			GameObject ground = GameObject.CreatePrimitive(PrimitiveType.Cube);
-			ground.name = "Ground";
-			ground.transform.position = new Vector3(0, -0.5f, 0);
-			ground.transform.localScale = new Vector3(400, 1, 400);
+			Box("Ground", null, new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
 			Obj("FlagManager").AddComponent<FlagManager>();
 			if (arenaMode == ArenaMode.CaptureTheFlag) {
 				Transform spawns = Obj("FlagSpawns").transform;

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Zalritor;
@@ -22,20 +23,9 @@ namespace Example {
 		}
 
 		// The cars of settings.carPrefabs (car 0 is the garage's default; without a garage blue drives car 1 and red
-		// car 2): a body, the camera arm, and the wheels, sounds, NetCar and gun turret of CarParts.
+		// car 2), each built by CarParts.
 		public static GameObject[] CarPrefabs() {
-			string[] names = { "Car", "Buggy", "Truck" };
-			GameObject[] cars = new GameObject[names.Length];
-			for (int i = 0; i < names.Length; i++) {
-				cars[i] = Prefab(names[i], car => {
-					car.AddComponent<Rigidbody>();
-					car.AddComponent<BoxCollider>();
-					car.AddComponent<mgCar>();
-					car.AddComponent<CarCam>();
-					CarParts(car, BulletPrefab());
-				});
-			}
-			return cars;
+			return new[] { "Car", "Buggy", "Truck" }.Select(n => Prefab(n, car => CarParts(car, BulletPrefab()))).ToArray();
 		}
 
 		// The floating damage number (settings.dmgTxtPrefab).

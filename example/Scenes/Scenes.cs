@@ -29,6 +29,16 @@ namespace Example {
 			return go;
 		}
 
+		// A solid box under a parent, at a local position.
+		static GameObject Box(string name, Transform parent, Vector3 pos, Vector3 size) {
+			GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			go.name = name;
+			go.transform.SetParent(parent, false);
+			go.transform.localPosition = pos;
+			go.transform.localScale = size;
+			return go;
+		}
+
 		// A trigger box of that size on an object.
 		public static BoxCollider TriggerBox(GameObject go, Vector3 size) {
 			BoxCollider box = go.AddComponent<BoxCollider>();
@@ -36,6 +46,9 @@ namespace Example {
 			box.size = size;
 			return box;
 		}
+
+		// A point as the readouts show it.
+		public static string V(Vector3 v, string f = "0.#") => "(" + v.x.ToString(f) + ", " + v.y.ToString(f) + ", " + v.z.ToString(f) + ")";
 
 		// A main camera, as every scene has one.
 		public static Camera MainCamera(Vector3 pos) {

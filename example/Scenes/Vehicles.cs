@@ -12,15 +12,17 @@ namespace Example {
 			Host.RegisterScene("Carrier", () => Map("Carrier", PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager), CarrierObjects));
 		}
 
-		static AudioClip Clip(string name) => AudioClip.Create(name, 22050, 1, 44100, false);
+		static AudioClip Clip(string name, float secs = 0.5f) => AudioClip.Create(name, (int)(44100 * secs), 1, 44100, false);
 
-		// A car's parts: four wheels (WheelCollider, RayWheel), the offroad controller and its centre of mass, the engine
-		// sounds, NetCar, the "NetSphere" trigger that lakes and carriers see, and a turret whose gun fires projectile.
-		public static void CarParts(GameObject car, GameObject projectile) {
+		// A car: its body (Rigidbody, box, mgCar and the camera arm), four wheels (WheelCollider, RayWheel), the offroad
+		// controller and its centre of mass, the engine sounds, NetCar, the "NetSphere" trigger that lakes and carriers see,
+		// and a turret whose gun fires projectile.
+		static mgCar CarParts(GameObject car, GameObject projectile) {
 			car.tag = "Player";
-			car.GetComponent<Rigidbody>().mass = 1000;
-			car.GetComponent<BoxCollider>().size = new Vector3(2, 1, 4);
-			mgCar mg = car.GetComponent<mgCar>();
+			car.AddComponent<Rigidbody>().mass = 1000;
+			car.AddComponent<BoxCollider>().size = new Vector3(2, 1, 4);
+			mgCar mg = car.AddComponent<mgCar>();
+			car.AddComponent<CarCam>();
 			mg.steerCoef = 0.3f;
 			mg.startTurboCost = 5;
 			mg.turboJuiceBurnRate = 20;
@@ -54,6 +56,7 @@ namespace Example {
 			gun.AddComponent<mgGun>().firePoint = tip;
 			gun.AddComponent<GunTurret>();
 			gun.AddComponent<WeaponLauncher>().projectilePrefab = projectile;
+			return mg;
 		}
 
 		// A shot: tag "Bullet" (a lake splashes it) or "projectile" (a rocket, which the heart counts).
@@ -70,31 +73,19 @@ namespace Example {
 				pr.holePrefab = Prefab("BulletHole", h => h.AddComponent<BulletHole>());
 			});
 		}
-		public static GameObject BulletPrefab() => ProjectilePrefab("Bullet", "Bullet", 10, 100);
+		static GameObject BulletPrefab() => ProjectilePrefab("Bullet", "Bullet", 10, 100);
 		static GameObject RocketPrefab() => ProjectilePrefab("Rocket", "projectile", 40, 80);
 
 		// The car CarManager puts on its spawns.
-		static GameObject PickupPrefab() {
-			return Prefab("Pickup", car => {
-				car.AddComponent<Rigidbody>();
-				car.AddComponent<BoxCollider>();
-				car.AddComponent<mgCar>();
-				car.AddComponent<CarCam>();
-				CarParts(car, BulletPrefab());
-			});
-		}
+		static GameObject PickupPrefab() => Prefab("Pickup", car => CarParts(car, BulletPrefab()));
 
 		// The Carrier map's network player: the jet itself (PhotonView, mgNetPlayer with its Player), which GameManager
 		// launches from its team's carrier, with its landing gear, engine glow and contrail; it fires rockets.
 		static GameObject JetPlayerPrefab() {
 			return Prefab("JetPlayer", jet => {
-				jet.AddComponent<Rigidbody>();
-				jet.AddComponent<BoxCollider>();
-				mgCar mg = jet.AddComponent<mgCar>();
+				mgCar mg = CarParts(jet, RocketPrefab());
 				mg.pentityType = PentityType.Jet;
 				mg.airTurboCoef = 3;
-				jet.AddComponent<CarCam>();
-				CarParts(jet, RocketPrefab());
 				jet.AddComponent<PhotonView>();
 				jet.AddComponent<mgNetPlayer>();
 				Obj("Gear", jet.transform, new Vector3(0, -0.5f, 0)).AddComponent<Animator>().gameObject.AddComponent<LandingGear>();
