@@ -8,10 +8,8 @@ namespace Tests {
 	public class StartTests : GameTest {
 		[Fact]
 		public void LobbyReachesBackendAndPhoton() {
-			Host.LoadScene("Lobby");
-			Assert.True(Host.RunUntil(() => PhotonNetwork.connected, 300));
-			Host.Run(2);
-			Assert.Contains(backend.Requests, r => r.File == "getPhotonAppIDregion");
+			Lobby();
+			Assert.NotEmpty(Posted("getPhotonAppIDregion"));
 			Assert.Equal(backend.AppID, PhotonNetwork.PhotonServerSettings.AppID);
 			Assert.Equal(CloudRegionCode.eu, PhotonNetwork.PhotonServerSettings.PreferredRegion);
 			Assert.True(LoginPanel.s.panelLogin.activeInHierarchy);
