@@ -271,6 +271,7 @@ namespace Tests {
 		public void SpeedHackAndAnalysisAreReported() {
 			Join("Arena");
 			Player bob = Remote("Bob");
+			Host.Step(); // Bob's HackOff starts: the report below may be posted before a frame has run
 			SpeedHackDetector.Callback();
 			// HackOff times speed by the wall clock, which frames here outrun: a "Speeding" report may come too.
 			Assert.True(Host.RunUntil(() => Posted("reportPlayer").Any(r => r.Get("type") == "SpeedHack"), 120));
