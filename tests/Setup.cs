@@ -6,7 +6,6 @@ using System.Reflection;
 using Backend;
 using Example;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 using Zalritor;

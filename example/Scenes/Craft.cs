@@ -1,7 +1,6 @@
 using System.Linq;
 using Renvofen;
 using UnityEngine;
-using UnityEngine.UI;
 using Zalritor;
 
 namespace Example {

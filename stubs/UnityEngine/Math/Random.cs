@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine's Random: a seedable xorshift generator (fixed seed at start, so runs repeat).
-using System;
-
 namespace UnityEngine {
 	public static class Random {
 		static uint s0, s1, s2, s3;

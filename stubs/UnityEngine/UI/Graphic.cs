@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.UI's Graphic, Text and Image: they hold what they would show.
-using System;
-
 namespace UnityEngine.UI {
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : MonoBehaviour {
