@@ -9,7 +9,7 @@ namespace Example {
 	// CityReadout shows what they do.
 	public static partial class Scenes {
 		static void RegisterCity() {
-			Host.RegisterScene("City", () => Map("City", PlayMode.Arena, ArenaMode.TeamDeathMatch, false, typeof(GameManager), City));
+			Host.RegisterScene("City", () => Map(PlayMode.Arena, ArenaMode.TeamDeathMatch, false, typeof(GameManager), City));
 		}
 
 		static void City() {

@@ -11,7 +11,7 @@ namespace Example {
 	// car drives on; CraftReadout shows the block world.
 	public static partial class Scenes {
 		static void RegisterCraft() {
-			Host.RegisterScene("Craft", () => Map("Craft", PlayMode.Arena, ArenaMode.TeamDeathMatch, false, typeof(GameManager), Craft));
+			Host.RegisterScene("Craft", () => Map(PlayMode.Arena, ArenaMode.TeamDeathMatch, false, typeof(GameManager), Craft));
 		}
 
 		static void Craft() {

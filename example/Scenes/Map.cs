@@ -11,7 +11,7 @@ namespace Example {
 	// A map variant is a small file that calls Map() with its own parameters and adds its objects.
 	public static partial class Scenes {
 		static void RegisterMaps() {
-			Host.RegisterScene("Arena", () => Map("Arena", PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager), ArenaVehicles));
+			Host.RegisterScene("Arena", () => Map(PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager), ArenaVehicles));
 			RegisterCarrier();
 		}
 
@@ -28,7 +28,7 @@ namespace Example {
 
 		// A map scene: isSoccar is the global settings.isSoccarGame, set here for this map; manager is GameManager or
 		// one of its subclasses (GameManagerRace). addObjects adds the variant's own objects.
-		public static void Map(string scene, PlayMode playMode, ArenaMode arenaMode, bool isSoccar, Type manager, Action addObjects = null) {
+		public static void Map(PlayMode playMode, ArenaMode arenaMode, bool isSoccar, Type manager, Action addObjects) {
 			GameData data = GameDataObj();
 			(GameData.s ? GameData.s : data).settings.isSoccarGame = isSoccar;
 			Camera cam = MainCamera(new Vector3(0, 20, -40));
@@ -81,7 +81,7 @@ namespace Example {
 			Results(canvas);
 			PauseMenu(canvas);
 			GameChat(canvas);
-			addObjects?.Invoke();
+			addObjects();
 		}
 
 		// "BaseTeam-red"/"-blue": the Base with its spawn point, the fireworks of a win and the team's flag.

@@ -6,9 +6,9 @@ namespace Example {
 	// Soccar (soccer: the ball, two goals), Race (the finish line), Defend (victims' homes, the escape zone and its HUD).
 	public static partial class Scenes {
 		static void RegisterModes() {
-			Host.RegisterScene("Soccar", () => Map("Soccar", PlayMode.Arena, ArenaMode.TeamDeathMatch, true, typeof(GameManager), SoccarObjects));
-			Host.RegisterScene("Race", () => Map("Race", PlayMode.Race, ArenaMode.TeamDeathMatch, false, typeof(GameManagerRace), RaceObjects));
-			Host.RegisterScene("Defend", () => Map("Defend", PlayMode.Defend, ArenaMode.TeamDeathMatch, false, typeof(GameManager), DefendObjects));
+			Host.RegisterScene("Soccar", () => Map(PlayMode.Arena, ArenaMode.TeamDeathMatch, true, typeof(GameManager), SoccarObjects));
+			Host.RegisterScene("Race", () => Map(PlayMode.Race, ArenaMode.TeamDeathMatch, false, typeof(GameManagerRace), RaceObjects));
+			Host.RegisterScene("Defend", () => Map(PlayMode.Defend, ArenaMode.TeamDeathMatch, false, typeof(GameManager), DefendObjects));
 		}
 
 		static BotManager Bots(int count, float speed) {

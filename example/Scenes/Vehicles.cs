@@ -8,7 +8,7 @@ namespace Example {
 	// team's aircraft carrier, with a heart target, a deck cannon and bots to fight.
 	public static partial class Scenes {
 		static void RegisterCarrier() {
-			Host.RegisterScene("Carrier", () => Map("Carrier", PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager), CarrierObjects));
+			Host.RegisterScene("Carrier", () => Map(PlayMode.Arena, ArenaMode.CaptureTheFlag, false, typeof(GameManager), CarrierObjects));
 		}
 
 		static AudioClip Clip(string name, float secs = 0.5f) => AudioClip.Create(name, (int)(44100 * secs), 1, 44100, false);
