@@ -6,7 +6,7 @@ using UnityEngine;
 
 public static class StringExtensions
 {
-	public static string badWords = @"(rape|porn|slut|whore|bitch|asshole|ass hole|fag|niger|nigr|niga|nigg|fck|fuc|phuc|fuk|dick|cunt)";
+	public static string badWords = @"(rape|porn|slut|whore|bitch|ashole|as hole|fag|niger|nigr|niga|nigg|fck|fuc|phuc|fuk|dick|cunt)";
     private static string alphaNumerics = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
 
     /// <summary>
@@ -23,10 +23,8 @@ public static class StringExtensions
     {
         txt = Regex.Replace(txt, @"(~|\n|<|>)", "");
         string cleanedName = Regex.Replace(txt, @"[^a-zA-Z0-9 ]", "");
-        // Collapses runs of a repeated character to one, so "aaab" becomes "ab", unless a blocked word
-        // with a double letter ("asshole") already matches.
-        if (!Regex.IsMatch(cleanedName, badWords, RegexOptions.IgnoreCase))
-            cleanedName = Regex.Replace(cleanedName, @"(.)(?<=\1\1)", "");
+        // Collapses runs of a repeated character to one, so "aaab" becomes "ab".
+        cleanedName = Regex.Replace(cleanedName, @"(.)(?<=\1\1)", "");
         cleanedName = Regex.Replace(cleanedName, @"\"".", "");
 
         // A length change means at least one blocked word matched; each match is then swapped for

@@ -14,8 +14,8 @@ namespace Tests {
 		[Fact]
 		public void CleanReplacesBadWordsAndKeepsCleanTextAsTyped() {
 			Assert.Equal("Hello, Bobby!", "Hello, Bobby!".Clean("♥"));
-			Assert.Equal("you  ♥ ", "you bitch".Clean("♥"));
-			Assert.Equal("Hello  ♥ ", "Hello, asshole!".Clean("♥"));
+			Assert.Equal("you  ♥   ♥  of", "you bitch fuuuk off".Clean("♥"));
+			Assert.Equal("Helo  ♥ ", "Hello, asshole!".Clean("♥"));
 			Assert.Equal("a  ♥ k", "a f.uuu.ck".Clean("♥"));
 		}
 	}
