@@ -96,20 +96,20 @@ namespace Tests {
 			Join("Arena", roundSecs: 5);
 			Player bob = Remote("Bob", "blue", 2500);
 			From(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
-			Assert.Equal(1038, Game.s.client.curXP);
-			Assert.Equal("+38xp", CanvasGame.s.tXPmsg.text);
+			Assert.Equal(1025, Game.s.client.curXP);
+			Assert.Equal("+25xp", CanvasGame.s.tXPmsg.text);
 			Assert.True(Host.RunUntil(() => Posted("playerUpdate").Length > 0, 400));
 			Host.Run(10);
 			Request save = Posted("playerUpdate")[0];
-			Assert.Equal(("ann", "Ann", "1076"), (save.Get("login"), save.Get("nickname"), save.Get("xp")));
+			Assert.Equal(("ann", "Ann", "1050"), (save.Get("login"), save.Get("nickname"), save.Get("xp")));
 			Assert.Equal(8, save.Get("hash").Length);
-			Assert.Equal(1076, backend.Accounts.Single(a => a.Login == "ann").XP);
+			Assert.Equal(1050, backend.Accounts.Single(a => a.Login == "ann").XP);
 			GameData.s.settings.totalTimePerRound = 300;
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Battle, 700));
 			From(bob, "RPCnewKill", Game.s.client.photonID, bob.photonID);
 			GameManager.s.LeaveRoom();
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));
-			Assert.Equal(1114, backend.Accounts.Single(a => a.Login == "ann").XP);
+			Assert.Equal(1075, backend.Accounts.Single(a => a.Login == "ann").XP);
 		}
 
 		// A guest's XP is not sent; a second save in the same round is refused; without a gain nothing is sent.

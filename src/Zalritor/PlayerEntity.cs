@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -72,12 +71,12 @@ namespace Zalritor {
 			}
 		}
 
-		// XP for killing this entity: more for a higher level or more upgrades, double for a flag carrier, none for a teammate.
+		// XP for killing this entity: the settings' XP for a kill, double for a flag carrier, none for a teammate.
 		public int getXPEarnedForKill(PlayerEntity killer) {
 			if (killer.player.teamName == player.teamName) {
 				return 0;
 			}
-			float xp = GameData.s.settings.xpEarnedForKill * (1 + player.curLevel * 0.1f + upgrades.Sum() * 0.05f) * GameData.s.settings.earnXPcoef;
+			float xp = GameData.s.settings.xpEarnedForKill * GameData.s.settings.earnXPcoef;
 			if (player.killedHoldingFlag) {
 				xp *= Game.xpEarnedForKillingFlagHolderCoef;
 			}
