@@ -376,7 +376,7 @@ namespace Tests {
 		}
 
 		// A kick from another player takes the player back to the lobby; so does a lost connection, whose cause is
-		// logged there.
+		// logged there once.
 		[Fact]
 		public void KickAndLostConnectionGoBackToTheLobby() {
 			Join("Arena");
@@ -390,7 +390,8 @@ namespace Tests {
 			PhotonHost.LoseConnection(DisconnectCause.DisconnectByServer);
 			Assert.True(Host.RunUntil(() => Scene == "Lobby", 120));
 			Assert.True(Host.RunUntil(() => Posted("log").Any(), 300));
-			Assert.Equal("ConnectionFail: DisconnectByServer", Posted("log")[0].Get("cause"));
+			Host.Run(90);
+			Assert.Equal("ConnectionFail: DisconnectByServer", Posted("log").Single().Get("cause"));
 		}
 	}
 }

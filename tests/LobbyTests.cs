@@ -99,16 +99,6 @@ namespace Tests {
 			Assert.Equal(2, Posted("playerLogin").Length);
 		}
 
-		// A connection lost in a map (GameManager sets the cause) is logged from the lobby.
-		[Fact]
-		public void LostConnectionIsLogged() {
-			phpLogin.disconnectCause = "ConnectionFail: timeout";
-			Lobby();
-			Host.Run(10);
-			Assert.Equal("ConnectionFail: timeout", Posted("log").Single().Get("cause"));
-			Assert.Equal("", phpLogin.disconnectCause);
-		}
-
 		// ---- player info
 
 		[Fact]
