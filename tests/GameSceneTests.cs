@@ -256,8 +256,12 @@ namespace Tests {
 		public void SpeedingPlayerIsReported() {
 			Join("Arena");
 			Player bob = Remote("Bob");
-			for (int i = 1; i <= 24 && !Posted("reportPlayer").Any(r => r.Get("reportLogin") == "bob"); i++) {
-				PhotonHost.Deliver(bob.netPlayer.photonView, new Vector3(0, 1, 200 * i), Quaternion.identity, Vector3.zero, Vector3.zero, Vector3.zero, 1f, 1f, 0f, false);
+			// HackOff divides by the wall clock: Bob's step each half second grows (by less than the 400 m that it takes
+			// for a portal jump, the first two steps too) until he is reported, however long the frames take.
+			float z = 0;
+			for (int i = 0; i < 60 && !Posted("reportPlayer").Any(r => r.Get("reportLogin") == "bob"); i++) {
+				z += 50 + 250 * i;
+				PhotonHost.Deliver(bob.netPlayer.photonView, new Vector3(0, 1, z), Quaternion.identity, Vector3.zero, Vector3.zero, Vector3.zero, 1f, 1f, 0f, false);
 				Host.Run(30);
 			}
 			Request report = Posted("reportPlayer").Single(r => r.Get("reportLogin") == "bob");
