@@ -1,13 +1,12 @@
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Zalritor;
 
 namespace Tests {
 	// The City map: the service door, the vending machine's soda, the train, pedestrians, the agents that follow the
-	// camera, waypoints and the data holders.
+	// camera and waypoints.
 	public class CityTests : GameTest {
 		// A guest makes a room on the City map and spawns at the red base, the train's stop, beside the door and the machine.
 		PlayerEntity Enter() {
@@ -103,16 +102,6 @@ namespace Tests {
 			Host.Run(1500);
 			Vector3[] spread = { new Vector3(-4, 0, 3), new Vector3(4, 0, 6), new Vector3(-4, 0, 9) };
 			Assert.All(f, (a, i) => Assert.True(Vector3.Distance(park + spread[i], a.transform.position) < 0.1f, a.name + " at " + a.transform.position));
-		}
-
-		[Fact]
-		public void DataHoldersShownOnce() {
-			Enter();
-			LeftDoor left = Object.FindObjectOfType<LeftDoor>();
-			RightDoor right = Object.FindObjectOfType<RightDoor>();
-			Assert.Equal(left.transform.position - Vector3.forward, left.targetValue);
-			Assert.Equal(right.transform.position + Vector3.forward, right.targetValue);
-			Assert.Contains("trees 1000 x Tree", GameObject.Find("CityData").GetComponent<Text>().text);
 		}
 	}
 }

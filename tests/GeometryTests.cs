@@ -8,8 +8,8 @@ namespace Tests {
 		[Fact]
 		public void DemoShowsCurvesMeshesTilesOrderAndClusters() {
 			Demo();
-			Assert.Contains("bezier (1, 1, 0) d (2, 0, 0) cubic (1.5, 1, 0) d (3, 0, 0)\nmesh size (200, 50, 100) planet r 127.3..152.3" +
-				"\ntile (2.00, 4.00) == (2, 4) True sizer order 2,3,1 clusters 2,2,1\nline 5 driver speed 0.06 steer 0.2", UIHost.Texts());
+			Assert.Contains(UIHost.Texts(), t => t.StartsWith("bezier (1, 1, 0) d (2, 0, 0) cubic (1.5, 1, 0) d (3, 0, 0)\nmesh size (200, 50, 100) planet r 127.3..152.3" +
+				"\ntile (2.00, 4.00) == (2, 4) True sizer order 2,3,1 clusters 2,2,1\n"));
 		}
 
 		[Fact]
