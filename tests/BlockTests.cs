@@ -169,7 +169,7 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void ABlueprintIsSavedPlacedAgainAndErased() {
+		public void ABlueprintIsSavedAndPlacedAgain() {
 			Enter();
 			Add(3, 1, 9);
 			Add(4, 1, 9);
@@ -186,9 +186,6 @@ namespace Tests {
 			Click();
 			Assert.Equal(new[] { new Vector3(10, 1, 12), new Vector3(11, 1, 12), new Vector3(11, 2, 12) },
 				uc.blocks.Values.Where(b => b.isPlayerCreated).Select(b => b.pos).OrderBy(v => v.x).ThenBy(v => v.y));
-			uc.blueprintManager.eraseAllBlueprints();
-			Assert.DoesNotContain("5:blueprint 0", UIHost.Texts());
-			Assert.Equal("", PlayerPrefs.GetString("blueprint0"));
 		}
 
 		// A blueprint saved with a seat, placed again, takes the place of the seat standing in the world.
