@@ -114,7 +114,7 @@ namespace Tests {
 		[Fact]
 		public void PlayerInfoAndNicknameEdit() {
 			backend.AddAccount("max", "maxpass", "Max", 9000);
-			backend.AddAccount("ann", "annpass", "Ann", 3000);
+			backend.AddAccount("ann", "annpass", "Ann", 3000).LastLogin = DateTime.UtcNow.AddHours(-5);
 			Lobby();
 			LogIn("ann", "annpass");
 			foreach (string t in new[] { "Level: 5", "XP: 3,000", "Need: 600", "Rank: 2" }) {
@@ -130,6 +130,15 @@ namespace Tests {
 			Assert.Equal("Annie", PlayerPrefs.GetString("nickname"));
 			Assert.True(Shown("Annie"));
 			Assert.False(SplashUI.s.inputField_NewNickname.activeSelf);
+
+			// The XP save (here the daily offer's) keeps the new nickname for the next login.
+			UIHost.Click("EarnXP");
+			UIHost.Click("WatchAd");
+			Host.Run(10);
+			UIHost.Click("Back");
+			Host.Run(5);
+			LogIn("ann", "annpass");
+			Assert.Equal("Annie", phpLogin.formNickname);
 		}
 
 		// ---- lobby tabs

@@ -152,6 +152,7 @@ namespace Backend
 					if (a == null) return "noAccount";
 					if (!int.TryParse(q.Get("xp"), out int xp)) return "badData";
 					a.XP = xp;
+					a.Nickname = q.Get("nickname") ?? a.Nickname;
 					return "success";
 				}
 				case "getRank":
