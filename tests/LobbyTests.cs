@@ -193,6 +193,15 @@ namespace Tests {
 			GameData.Choices c = GameData.s.choices;
 			Assert.Equal(("Soccar", true, 5), (c.chosenMap.name, c.isHost, c.chosenRoomMaxLevel));
 			Assert.StartsWith("Room ", c.chosenRoomName);
+
+			// A cap under the player's level gives the capped level's bucks in the garage.
+			UIHost.Click("ExitToLobby");
+			Assert.True(Host.RunUntil(() => UIHost.Click("RoomBtn(Clone)"), 300));
+			UIHost.Type("MaxLevel", "3");
+			Host.Step();
+			UIHost.Click("Map_Arena");
+			Host.Run(3);
+			Assert.Contains("$2,200", UIHost.Texts());
 		}
 
 		// Leaders come ranked by XP with their level.

@@ -484,6 +484,7 @@ namespace Zalritor
 				newRoomName = "Room " + Random.Range(1000, 9999);
 			chosenRoomName = newRoomName;
 			roomIsHost = true;
+			phpLogin.updateXPstats();
 			if ( GameData.s.settings.hasGarage )
 				loadScene( "Garage" ); else
 				loadChosenMap();
