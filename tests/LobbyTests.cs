@@ -276,11 +276,12 @@ namespace Tests {
 
 		// ---- ads and sponsor
 
-		// The offer comes 4 h after the last login; a failed ad adds no XP.
+		// The offer comes 4 h after the last login and ends with that login; a failed ad adds no XP.
 		[Fact]
 		public void DailyXPOfferThroughRewardedAd() {
 			backend.AddAccount("bob", "bobpass", "Bob").LastLogin = DateTime.UtcNow.AddHours(-3);
 			backend.AddAccount("ann", "annpass", "Ann", 3000).LastLogin = DateTime.UtcNow.AddHours(-5);
+			backend.AddAccount("cat", "catpass", "Cat").LastLogin = DateTime.UtcNow.AddHours(-5);
 			Lobby();
 			LogIn("bob", "bobpass");
 			Assert.False(GameObject.Find("EarnXP"));
@@ -301,6 +302,15 @@ namespace Tests {
 			Assert.Equal(8375, backend.Accounts.Single(a => a.Login == "ann").XP);
 			Assert.True(Shown("XP: 8,375"));
 			Assert.False(Shown("EARN 5,375 XP"));
+
+			UIHost.Click("Back");
+			Host.Run(5);
+			LogIn("cat", "catpass");
+			Assert.True(Shown("EARN 5,000 XP"));
+			UIHost.Click("Back");
+			Host.Run(5);
+			Register("dan", "danpass", "Dan");
+			Assert.False(GameObject.Find("EarnXP"));
 		}
 
 		// The midgame ad comes on a lobby load after 90 s of play, not at the start (its skip right after the garage:

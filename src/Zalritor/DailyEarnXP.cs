@@ -30,6 +30,10 @@ namespace Zalritor{
             }
 
             confirmBtn.onClick.AddListener(RewardAd.s.startRewardAd);
+            phpLogin.OnLoggedOut.AddListener(() => {
+                loginIsQualified = false;
+                if (openBtn != null) openBtn.gameObject.SetActive(false);
+            });
 
             if (phpLogin.logged && loginIsQualified) {
                 qualifyLogin();

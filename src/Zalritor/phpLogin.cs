@@ -696,6 +696,7 @@ namespace Zalritor
 						PlayerPrefs.SetString("savedLogin", formLogin);
 						PlayerPrefs.SetString("nickname", formNickname.Trim());
 						curXP = 0;
+						playerLoginData = new PlayerLoginData(); // a new account: no last login
 						if (formLogin != null && formLogin.Length > 0)
 						{
 							PhotonNetwork.playerName = formLogin;
