@@ -9,8 +9,10 @@ namespace Example {
 	// The start: the engine's part. It starts the backend stand-in, registers the scenes, loads "Lobby" (or the
 	// scene named as the first argument) and runs frames, reading typed commands from standard input.
 	public static class Program {
+		static BackendServer server; // for the "version" command
+
 		public static int Main(string[] args) {
-			using BackendServer backend = BackendServer.Start();
+			using BackendServer backend = server = BackendServer.Start();
 			Console.WriteLine("backend: " + backend.Host);
 			// A chat moderator who last logged in 5 hours ago (level 5): the daily XP offer is due for "racer".
 			backend.AddAccount("racer", "racer1", "Racer", 2500).LastLogin = DateTime.UtcNow.AddHours(-5);
@@ -73,6 +75,10 @@ namespace Example {
 				Host.Step();
 				break;
 			case "gui": GUI.Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 0); Host.Step(); break;
+			case "version": // the backend's latest version and download page, told to the next Lobby loaded
+				server.LatestVersion = int.Parse(w[1]);
+				server.FullGameURL = w.Length > 2 ? w[2] : null;
+				break;
 			case "show":
 				Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
 				foreach (string t in UIHost.Texts()) {

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,18 +19,16 @@ namespace Tests {
 			Assert.Contains(UIHost.Texts(), t => t.StartsWith("Welcome to"));
 		}
 
+		// From the start, as typed: the backend announces version 101 and its download page to the Lobby loaded next.
 		[Fact]
 		public void OutdatedClientIsSentToTheDownload() {
-			backend.LatestVersion = 101;
-			backend.FullGameURL = "https://games.example/autoarena";
-			Host.LoadScene("Lobby");
-			Host.Run(120);
+			const string url = "https://games.example/autoarena";
+			Console.SetIn(new StringReader("version 101 " + url + "\nload Lobby\nrun 120\nclick Download\nrun 60\nquit\n"));
+			Program.Main(new string[0]);
 			Assert.True(WrongVersionPanel.s.panelObj.activeInHierarchy);
-			Assert.Equal(backend.FullGameURL, WrongVersionPanel.s.link.url);
+			Assert.Equal(url, WrongVersionPanel.s.link.url);
 			Assert.False(PhotonNetwork.connected);
-			Assert.True(UIHost.Click("Download"));
-			Host.Run(60);
-			Assert.Contains(backend.FullGameURL, Host.OpenedURLs);
+			Assert.Contains(url, Host.OpenedURLs);
 			Assert.True(Host.QuitRequested);
 		}
 
