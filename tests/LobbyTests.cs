@@ -104,7 +104,7 @@ namespace Tests {
 		[Fact]
 		public void PlayerInfoAndNicknameEdit() {
 			backend.AddAccount("max", "maxpass", "Max", 9000);
-			backend.AddAccount("ann", "annpass", "Ann", 3000);
+			backend.AddAccount("ann", "annpass", "Ann", 3000).LastLogin = DateTime.UtcNow.AddHours(-5);
 			Lobby();
 			LogIn("ann", "annpass");
 			foreach (string t in new[] { "Level: 5", "XP: 3,000", "Need: 600", "Rank: 2" }) {
@@ -120,6 +120,15 @@ namespace Tests {
 			Assert.Equal("Annie", PlayerPrefs.GetString("nickname"));
 			Assert.True(Shown("Annie"));
 			Assert.False(SplashUI.s.inputField_NewNickname.activeSelf);
+
+			// The XP save (here the daily offer's) keeps the new nickname for the next login.
+			UIHost.Click("EarnXP");
+			UIHost.Click("WatchAd");
+			Host.Run(10);
+			UIHost.Click("Back");
+			Host.Run(5);
+			LogIn("ann", "annpass");
+			Assert.Equal("Annie", phpLogin.formNickname);
 		}
 
 		// ---- lobby tabs
@@ -174,6 +183,15 @@ namespace Tests {
 			GameData.Choices c = GameData.s.choices;
 			Assert.Equal(("Soccar", true, 5), (c.chosenMap.name, c.isHost, c.chosenRoomMaxLevel));
 			Assert.StartsWith("Room ", c.chosenRoomName);
+
+			// A cap under the player's level gives the capped level's bucks in the garage.
+			UIHost.Click("ExitToLobby");
+			Assert.True(Host.RunUntil(() => UIHost.Click("RoomBtn(Clone)"), 300));
+			UIHost.Type("MaxLevel", "3");
+			Host.Step();
+			UIHost.Click("Map_Arena");
+			Host.Run(3);
+			Assert.Contains("$2,200", UIHost.Texts());
 		}
 
 		// Leaders come ranked by XP with their level.
@@ -248,11 +266,12 @@ namespace Tests {
 
 		// ---- ads and sponsor
 
-		// The offer comes 4 h after the last login; a failed ad adds no XP.
+		// The offer comes 4 h after the last login and ends with that login; a failed ad adds no XP.
 		[Fact]
 		public void DailyXPOfferThroughRewardedAd() {
 			backend.AddAccount("bob", "bobpass", "Bob").LastLogin = DateTime.UtcNow.AddHours(-3);
 			backend.AddAccount("ann", "annpass", "Ann", 3000).LastLogin = DateTime.UtcNow.AddHours(-5);
+			backend.AddAccount("cat", "catpass", "Cat").LastLogin = DateTime.UtcNow.AddHours(-5);
 			Lobby();
 			LogIn("bob", "bobpass");
 			Assert.False(GameObject.Find("EarnXP"));
@@ -273,6 +292,15 @@ namespace Tests {
 			Assert.Equal(8375, backend.Accounts.Single(a => a.Login == "ann").XP);
 			Assert.True(Shown("XP: 8,375"));
 			Assert.False(Shown("EARN 5,375 XP"));
+
+			UIHost.Click("Back");
+			Host.Run(5);
+			LogIn("cat", "catpass");
+			Assert.True(Shown("EARN 5,000 XP"));
+			UIHost.Click("Back");
+			Host.Run(5);
+			Register("dan", "danpass", "Dan");
+			Assert.False(GameObject.Find("EarnXP"));
 		}
 
 		// The midgame ad comes on a lobby load after 90 s of play, not at the start (its skip right after the garage:
