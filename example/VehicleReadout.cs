@@ -31,6 +31,7 @@ namespace Example {
 						" exhaust " + car.GetComponentInChildren<ParticleSystem>().emissionRate.ToString("0");
 				}
 			}
+			t += "\ncamera at " + V(g.cam.transform.position);
 			if (CarManager.s && CarManager.s.cars != null) {
 				t += "\n" + string.Join(", ", CarManager.s.cars.Select(c => "pickup " + c.netID + ": " + (c.hasPlayer ? c.player.nickname : "free")));
 			}

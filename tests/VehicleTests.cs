@@ -76,7 +76,8 @@ namespace Tests {
 			Assert.True(bob.drivingCar.steer == -1 && bob.drivingCar.turboActive && bob.drivingCar.tf.position.z > -95);
 		}
 
-		// E takes the pickup car beside the spawn through the master (this client) and leaves it for the own car; another
+		// E takes the pickup car beside the spawn through the master (this client) and leaves it for the own car; the camera
+		// follows the car driven, so a shot at the screen's centre flies ahead of the pickup, not into the own car. Another
 		// player's request to the master gets it the other one.
 		[Fact]
 		public void PickupCarsAreTakenThroughTheMaster() {
@@ -84,14 +85,21 @@ namespace Tests {
 			mgCar truck = me.drivingCar;
 			Assert.Equal(new[] { 1, 2 }, CarManager.s.cars.Select(c => c.netID));
 			mgCar pickup = (mgCar)CarManager.s.cars[0];
+			bool LooksAt(mgCar car) => Vector3.Angle(Camera.main.transform.forward, car.tf.position - Camera.main.transform.position) < 1;
 			Host.Press("e");
 			Host.Step();
 			Assert.True(me.drivingCar == pickup && pickup.player == me && !truck.hasPlayer);
 			Assert.Equal("1", PhotonNetwork.player.CustomProperties["drivingCarID"]);
 			Assert.True(Sent("RPCmasterInsertPlayer", 1, me.photonID));
+			Host.Hold("w");
+			Host.Run(40);
+			Host.Release("w");
+			Host.Click(960, 540);
+			Host.Run(30);
+			Assert.True(LooksAt(pickup) && truck.health == 100);
 			Host.Press("e");
 			Host.Step();
-			Assert.True(me.drivingCar == truck && !pickup.hasPlayer && Sent("RPCmasterExitPlayer", 1, me.photonID, false));
+			Assert.True(me.drivingCar == truck && !pickup.hasPlayer && Sent("RPCmasterExitPlayer", 1, me.photonID, false) && LooksAt(truck));
 			Player bob = Remote("Bob", "blue");
 			From(bob, "RPCenterCar", 2, bob.photonID);
 			Assert.True(CarManager.s.cars[1].player == bob && Sent("RPCmasterInsertPlayer", 2, bob.photonID));

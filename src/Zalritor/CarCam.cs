@@ -11,7 +11,9 @@ namespace Zalritor {
 		[System.NonSerialized] public bool inited, viewModeCockpit, following;
 		Transform camTF;
 
+		// The camera follows one car: the one before stops following.
 		public void init() {
+			if (s) s.following = false;
 			s = this;
 			Game.s.carCam = this;
 			carTF = transform;

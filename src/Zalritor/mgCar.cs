@@ -116,6 +116,11 @@ namespace Zalritor {
 			if (carSound) {
 				carSound.enabled = true;
 			}
+			// The client's camera turns to the car it takes, as GameManager turns it to the starting car.
+			if (p.isClient && carCam && Game.s.carCam) {
+				carCam.init();
+				carCam.startCam();
+			}
 			if (!silent) {
 				OnPlayerInserted.Invoke();
 			}
