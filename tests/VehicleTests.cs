@@ -145,6 +145,19 @@ namespace Tests {
 			Host.Press(KeyCode.Mouse0);
 			Host.Run(5);
 			Assert.Contains(Host.FindAll<GameObject>(), g => g.name == "Splash(Clone)");
+			// Back in the own car, the lake takes the car the client drives: the own car beside the pickup is in it, and
+			// the pickup, taken again, leaves it.
+			Host.Press("e");
+			Host.Step();
+			mgCar truck = me.drivingCar;
+			truck.tf.position = pickup.tf.position + pickup.tf.right * 4;
+			Host.Run(2);
+			Assert.True(truck.isInLake);
+			Host.Press("e");
+			Host.Step();
+			pickup.tf.position = new Vector3(-5, 0.6f, 20);
+			Host.Run(2);
+			Assert.True(me.drivingCar == pickup && !pickup.isInLake && truck.isInLake);
 		}
 
 		// Another player's car in the lake leaves this client's car dry.

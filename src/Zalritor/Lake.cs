@@ -55,13 +55,10 @@ namespace Zalritor
 				return;
 			}
 
-			// The car is cached on the first trigger after a local client exists. Bullets are
-			// handled before this.
-			if ( car == null ) {
-				if ( Game.s.client != null )
-					car = Game.s.client.drivingCar; else
-					return;
-			}
+			// The lake's car is the one the client drives now. Bullets are handled before this.
+			if ( Game.s.client != null )
+				car = Game.s.client.drivingCar; else
+				return;
 			if (col.transform.root.tag != "Player")
 				return;
 			// Only the client car's NetSphere collider toggles the lake state.
@@ -76,8 +73,9 @@ namespace Zalritor
 
 		void OnTriggerExit(Collider col)
 		{
-			if (col.transform.root.tag != "Player")
+			if (col.transform.root.tag != "Player" || Game.s.client == null)
 				return;
+			car = Game.s.client.drivingCar;
 			if (col.transform.name != "NetSphere" || !car || col.transform.root != car.tf.root)
 				return;
 			
