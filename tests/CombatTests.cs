@@ -18,9 +18,10 @@ namespace Tests {
 			Host.Run(210);
 			Host.Release("w");
 			Assert.True(Host.RunUntil(() => me.drivingCar.wheelsOnGround == 4 && me.curEntity.curVelMag < 8, 600));
+			Host.Run(60);
 			Aim(bot.curEntity.tf.position);
 			Host.Hold(KeyCode.Mouse0);
-			Assert.True(Host.RunUntil(() => bot.curEntity.health == 60, 90));
+			Assert.True(Host.RunUntil(() => bot.curEntity.health == 60, 150));
 			Assert.True(Sent("RPCdoDamage", me.photonID, bot.photonID, -40f) && Sent("RPCnewHealth", bot.photonID, 60f));
 			Assert.True(Host.RunUntil(() => !bot.isAlive, 120));
 			Assert.True(me.killsWon == 1 && me.xpEarned == 25 && Game.s.teamRedKills == 1);

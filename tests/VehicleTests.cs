@@ -105,10 +105,10 @@ namespace Tests {
 			Assert.True(CarManager.s.cars[1].player == bob && Sent("RPCmasterInsertPlayer", 2, bob.photonID));
 		}
 
-		// The jet is held on its carrier's runway, then flies off: the gear goes up above 50, down below 40, and the
-		// wheels find the ground again.
+		// The jet is held on its carrier's runway, then flies off with its take-off sound: the throttle climbs it (the gear
+		// goes up above 50), D turns it, and without throttle it comes down (the gear down below 40) and lands on its wheels.
 		[Fact]
-		public void JetLaunchesFromItsCarrier() {
+		public void JetLaunchesFromItsCarrierAndFlies() {
 			mgCar jet = Join("Carrier").drivingCar;
 			Transform spawn = GameObject.Find("Carrier-red").transform.Find("spawnPos");
 			Animator gear = jet.GetComponentInChildren<Animator>();
@@ -121,10 +121,18 @@ namespace Tests {
 			Assert.True(jet.GetComponentInChildren<TrailRenderer>().widthMultiplier > 1 && jet.GetComponentInChildren<ParticleSystem>().emissionRate > 5);
 			Host.Release("d");
 			Assert.True(Host.RunUntil(() => !jet.jetParams.isOnRunway, 300));
+			Host.Step();
+			Assert.True(Played(jet, "takeoffClip"));
 			Assert.True(Host.RunUntil(() => gear.GetInteger("GearState") == -1, 60));
-			Assert.True(Host.RunUntil(() => gear.GetInteger("GearState") == 1, 120) && jet.altitude < 40);
+			Assert.True(Host.RunUntil(() => jet.tf.position.y > 75, 300));
+			Host.Hold("d");
+			Host.Run(120);
+			Assert.InRange(jet.tf.eulerAngles.y, 240, 300);
+			Assert.True(jet.tf.position.x < -20 && gear.GetInteger("GearState") == -1);
+			Host.Release("d");
 			Host.Release("w");
-			Assert.True(Host.RunUntil(() => jet.wheelsOnGround == 4, 120) && jet.altitude < 2);
+			Assert.True(Host.RunUntil(() => gear.GetInteger("GearState") == 1, 900) && jet.altitude < 40 && jet.wheelsOnGround == 0);
+			Assert.True(Host.RunUntil(() => jet.wheelsOnGround == 4, 300) && jet.altitude < 2);
 		}
 
 		// A car driven into the lake splashes, slows and sinks no deeper than maxDepth; a bullet shot into it splashes.

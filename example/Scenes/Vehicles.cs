@@ -85,6 +85,9 @@ namespace Example {
 				mgCar mg = CarParts(jet, RocketPrefab());
 				mg.pentityType = PentityType.Jet;
 				mg.airTurboCoef = 3;
+				// Flying, its drag holds it to the speed a car reaches on the ground, and it turns as fast at any speed.
+				mg.airFrict = 0.99f;
+				mg.rotSpeedToVelCoef = 0;
 				jet.AddComponent<PhotonView>();
 				jet.AddComponent<mgNetPlayer>();
 				Obj("Gear", jet.transform, new Vector3(0, -0.5f, 0)).AddComponent<Animator>().gameObject.AddComponent<LandingGear>();

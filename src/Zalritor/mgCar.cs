@@ -7,7 +7,9 @@ namespace Zalritor {
 		[System.Serializable]
 		public class JetParams {
 			public AircraftCarrier aircraftCarrier;
-			[System.NonSerialized] public bool isOnRunway;
+			// Flying, a jet climbs by climbCoef for each unit of speed over liftSpeed and sinks at most as much under it.
+			public float liftSpeed = 30, climbCoef = 0.5f;
+			[System.NonSerialized] public bool isOnRunway, wasOnRunway;
 		}
 
 		public PentityType pentityType;
@@ -89,6 +91,28 @@ namespace Zalritor {
 				if (cOnWater == 1) carSound.splash();
 				if (wheelsOnGround > 0) carSound.Skid(Mathf.Abs(relativeVelocity.x) * 0.1f);
 			}
+			if (pentityType == PentityType.Jet) {
+				fly();
+			}
+		}
+
+		// A jet off its runway flies (its take-off sounds as it leaves): its engine pushes it in the air too, and its speed
+		// holds it up, so the throttle climbs and slowing down descends; A/D turn it as a car turns in the air.
+		void fly() {
+			if (jetParams.wasOnRunway && !jetParams.isOnRunway && carSound) {
+				carSound.takeOff();
+			}
+			jetParams.wasOnRunway = jetParams.isOnRunway;
+			if (jetParams.isOnRunway) {
+				return;
+			}
+			float speed = curSpeed, climb = rb.velocity.y;
+			if (wheelsOnGround == 0) {
+				// In the air its engine pushes it on and its wings keep it going where its nose points.
+				speed = Mathf.Max(0, speed + engineThrottle * throttleCoef * Time.deltaTime);
+				rb.velocity = tf.forward * speed;
+			}
+			rb.velocity = rb.velocity.newY(Mathf.Max(climb, (speed - jetParams.liftSpeed) * jetParams.climbCoef));
 		}
 
 		public override void assignUpgrades(int[] levels) {
