@@ -76,7 +76,8 @@ namespace Tests {
 			Assert.True(bob.drivingCar.steer == -1 && bob.drivingCar.turboActive && bob.drivingCar.tf.position.z > -95);
 		}
 
-		// E takes the pickup car beside the spawn through the master (this client) and leaves it for the own car; another
+		// E takes the pickup car beside the spawn through the master (this client) and leaves it for the own car; the camera
+		// follows the car driven, so a shot at the screen's centre flies ahead of the pickup, not into the own car. Another
 		// player's request to the master gets it the other one.
 		[Fact]
 		public void PickupCarsAreTakenThroughTheMaster() {
@@ -84,23 +85,30 @@ namespace Tests {
 			mgCar truck = me.drivingCar;
 			Assert.Equal(new[] { 1, 2 }, CarManager.s.cars.Select(c => c.netID));
 			mgCar pickup = (mgCar)CarManager.s.cars[0];
+			bool LooksAt(mgCar car) => Vector3.Angle(Camera.main.transform.forward, car.tf.position - Camera.main.transform.position) < 1;
 			Host.Press("e");
 			Host.Step();
 			Assert.True(me.drivingCar == pickup && pickup.player == me && !truck.hasPlayer);
 			Assert.Equal("1", PhotonNetwork.player.CustomProperties["drivingCarID"]);
 			Assert.True(Sent("RPCmasterInsertPlayer", 1, me.photonID));
+			Host.Hold("w");
+			Host.Run(40);
+			Host.Release("w");
+			Host.Click(960, 540);
+			Host.Run(30);
+			Assert.True(LooksAt(pickup) && truck.health == 100);
 			Host.Press("e");
 			Host.Step();
-			Assert.True(me.drivingCar == truck && !pickup.hasPlayer && Sent("RPCmasterExitPlayer", 1, me.photonID, false));
+			Assert.True(me.drivingCar == truck && !pickup.hasPlayer && Sent("RPCmasterExitPlayer", 1, me.photonID, false) && LooksAt(truck));
 			Player bob = Remote("Bob", "blue");
 			From(bob, "RPCenterCar", 2, bob.photonID);
 			Assert.True(CarManager.s.cars[1].player == bob && Sent("RPCmasterInsertPlayer", 2, bob.photonID));
 		}
 
-		// The jet is held on its carrier's runway, then flies off: the gear goes up above 50, down below 40, and the
-		// wheels find the ground again.
+		// The jet is held on its carrier's runway, then flies off with its take-off sound: the throttle climbs it (the gear
+		// goes up above 50), D turns it, and without throttle it comes down (the gear down below 40) and lands on its wheels.
 		[Fact]
-		public void JetLaunchesFromItsCarrier() {
+		public void JetLaunchesFromItsCarrierAndFlies() {
 			mgCar jet = Join("Carrier").drivingCar;
 			Transform spawn = GameObject.Find("Carrier-red").transform.Find("spawnPos");
 			Animator gear = jet.GetComponentInChildren<Animator>();
@@ -113,10 +121,18 @@ namespace Tests {
 			Assert.True(jet.GetComponentInChildren<TrailRenderer>().widthMultiplier > 1 && jet.GetComponentInChildren<ParticleSystem>().emissionRate > 5);
 			Host.Release("d");
 			Assert.True(Host.RunUntil(() => !jet.jetParams.isOnRunway, 300));
+			Host.Step();
+			Assert.True(Played(jet, "takeoffClip"));
 			Assert.True(Host.RunUntil(() => gear.GetInteger("GearState") == -1, 60));
-			Assert.True(Host.RunUntil(() => gear.GetInteger("GearState") == 1, 120) && jet.altitude < 40);
+			Assert.True(Host.RunUntil(() => jet.tf.position.y > 75, 300));
+			Host.Hold("d");
+			Host.Run(120);
+			Assert.InRange(jet.tf.eulerAngles.y, 240, 300);
+			Assert.True(jet.tf.position.x < -20 && gear.GetInteger("GearState") == -1);
+			Host.Release("d");
 			Host.Release("w");
-			Assert.True(Host.RunUntil(() => jet.wheelsOnGround == 4, 120) && jet.altitude < 2);
+			Assert.True(Host.RunUntil(() => gear.GetInteger("GearState") == 1, 900) && jet.altitude < 40 && jet.wheelsOnGround == 0);
+			Assert.True(Host.RunUntil(() => jet.wheelsOnGround == 4, 300) && jet.altitude < 2);
 		}
 
 		// A car driven into the lake splashes, slows and sinks no deeper than maxDepth; a bullet shot into it splashes.
@@ -137,6 +153,19 @@ namespace Tests {
 			Host.Press(KeyCode.Mouse0);
 			Host.Run(5);
 			Assert.Contains(Host.FindAll<GameObject>(), g => g.name == "Splash(Clone)");
+			// Back in the own car, the lake takes the car the client drives: the own car beside the pickup is in it, and
+			// the pickup, taken again, leaves it.
+			Host.Press("e");
+			Host.Step();
+			mgCar truck = me.drivingCar;
+			truck.tf.position = pickup.tf.position + pickup.tf.right * 4;
+			Host.Run(2);
+			Assert.True(truck.isInLake);
+			Host.Press("e");
+			Host.Step();
+			pickup.tf.position = new Vector3(-5, 0.6f, 20);
+			Host.Run(2);
+			Assert.True(me.drivingCar == pickup && !pickup.isInLake && truck.isInLake);
 		}
 
 		// Another player's car in the lake leaves this client's car dry.
