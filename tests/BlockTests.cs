@@ -179,6 +179,16 @@ namespace Tests {
 			Assert.Null(uc.getBlockAt(new Vector3(4, 2, 9)));
 			Assert.Equal(3, GameObject.Find("Blueprint").GetComponentsInChildren<BlockObj>().Length);
 			Assert.Contains("5:blueprint 0", UIHost.Texts());
+			// A look at blueprint 0's ghost leaves the next build to be saved as blueprint 1.
+			Add(2, 1, 3);
+			Add(2, 1, 4);
+			Host.Press("5");
+			Host.Step();
+			Host.Press("2");
+			Host.Step();
+			Host.Press("b");
+			Host.Run(2);
+			Assert.Equal(2, JsonUtility.FromJson<Blueprint>(PlayerPrefs.GetString("blueprint1")).blocks.Count);
 			Host.Press("5");
 			Host.Step();
 			Assert.Equal(256, uc.blocks.Count);

@@ -251,9 +251,9 @@ namespace Renvofen{
 			//redraw chunk without ConnectedBlocks:
 			chunk.redrawBlocks(false);		//true seemed to allow a lot of prefabs to load in async, and they had BlockObj.init() problems
 
-			// Both blueprints are emptied last; for ghosts and blueprints allConnectedBlocks is
-			// the same list as the blueprint's blocks.
-			curBlueprint.clear();
+			// The blueprints are emptied last (a ghost leaves the build not yet saved); for ghosts
+			// and blueprints allConnectedBlocks is the same list as the blueprint's blocks.
+			if (type != ChunkfabType.ToolGhost) { curBlueprint.clear(); }
 			nonPhysicalBlueprint.clear();
 		}
 		/// <summary>
