@@ -67,6 +67,17 @@ namespace Tests {
 			Assert.False(uc.canEditBlockAt(new Vector3(16, 1, 8)));
 		}
 
+		// W walks the player on foot off its spawn, 6 m a second.
+		[Fact]
+		public void TheClientWalksByItsKeys() {
+			Enter();
+			Host.Hold("w");
+			Host.Run(60);
+			Host.Release("w");
+			Host.Run(10);
+			Assert.InRange(Game.s.client.tf.position.z, 8.5f, 9.5f);
+		}
+
 		[Fact]
 		public void AHeatedBlockMeltsAndTheBlocksItHeldFall() {
 			Enter();

@@ -12,6 +12,20 @@ namespace Zalritor {
 			rb = GetComponent<Rigidbody>();
 		}
 
+		// The client's own soldier reads its keys: W/S walk, A/D step aside, Left Shift sprints, a press of Space jumps;
+		// in a car or while chatting it stands still.
+		void Update() {
+			Player p = GetComponent<PlayerEntity>().player;
+			if (!p || !p.isClient) {
+				return;
+			}
+			bool free = !p.isInCar && !Game.s.isChatFocused;
+			inputVertical = free ? Input.GetAxis("Vertical") : 0;
+			inputSideways = free ? Input.GetAxis("Horizontal") : 0;
+			inputIsSprinting = free && Input.GetKey(KeyCode.LeftShift);
+			inputIsJumping = free && Input.GetKeyDown(KeyCode.Space);
+		}
+
 		void FixedUpdate() {
 			Vector3 move = (transform.forward * inputVertical + transform.right * inputSideways) * walkSpeed * (inputIsSprinting ? sprintCoef : 1);
 			rb.velocity = new Vector3(move.x, inputIsJumping ? jumpSpeed : rb.velocity.y, move.z);
