@@ -139,6 +139,32 @@ namespace Tests {
 			Assert.InRange(uc.getMarchingDensityAt(at), 0.3f, 0.5f);
 		}
 
+		// The ground raised under the player lifts it and is aimed at ("Renvofen"); flatten levels the hill, a crater lowers it.
+		[Fact]
+		public void SculptedGroundIsStoodOnAndAimedAt() {
+			Enter();
+			Aim(new Vector3(8, 0.5f, 3));
+			Host.Hold(KeyCode.Mouse0);
+			Host.Run(60);
+			Host.Release(KeyCode.Mouse0);
+			Assert.InRange(Game.s.client.tf.position.y, 2, 3);
+			Transform cam = Camera.main.transform;
+			Physics.Raycast(cam.position, cam.forward, out RaycastHit hit);
+			Assert.Equal("Renvofen", hit.collider.tag);
+			Assert.True(Top(9, 3) < hit.point.y - 0.1f);
+			Host.Hold("f");
+			Host.Run(30);
+			Host.Release("f");
+			Assert.InRange(Top(9, 3), hit.point.y - 0.02f, hit.point.y + 0.02f);
+			Host.Press("g");
+			Host.Run(30);
+			Assert.InRange(Game.s.client.tf.position.y, 1.4f, 1.6f);
+		}
+		static float Top(float x, float z) {
+			Physics.Raycast(new Vector3(x, 10, z), Vector3.down, out RaycastHit hit);
+			return hit.point.y;
+		}
+
 		// A seat with a cube on it and wheels set on both sides (aimed at the faces of two cubes two cells out) becomes a car
 		// when B is pressed in the seat's entry sphere; the car is blueprint 0, which places a new seat of its own; E enters
 		// the car, which puts the build tools away, and W drives it off the block world.
