@@ -67,6 +67,17 @@ namespace Tests {
 			Assert.False(uc.canEditBlockAt(new Vector3(16, 1, 8)));
 		}
 
+		// W walks the player on foot off its spawn, 6 m a second.
+		[Fact]
+		public void TheClientWalksByItsKeys() {
+			Enter();
+			Host.Hold("w");
+			Host.Run(60);
+			Host.Release("w");
+			Host.Run(10);
+			Assert.InRange(Game.s.client.tf.position.z, 8.5f, 9.5f);
+		}
+
 		[Fact]
 		public void AHeatedBlockMeltsAndTheBlocksItHeldFall() {
 			Enter();
@@ -128,6 +139,32 @@ namespace Tests {
 			Assert.InRange(uc.getMarchingDensityAt(at), 0.3f, 0.5f);
 		}
 
+		// The ground raised under the player lifts it and is aimed at ("Renvofen"); flatten levels the hill, a crater lowers it.
+		[Fact]
+		public void SculptedGroundIsStoodOnAndAimedAt() {
+			Enter();
+			Aim(new Vector3(8, 0.5f, 3));
+			Host.Hold(KeyCode.Mouse0);
+			Host.Run(60);
+			Host.Release(KeyCode.Mouse0);
+			Assert.InRange(Game.s.client.tf.position.y, 2, 3);
+			Transform cam = Camera.main.transform;
+			Physics.Raycast(cam.position, cam.forward, out RaycastHit hit);
+			Assert.Equal("Renvofen", hit.collider.tag);
+			Assert.True(Top(9, 3) < hit.point.y - 0.1f);
+			Host.Hold("f");
+			Host.Run(30);
+			Host.Release("f");
+			Assert.InRange(Top(9, 3), hit.point.y - 0.02f, hit.point.y + 0.02f);
+			Host.Press("g");
+			Host.Run(30);
+			Assert.InRange(Game.s.client.tf.position.y, 1.4f, 1.6f);
+		}
+		static float Top(float x, float z) {
+			Physics.Raycast(new Vector3(x, 10, z), Vector3.down, out RaycastHit hit);
+			return hit.point.y;
+		}
+
 		// A seat with a cube on it and wheels set on both sides (aimed at the faces of two cubes two cells out) becomes a car
 		// when B is pressed in the seat's entry sphere; the car is blueprint 0, which places a new seat of its own; E enters
 		// the car, which puts the build tools away, and W drives it off the block world.
@@ -179,6 +216,16 @@ namespace Tests {
 			Assert.Null(uc.getBlockAt(new Vector3(4, 2, 9)));
 			Assert.Equal(3, GameObject.Find("Blueprint").GetComponentsInChildren<BlockObj>().Length);
 			Assert.Contains("5:blueprint 0", UIHost.Texts());
+			// A look at blueprint 0's ghost leaves the next build to be saved as blueprint 1.
+			Add(2, 1, 3);
+			Add(2, 1, 4);
+			Host.Press("5");
+			Host.Step();
+			Host.Press("2");
+			Host.Step();
+			Host.Press("b");
+			Host.Run(2);
+			Assert.Equal(2, JsonUtility.FromJson<Blueprint>(PlayerPrefs.GetString("blueprint1")).blocks.Count);
 			Host.Press("5");
 			Host.Step();
 			Assert.Equal(256, uc.blocks.Count);
