@@ -214,6 +214,18 @@ namespace Tests {
 			Assert.Equal(2, PhotonNetwork.room.PlayerCount);
 		}
 
+		// Alone, the player leaves the room at once, makes it anew and chooses a team again: the car is at that team's base.
+		[Fact]
+		public void SwitchTeamAloneChoosesTheTeamAgain() {
+			Join("Arena");
+			Host.Press(KeyCode.Escape);
+			Host.Step();
+			Assert.True(UIHost.Click("SwitchTeam"));
+			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
+			Assert.True(UIHost.Click("Blue"));
+			Assert.Equal(Base.blue.spawnTF.position, Game.s.client.curEntity.tf.position);
+		}
+
 		// A report from the pause menu goes to reportPlayer.php with the reported player's login.
 		[Fact]
 		public void ReportAPlayer() {

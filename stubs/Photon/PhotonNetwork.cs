@@ -1,4 +1,4 @@
-// Stand-in for PUN classic's PhotonNetwork: one process is both the Photon server (rooms in a list) and this client; server replies come on the next frame.
+// Stand-in for PUN classic's PhotonNetwork: one process is both the Photon server (rooms in a list) and this client; server replies come on the next frame, a leave ends at once.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -129,13 +129,10 @@ public static class PhotonNetwork {
 			Debug.LogWarning("PhotonNetwork.LeaveRoom() failed to leave room because this client is not in a room. State: " + state);
 			return false;
 		}
-		state = ClientState.Leaving;
-		Later(() => {
-			LeftRoom();
-			state = ClientState.JoinedLobby;
-			Send("OnJoinedLobby");
-			Send("OnReceivedRoomListUpdate");
-		});
+		LeftRoom();
+		state = ClientState.JoinedLobby;
+		Send("OnJoinedLobby");
+		Send("OnReceivedRoomListUpdate");
 		return true;
 	}
 
