@@ -65,6 +65,23 @@ namespace Example {
 				Scenes.RemoteRoom(r[1], r[2], r[3..]);
 				Host.Step();
 				break;
+			case "join":
+				if (PhotonNetwork.inRoom) {
+					Scenes.RemotePlayer(w[1], w.Length > 2 ? w[2] : "blue");
+				} else {
+					Console.WriteLine("not in a room");
+				}
+				Host.Step();
+				break;
+			case "leave":
+				PhotonPlayer left = Array.Find(PhotonNetwork.otherPlayers, p => p.NickName == w[1]);
+				if (left != null) {
+					PhotonHost.RemoveRemotePlayer(left);
+				} else {
+					Console.WriteLine("no player: " + w[1]);
+				}
+				Host.Step();
+				break;
 			case "load": Host.LoadScene(w[1]); Host.Step(); break;
 			case "type":
 				if (!UIHost.Type(w[1], w.Length > 2 ? w[2] : "")) {

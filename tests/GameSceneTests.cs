@@ -43,7 +43,8 @@ namespace Tests {
 			Assert.Equal("Ann  [3],", PhotonNetwork.room.CustomProperties["roomNicknames"]);
 		}
 
-		// A joiner is put on the weaker team (blue: red has two players of three) and takes the master's clock.
+		// A joiner is put on the weaker team (blue: red has two players of three), takes the master's clock and is handed
+		// the other players' cars.
 		[Fact]
 		public void JoinerGoesToTheWeakerTeam() {
 			Lobby();
@@ -54,6 +55,8 @@ namespace Tests {
 			Assert.False(CanvasGame.s.panelChooseTeam.activeSelf);
 			Host.Run(70);
 			Assert.Equal("04:10", CanvasGame.s.txtClock.text);
+			Assert.Equal(new[] { "Cat 100", "Dan 100", "Eve 100" }, Game.s.otherPlayers.Select(p => p.nickname + " " + p.curEntity.health));
+			Assert.Equal(new[] { true, false, true }, Game.s.otherPlayers.Select(p => p.isEnemy));
 		}
 
 		[Fact]
@@ -212,6 +215,7 @@ namespace Tests {
 			Assert.True(UIHost.Click("SwitchTeam"));
 			Assert.True(Host.RunUntil(() => Game.s.hasClient && Game.s.client.teamName == "blue", 300));
 			Assert.Equal(2, PhotonNetwork.room.PlayerCount);
+			Assert.Equal("Bob", Game.s.otherPlayers.Single().nickname); // his car handed over again at the join
 		}
 
 		// Alone, the player leaves the room at once, makes it anew and chooses a team again: the car is at that team's base.

@@ -109,7 +109,7 @@ namespace Tests {
 			Scenes.RemoteRoom("Fun", "Soccar", "Max");
 			Join("Soccar", room: "Fun");
 			Assert.False(PhotonNetwork.isMasterClient);
-			Player max = Remote("Max", "red", p: PhotonNetwork.masterClient);
+			Player max = Game.s.otherPlayers.Single();
 			PhotonNetwork.room.CustomProperties["SoccarBallToucher"] = max.photonID; // as the master writes it
 			PhotonNetwork.room.SetCustomProperties(PhotonNetwork.room.CustomProperties);
 			Host.Run(12);
@@ -172,17 +172,17 @@ namespace Tests {
 			Assert.Equal(50, ClientData.s.Bucks);
 		}
 
-		// Bots fill the room while the client is alone, leave when a human joins and come back when he leaves.
+		// Bots fill the room while the client is alone, leave when a human joins and come back when he leaves (typed).
 		[Fact]
 		public void BotsLeaveWhenAHumanJoins() {
 			Join("Soccar");
 			Assert.Equal(3, BotManager.s.bots.Count);
 			Assert.Equal(3, Game.s.otherPlayers.Count);
-			Player bob = Remote("Bob", "blue");
+			Program.Command("join Bob blue");
 			Host.Run(2);
 			Assert.Empty(BotManager.s.bots);
-			Assert.Equal(new[] { bob }, Game.s.otherPlayers);
-			PhotonHost.RemoveRemotePlayer(PhotonNetwork.otherPlayers[0]);
+			Assert.Equal(new[] { "Bob" }, Game.s.otherPlayers.Select(p => p.nickname));
+			Program.Command("leave Bob");
 			Host.Run(2);
 			Assert.Equal(3, BotManager.s.bots.Count);
 		}

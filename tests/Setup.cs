@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zalritor;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // The engine stand-in is one static world: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -78,15 +77,8 @@ namespace Tests {
 			return Game.s.client;
 		}
 
-		// Another player joins the room (or p, one already in it, takes its properties) with the properties
-		// GameManager.startClient writes, and spawns its car.
-		protected static Player Remote(string nickname, string team = "blue", int xp = 0, PhotonPlayer p = null) {
-			Hashtable props = new Hashtable { { "teamName", team }, { "xpEarned", "0" }, { "killsWon", "0" }, { "goalsWon", "0" },
-				{ "flagsWon", "0" }, { "xp", "" + xp }, { "login", nickname.ToLower() }, { "nickname", nickname },
-				{ "upgrades", "0.0.0.0.0.0.0." }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" } };
-			if (p == null) p = PhotonHost.AddRemotePlayer(nickname, props); else PhotonHost.SetRemotePlayerProperties(p, props);
-			return PhotonHost.InstantiateRemote(p, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>();
-		}
+		// Another player joins the room with the properties GameManager.startClient writes, and spawns its car.
+		protected static Player Remote(string nickname, string team = "blue", int xp = 0) => Scenes.RemotePlayer(nickname, team, xp);
 
 		// An RPC from another player's view, as that player's game sends it.
 		protected static void From(Player p, string method, params object[] args) =>

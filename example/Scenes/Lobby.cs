@@ -36,7 +36,7 @@ namespace Example {
 		}
 
 		// A room of other players as their GameManager lists and keeps it (with the goals and the ball's toucher on the
-		// Soccar map), in battle, with no level cap; its players are on red and blue in turn.
+		// Soccar map), in battle, with no level cap; its players are on red and blue in turn, each with its network player.
 		public static Room RemoteRoom(string name, string map, params string[] nicknames) {
 			var props = new Hashtable { { "levelName", map }, { "netVersion", GameData.s.getMapInfo(map)?.GetNetVersion() ?? 0 },
 				{ "curGameState", (int)GameState.Battle }, { "maxLevel", -1 }, { "roomNicknames", string.Concat(nicknames.Select(n => n + "  [0],")) } };
@@ -52,8 +52,22 @@ namespace Example {
 				props.Add("blueGoals", 0);
 				props.Add("SoccarBallToucher", 0);
 			}
-			return PhotonHost.AddRemoteRoom(name, GameData.s.settings.maxPlayersPerRoom, props, lobbyProps,
-				nicknames.Select((n, i) => (n, new Hashtable { { "nickname", n }, { "teamName", i % 2 == 0 ? "red" : "blue" } })).ToArray());
+			return PhotonHost.AddRemoteRoom(name, GameData.s.settings.maxPlayersPerRoom, props, lobbyProps, map == "Carrier" ? "JetPlayer" : "NetPlayer",
+				nicknames.Select((n, i) => (n, PlayerProps(n, i % 2 == 0 ? "red" : "blue"))).ToArray());
+		}
+
+		// Another player's properties as its GameManager.startClient sets them: no upgrades, car 1, a random driver.
+		public static Hashtable PlayerProps(string nickname, string team, int xp = 0) {
+			return new Hashtable { { "teamName", team.ToLower() }, { "xpEarned", "0" }, { "killsWon", "0" }, { "goalsWon", "0" },
+				{ "flagsWon", "0" }, { "xp", "" + xp }, { "login", nickname.ToLower() }, { "nickname", nickname },
+				{ "upgrades", "0.0.0.0.0.0.0." }, { "drivingCarID", "0" }, { "chosenCarNum", "1" }, { "isBot", "0" },
+				{ "avatarConfig", MTAvatar.getRndAvatarConfig() } };
+		}
+
+		// Another player joins this client's room on a team and instantiates its network player.
+		public static Player RemotePlayer(string nickname, string team, int xp = 0) {
+			PhotonPlayer p = PhotonHost.AddRemotePlayer(nickname, PlayerProps(nickname, team, xp));
+			return PhotonHost.InstantiateRemote(p, GameManager.s.playerPrefab.name, Vector3.zero, Quaternion.identity).GetComponent<Player>();
 		}
 
 		static void LobbyPanels(Transform canvas) {

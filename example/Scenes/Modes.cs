@@ -25,7 +25,8 @@ namespace Example {
 			b.GetComponent<Base>().spawnTF.rotation = Quaternion.LookRotation(facing);
 		}
 
-		// Red defends the red goal at -z and scores in the blue one at +z; a goal turns its net to the goal colour.
+		// Red defends the red goal at -z and scores in the blue one at +z; a goal turns its net to the goal colour. The
+		// vehicle readout lists the players and bots.
 		static void SoccarObjects() {
 			Bots(3, 20);
 			SetField(Object.FindObjectOfType<GameManager>(), "sndCountGetReady", AudioClip.Create("GetReady", 44100, 1, 44100, false));
@@ -45,6 +46,7 @@ namespace Example {
 				net.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { color = Color.white };
 				net.AddComponent<GoalMaterialChange>().goalMat = goalMat;
 			}
+			Readout();
 		}
 
 		// Both teams start side by side; the finish line (Game.finishBox) is 300 ahead.

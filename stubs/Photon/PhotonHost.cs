@@ -5,11 +5,16 @@ using ExitGames.Client.Photon;
 using UnityEngine;
 
 public static class PhotonHost {
-	// A room made by other players, listed in the lobby and joinable; its first player is the master (actor 1).
-	public static Room AddRemoteRoom(string name, int maxPlayers, Hashtable roomProps, string[] lobbyProps, params (string nickname, Hashtable props)[] players) {
+	// A room made by other players, listed in the lobby and joinable; its first player is the master (actor 1). Each player has
+	// instantiated playerPrefab (if any) at the origin: a joiner gets these objects.
+	public static Room AddRemoteRoom(string name, int maxPlayers, Hashtable roomProps, string[] lobbyProps, string playerPrefab, params (string nickname, Hashtable props)[] players) {
 		if (PhotonNetwork.rooms.Exists(r => r.Name == name)) throw new ArgumentException("A room named " + name + " exists already.");
 		var room = new Room(name, new RoomOptions { MaxPlayers = (byte)maxPlayers, CustomRoomProperties = roomProps, CustomRoomPropertiesForLobby = lobbyProps });
-		foreach (var (nickname, props) in players) Hashtable.Merge(room.Add(new PhotonPlayer(false, nickname)).CustomProperties, props);
+		foreach (var (nickname, props) in players) {
+			var p = room.Add(new PhotonPlayer(false, nickname));
+			Hashtable.Merge(p.CustomProperties, props);
+			if (playerPrefab != null) room.cached.Add((p, playerPrefab, Vector3.zero, Quaternion.identity, null));
+		}
 		PhotonNetwork.rooms.Add(room);
 		if (PhotonNetwork.connectionStateDetailed == ClientState.JoinedLobby) PhotonNetwork.Send("OnReceivedRoomListUpdate");
 		return room;
@@ -38,8 +43,10 @@ public static class PhotonHost {
 	public static void SetRemotePlayerProperties(PhotonPlayer player, Hashtable props) => player.SetCustomProperties(props);
 
 	// An object that another player instantiated: its views are that player's (isMine false); OnPhotonInstantiate runs here.
+	// The room keeps it for this client's next join, as PUN's event cache does.
 	public static GameObject InstantiateRemote(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data = null) {
 		if (PhotonNetwork.room == null || !PhotonNetwork.room.players.Contains(owner)) throw new ArgumentException("InstantiateRemote: " + owner + " is not in this client's room.");
+		PhotonNetwork.room.cached.Add((owner, prefabName, position, rotation, data));
 		return PhotonNetwork.Spawn(owner, prefabName, position, rotation, data);
 	}
 

@@ -119,7 +119,12 @@ public static class PhotonNetwork {
 			if (r == null) JoinFailed("OnPhotonJoinRoomFailed", 32758, "Game does not exist");
 			else if (!r.IsOpen) JoinFailed("OnPhotonJoinRoomFailed", 32764, "Game closed");
 			else if (r.MaxPlayers > 0 && r.PlayerCount >= r.MaxPlayers) JoinFailed("OnPhotonJoinRoomFailed", 32765, "Game full");
-			else { Enter(r); Send("OnJoinedRoom"); }
+			else {
+				Enter(r);
+				Send("OnJoinedRoom");
+				// The room's cached instantiations follow, as PUN hands a joiner the other players' objects.
+				foreach (var c in r.cached.ToList()) Spawn(c.owner, c.prefab, c.position, c.rotation, c.data);
+			}
 		});
 		return true;
 	}
@@ -161,6 +166,7 @@ public static class PhotonNetwork {
 	}
 	internal static void Remove(Room r, PhotonPlayer p) {
 		r.players.Remove(p);
+		r.cached.RemoveAll(c => c.owner == p);
 		if (r.PlayerCount == 0) rooms.Remove(r);
 		else if (r.masterId == p.ID) r.masterId = r.players.Min(x => x.ID);
 	}

@@ -27,6 +27,9 @@ public class Room : RoomInfo {
 	internal string[] lobbyProps;
 	internal int masterId, nextActor = 1;
 	internal readonly Dictionary<int, int> lastViewSub = new Dictionary<int, int>(); // per actor, for view ids actor*1000+n
+	// PUN's event cache: what the other players instantiated, handed to this client when it joins.
+	internal readonly List<(PhotonPlayer owner, string prefab, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation, object[] data)> cached =
+		new List<(PhotonPlayer, string, UnityEngine.Vector3, UnityEngine.Quaternion, object[])>();
 
 	internal Room(string roomName, RoomOptions o) {
 		Name = roomName; MaxPlayers = o.MaxPlayers; IsOpen = o.IsOpen; IsVisible = o.IsVisible;
