@@ -6,7 +6,7 @@ using static Example.Scenes;
 
 namespace Example {
 	// The vehicle maps' readout: each frame it writes into its Texts what the client drives (position, speed, health,
-	// turbo, wheels, lake, and for a jet its runway, gear, contrail and exhaust), the pickup cars' drivers, and the
+	// turbo, wheels, lake, its driver's parts, and for a jet its runway, gear, contrail and exhaust), the pickup cars' drivers, and the
 	// fight (kills, XP earned, every player's health), so `show` prints it.
 	public class VehicleReadout : MonoBehaviour {
 		public Text vehicle, fight;
@@ -23,7 +23,8 @@ namespace Example {
 			string t = e.name + " at " + V(e.tf.position) + " speed " + e.curVelMag.ToString("0.0") + " health " + e.health.ToString("0");
 			if (car) {
 				t += " turbo " + car.turboJuice.ToString("0") + (car.turboActive ? " on" : "") + " wheels " + car.wheelsOnGround +
-					(car.isInLake ? " in lake, depth " + car.underwaterDepth.ToString("0.0") : "");
+					(car.isInLake ? " in lake, depth " + car.underwaterDepth.ToString("0.0") : "") +
+					"\ndriver: " + string.Join(", ", car.GetComponentInChildren<MTAvatar>().GetComponentsInChildren<Renderer>().Select(r => r.sharedMaterial.name));
 				if (car.pentityType == PentityType.Jet) {
 					t += "\njet: runway " + (car.jetParams.isOnRunway ? "held" : "left") + " altitude " + car.altitude.ToString("0") +
 						" gear " + (car.GetComponentInChildren<Animator>().GetInteger("GearState") < 0 ? "up" : "down") +

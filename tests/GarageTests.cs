@@ -124,53 +124,32 @@ namespace Tests {
 			Assert.All(GameObject.Find("Driver").GetComponentsInChildren<Renderer>(), r => Assert.StartsWith(now.Split('|')[0] + "_", r.sharedMaterial.name));
 		}
 
-		// Play leads on to the chosen map (a bare map here: its own scene comes with the maps) and shows the garage's
-		// loading text. There another player's properties give its car the upgrades and its driver the avatar; a bot's
-		// driver gets a random one.
+		// Play leads on to the chosen map and shows the garage's loading text. There the client's driver wears the avatar
+		// of the garage, a bot's driver a random one, and another player's properties give its car the upgrades and its
+		// driver the avatar.
 		[Fact]
 		public void UpgradesAndAvatarReachTheOtherPlayersViewInAGame() {
 			Garage();
-			GameObject car = Host.Prefab("DriverCar", c => {
-				c.AddComponent<Rigidbody>();
-				c.AddComponent<mgCar>();
-				MTAvatar driver = new GameObject("Driver").AddComponent<MTAvatar>();
-				driver.transform.SetParent(c.transform);
-				driver.allFabs = Host.GetPrefab("AvatarParts");
-				driver.isEditor = false;
-			});
-			GameData.s.settings.carPrefabs = new[] { car };
-			Host.Prefab("NetPlayer", p => { p.AddComponent<PhotonView>(); p.AddComponent<mgNetPlayer>(); });
-			Host.RegisterScene("Arena", () => {
-				Example.Scenes.MainCamera(Vector3.zero);
-				Game game = new GameObject("Game").AddComponent<Game>();
-				game.isPlayLevel = true;
-				game.gameObject.AddComponent<GameManager>().enabled = false;
-			});
 			Assert.True(UIHost.Click("Play"));
 			Assert.True(GarageUI.s.loadingObj.activeSelf);
-			PhotonNetwork.ConnectUsingSettings("1");
-			Host.RunUntil(() => PhotonNetwork.connectedAndReady, 10);
-			PhotonNetwork.CreateRoom("r", null, null);
-			Assert.True(Host.RunUntil(() => PhotonNetwork.inRoom && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Arena", 10));
+			string mine = PlayerPrefs.GetString("MotorToonsAvatar");
+			Player me = Join("Soccar");
+			Host.Run(2);
+			Assert.Contains(mine.Split('|')[6], Driver(me.curEntity));
+			Assert.All(BotManager.s.bots, b => Assert.Equal(5, Driver(b.curEntity).Length));
 
-			string bobAvatar = "female|eyes|female_eyes_green|face|female_face-2|hair|female_hair-2_cyan|pants|female_pants-2_orange|shoes|female_shoes-2_yellow|top|female_top-2_orange";
-			PhotonPlayer bob = PhotonHost.AddRemotePlayer("Bob", new Hashtable { { "nickname", "Bob" }, { "teamName", "red" }, { "xp", "0" },
-				{ "killsWon", "0" }, { "flagsWon", "0" }, { "xpEarned", "0" }, { "login", "bob" }, { "chosenCarNum", "0" },
-				{ "upgrades", "2.0.0.1.0.0.0." }, { "avatarConfig", bobAvatar } });
-			mgCar bobCar = (mgCar)PhotonHost.InstantiateRemote(bob, "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>().curEntity;
+			Hashtable props = Example.Scenes.PlayerProps("Bob", "red");
+			props["upgrades"] = "2.0.0.1.0.0.0.";
+			props["avatarConfig"] = "female|eyes|female_eyes_green|face|female_face-2|hair|female_hair-2_cyan|pants|female_pants-2_orange|shoes|female_shoes-2_yellow|top|female_top-2_orange";
+			mgCar bobCar = (mgCar)PhotonHost.InstantiateRemote(PhotonHost.AddRemotePlayer("Bob", props), "NetPlayer", Vector3.zero, Quaternion.identity).GetComponent<Player>().curEntity;
 			Host.Run(2);
 			Assert.Equal(1 + 2 * bobCar.upgradeCoef, bobCar.throttleCoef);
 			Assert.Equal(bobCar.baseHealth * (1 + bobCar.upgradeCoef), bobCar.maxHealth);
-			Assert.Equal("female_hair-2_cyan", bobCar.GetComponentsInChildren<Renderer>().Single(r => r.name == "hair-2").sharedMaterial.name);
-			Assert.NotEqual(bobAvatar, PlayerPrefs.GetString("MotorToonsAvatar"));
-
-			mgCar botCar = Object.Instantiate(car).GetComponent<mgCar>();
-			Player bot = new GameObject("Bot").AddComponent<Player>();
-			bot.isBot = true;
-			botCar.insertPlayer(bot, true);
-			Host.Run(2);
-			Assert.Equal(5, botCar.GetComponentsInChildren<Renderer>().Length);
+			Assert.Contains("female_hair-2_cyan", Driver(bobCar));
+			Assert.Equal(mine, PlayerPrefs.GetString("MotorToonsAvatar"));
 		}
+
+		static string[] Driver(PlayerEntity car) => car.GetComponentInChildren<MTAvatar>().GetComponentsInChildren<Renderer>().Select(r => r.sharedMaterial.name).ToArray();
 
 		// The return is recorded, so the lobby's ad, due after 90 s of play, is skipped for 10 s.
 		[Fact]

@@ -15,7 +15,7 @@ namespace Example {
 
 		// A car: its body (Rigidbody, box, mgCar and the camera arm), four wheels (WheelCollider, RayWheel), the offroad
 		// controller and its centre of mass, the engine sounds, NetCar, the "NetSphere" trigger that lakes and carriers see,
-		// and a turret whose gun fires projectile.
+		// the driver (MTAvatar, dressed by its player's avatarConfig) and a turret whose gun fires projectile.
 		static mgCar CarParts(GameObject car, GameObject projectile) {
 			car.tag = "Player";
 			car.AddComponent<Rigidbody>().mass = 1000;
@@ -48,6 +48,9 @@ namespace Example {
 			net.radius = 2.5f;
 			mg.netSphereCol = net;
 			mg.fx_spark = mg.fx_grass = Prefab("Sparks", null);
+			MTAvatar driver = Obj("Driver", car.transform, new Vector3(0, 0.5f, 0)).AddComponent<MTAvatar>();
+			driver.allFabs = Prefab("AvatarParts", AvatarParts);
+			driver.isEditor = false;
 
 			Transform turret = Obj("Turret", car.transform, new Vector3(0, 1, 0)).transform;
 			Transform tip = Obj("GunTip", Obj("Shaft", turret, new Vector3(0, 0.3f, 0)).transform, new Vector3(0, 0, 2.5f)).transform;
