@@ -97,6 +97,11 @@ namespace Example {
 						Console.WriteLine("  | " + t.Replace("\n", " / "));
 					}
 				}
+				foreach (TextMesh t in Host.FindAll<TextMesh>()) {
+					if (t.gameObject.activeInHierarchy && t.text.Length > 0) {
+						Console.WriteLine("  3D " + t.text.Replace("\n", " / "));
+					}
+				}
 				break;
 			case "quit": return false;
 			default: Console.WriteLine("unknown command: " + line); break;

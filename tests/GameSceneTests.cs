@@ -230,7 +230,8 @@ namespace Tests {
 			Assert.Equal(Base.blue.spawnTF.position, Game.s.client.curEntity.tf.position);
 		}
 
-		// A report from the pause menu goes to reportPlayer.php with the reported player's login.
+		// A report from the pause menu goes to reportPlayer.php with the reported player's login; the backend prints it and
+		// `show` prints the thanks (a 3D text).
 		[Fact]
 		public void ReportAPlayer() {
 			Join("Arena");
@@ -238,10 +239,20 @@ namespace Tests {
 			Host.Press(KeyCode.Escape);
 			Host.Step();
 			Assert.True(UIHost.Click("ReportPlayer"));
-			Assert.True(UIHost.Click("Report"));
-			Assert.True(Host.RunUntil(() => Posted("reportPlayer").Any(r => r.Get("type") == "cheating"), 60));
+			StringWriter log = new StringWriter();
+			TextWriter stdout = Console.Out;
+			Console.SetOut(log);
+			try {
+				Assert.True(UIHost.Click("Report"));
+				Assert.True(Host.RunUntil(() => Informed == "Thank You!", 60));
+				Example.Program.Command("show");
+			} finally {
+				Console.SetOut(stdout);
+			}
 			Request report = Posted("reportPlayer").First(r => r.Get("type") == "cheating");
 			Assert.Equal(("bob", "ann"), (report.Get("reportLogin"), report.Get("login")));
+			Assert.Contains("backend: cheating report from ann on bob: nickname Ann, level 3, reportSpeed 0", log.ToString());
+			Assert.Contains("\n  3D Thank You!", log.ToString());
 			Assert.False(PauseMenuPanel.s.isVisible);
 		}
 

@@ -173,9 +173,16 @@ namespace Backend
 				case "callback":
 					return q.Get("callback") == "getNews" ? News : "unknownCallback";
 				case "log":
+					return "success"; // kept in the requests log
 				case "reportPlayer":
 				case "analyzePlayer":
-					return "success"; // kept in the requests log
+					// Kept in the requests log too, and printed as a server's log shows it: the type, the reporter, the
+					// reported login, then the other fields posted.
+					Console.WriteLine("backend: " + (q.Get("type") ?? "analysis") + " report from " + q.Get("login") + " on " +
+						(q.Get("reportLogin") ?? q.Get("analyzeLogin")) + ": " + string.Join(", ", q.Fields
+						.Where(f => f.Key != "type" && f.Key != "login" && f.Key != "reportLogin" && f.Key != "analyzeLogin")
+						.Select(f => f.Key + " " + f.Value.Replace("\n", " / "))));
+					return "success";
 				case "chat": return chatCommand(q);
 				default: return null;
 			}
