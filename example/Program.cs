@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 namespace Example {
 	// The start: the engine's part. It starts the backend stand-in, registers the scenes, loads "Lobby" (or the
-	// scene named as the first argument) and runs frames, reading typed commands from standard input.
+	// scene named as an argument) and runs frames, reading typed commands from standard input.
 	public static class Program {
 		public static int Main(string[] args) {
 			using BackendServer backend = BackendServer.Start();
@@ -17,7 +17,7 @@ namespace Example {
 			backend.Moderators.Add("racer");
 			Scenes.RegisterAll(backend.Host);
 			Host.SetMouse(Screen.width / 2f, Screen.height / 2f);
-			Host.LoadScene(args.Length > 0 ? args[0] : "Lobby");
+			Host.LoadScene(Options(args));
 			Host.Step();
 			string line;
 			while ((line = Console.ReadLine()) != null) {
@@ -26,6 +26,15 @@ namespace Example {
 				}
 			}
 			return 0;
+		}
+
+		// The start's arguments: "TEST" makes a TEST build (its product name holds "TEST", so the developer hotkeys act); another
+		// names the scene to start in, else the Lobby.
+		public static string Options(string[] args) {
+			if (Array.IndexOf(args, "TEST") >= 0) {
+				Host.ProductName += " TEST";
+			}
+			return Array.Find(args, a => a != "TEST") ?? "Lobby";
 		}
 
 		// One typed command; false to stop.

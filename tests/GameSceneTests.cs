@@ -328,7 +328,7 @@ namespace Tests {
 
 		[Fact]
 		public void TestBuildHotkeys() {
-			Host.ProductName = "Auto Arena TEST";
+			Example.Program.Options(new[] { "TEST" });
 			Join("Arena");
 			PlayerEntity car = Game.s.client.curEntity;
 			Shift(KeyCode.I);
