@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 namespace Example {
 	// The start: the engine's part. It starts the backend stand-in, registers the scenes, loads "Lobby" (or the
-	// scene named as the first argument) and runs frames, reading typed commands from standard input.
+	// scene named as an argument) and runs frames, reading typed commands from standard input.
 	public static class Program {
 		static BackendServer server; // for the "version" command
 
@@ -19,7 +19,7 @@ namespace Example {
 			backend.Moderators.Add("racer");
 			Scenes.RegisterAll(backend.Host);
 			Host.SetMouse(Screen.width / 2f, Screen.height / 2f);
-			Host.LoadScene(args.Length > 0 ? args[0] : "Lobby");
+			Host.LoadScene(Options(args));
 			Host.Step();
 			string line;
 			while ((line = Console.ReadLine()) != null) {
@@ -28,6 +28,15 @@ namespace Example {
 				}
 			}
 			return 0;
+		}
+
+		// The start's arguments: "TEST" makes a TEST build (its product name holds "TEST", so the developer hotkeys act); another
+		// names the scene to start in, else the Lobby.
+		public static string Options(string[] args) {
+			if (Array.IndexOf(args, "TEST") >= 0) {
+				Host.ProductName += " TEST";
+			}
+			return Array.Find(args, a => a != "TEST") ?? "Lobby";
 		}
 
 		// One typed command; false to stop.
@@ -67,6 +76,23 @@ namespace Example {
 				Scenes.RemoteRoom(r[1], r[2], r[3..]);
 				Host.Step();
 				break;
+			case "join":
+				if (PhotonNetwork.inRoom) {
+					Scenes.RemotePlayer(w[1], w.Length > 2 ? w[2] : "blue");
+				} else {
+					Console.WriteLine("not in a room");
+				}
+				Host.Step();
+				break;
+			case "leave":
+				PhotonPlayer left = Array.Find(PhotonNetwork.otherPlayers, p => p.NickName == w[1]);
+				if (left != null) {
+					PhotonHost.RemoveRemotePlayer(left);
+				} else {
+					Console.WriteLine("no player: " + w[1]);
+				}
+				Host.Step();
+				break;
 			case "load": Host.LoadScene(w[1]); Host.Step(); break;
 			case "type":
 				if (!UIHost.Type(w[1], w.Length > 2 ? w[2] : "")) {
@@ -84,6 +110,11 @@ namespace Example {
 				foreach (string t in UIHost.Texts()) {
 					if (t.Length > 0) {
 						Console.WriteLine("  | " + t.Replace("\n", " / "));
+					}
+				}
+				foreach (TextMesh t in Host.FindAll<TextMesh>()) {
+					if (t.gameObject.activeInHierarchy && t.text.Length > 0) {
+						Console.WriteLine("  3D " + t.text.Replace("\n", " / "));
 					}
 				}
 				break;

@@ -43,7 +43,8 @@ namespace Tests {
 			Assert.Equal("Ann  [3],", PhotonNetwork.room.CustomProperties["roomNicknames"]);
 		}
 
-		// A joiner is put on the weaker team (blue: red has two players of three) and takes the master's clock.
+		// A joiner is put on the weaker team (blue: red has two players of three), takes the master's clock and is handed
+		// the other players' cars.
 		[Fact]
 		public void JoinerGoesToTheWeakerTeam() {
 			Lobby();
@@ -54,6 +55,8 @@ namespace Tests {
 			Assert.False(CanvasGame.s.panelChooseTeam.activeSelf);
 			Host.Run(70);
 			Assert.Equal("04:10", CanvasGame.s.txtClock.text);
+			Assert.Equal(new[] { "Cat 100", "Dan 100", "Eve 100" }, Game.s.otherPlayers.Select(p => p.nickname + " " + p.curEntity.health));
+			Assert.Equal(new[] { true, false, true }, Game.s.otherPlayers.Select(p => p.isEnemy));
 		}
 
 		[Fact]
@@ -212,9 +215,23 @@ namespace Tests {
 			Assert.True(UIHost.Click("SwitchTeam"));
 			Assert.True(Host.RunUntil(() => Game.s.hasClient && Game.s.client.teamName == "blue", 300));
 			Assert.Equal(2, PhotonNetwork.room.PlayerCount);
+			Assert.Equal("Bob", Game.s.otherPlayers.Single().nickname); // his car handed over again at the join
 		}
 
-		// A report from the pause menu goes to reportPlayer.php with the reported player's login.
+		// Alone, the player leaves the room at once, makes it anew and chooses a team again: the car is at that team's base.
+		[Fact]
+		public void SwitchTeamAloneChoosesTheTeamAgain() {
+			Join("Arena");
+			Host.Press(KeyCode.Escape);
+			Host.Step();
+			Assert.True(UIHost.Click("SwitchTeam"));
+			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
+			Assert.True(UIHost.Click("Blue"));
+			Assert.Equal(Base.blue.spawnTF.position, Game.s.client.curEntity.tf.position);
+		}
+
+		// A report from the pause menu goes to reportPlayer.php with the reported player's login; the backend prints it and
+		// `show` prints the thanks (a 3D text).
 		[Fact]
 		public void ReportAPlayer() {
 			Join("Arena");
@@ -222,10 +239,20 @@ namespace Tests {
 			Host.Press(KeyCode.Escape);
 			Host.Step();
 			Assert.True(UIHost.Click("ReportPlayer"));
-			Assert.True(UIHost.Click("Report"));
-			Assert.True(Host.RunUntil(() => Posted("reportPlayer").Any(r => r.Get("type") == "cheating"), 60));
+			StringWriter log = new StringWriter();
+			TextWriter stdout = Console.Out;
+			Console.SetOut(log);
+			try {
+				Assert.True(UIHost.Click("Report"));
+				Assert.True(Host.RunUntil(() => Informed == "Thank You!", 60));
+				Example.Program.Command("show");
+			} finally {
+				Console.SetOut(stdout);
+			}
 			Request report = Posted("reportPlayer").First(r => r.Get("type") == "cheating");
 			Assert.Equal(("bob", "ann"), (report.Get("reportLogin"), report.Get("login")));
+			Assert.Contains("backend: cheating report from ann on bob: nickname Ann, level 3, reportSpeed 0", log.ToString());
+			Assert.Contains("\n  3D Thank You!", log.ToString());
 			Assert.False(PauseMenuPanel.s.isVisible);
 		}
 
@@ -305,7 +332,7 @@ namespace Tests {
 
 		[Fact]
 		public void TestBuildHotkeys() {
-			Host.ProductName = "Auto Arena TEST";
+			Example.Program.Options(new[] { "TEST" });
 			Join("Arena");
 			PlayerEntity car = Game.s.client.curEntity;
 			Shift(KeyCode.I);
