@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Renvofen {
@@ -43,8 +44,7 @@ namespace Renvofen {
 		// The columns of these points get their ground again: a box from -chunkHeight up to the highest point where the
 		// density crosses from air to ground (between two grid points, where the line of their densities does); none in air.
 		void rebuild(List<Vector3> points) {
-			foreach (Vector3 p in points) {
-				Vector2 c = new Vector2(p.x, p.z);
+			foreach (Vector2 c in points.Select(p => new Vector2(p.x, p.z)).Distinct()) {
 				BoxCollider box;
 				if (!ground.TryGetValue(c, out box)) {
 					box = new GameObject("Renvofen " + c.x + "," + c.y).AddComponent<BoxCollider>();
