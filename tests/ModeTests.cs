@@ -27,10 +27,14 @@ namespace Tests {
 			return ResultsScreen.s.playerResultsParentTF.GetComponentsInChildren<Transform>().Where(t => t.name == "Text_Name").Select(t => t.GetComponent<Text>().text).ToArray();
 		}
 
+		// Each flag at its own spawn, as a new room (before the client is in) draws them.
 		[Fact]
 		public void FlagIsGrabbedAtItsSpawnAndCapturedAtHome() {
 			Player me = Join("Arena");
 			Flag blue = FlagManager.s.flagBlue, red = FlagManager.s.flagRed;
+			Game.s.hasClient = false;
+			for (int i = 0; i < 10; i++) Assert.NotEqual(FlagManager.s.GetFlagPosNum(TeamName.Red), FlagManager.s.GetFlagPosNum(TeamName.Blue));
+			Game.s.hasClient = true;
 			Assert.Equal(GameObject.Find("FlagSpawns").transform.GetChild((int)PhotonNetwork.room.CustomProperties["flagPosNum_blue"]).position, blue.tf.position);
 			DriveTo(me, blue.tf.position);
 			Assert.Same(blue, me.curEntity.flagAttached);
@@ -44,18 +48,19 @@ namespace Tests {
 			Assert.Equal("", PhotonNetwork.room.CustomProperties["flagOwner_blue"]);
 		}
 
-		// An enemy carrying our flag drops it after 200 s (we are told) and when he dies; a teammate's capture gives assist XP.
+		// A teammate carrying the enemy flag drops it after 200 s (his team is told) and an enemy carrying ours when he dies;
+		// a teammate's capture gives assist XP.
 		[Fact]
 		public void CarriedFlagDropsOnTimeoutAndDeath() {
 			Player me = Join("Arena");
 			Player bob = Remote("Bob", "blue"), tim = Remote("Tim", "red");
 			Flag red = FlagManager.s.flagRed;
-			From(bob, "RPCgrabFlag", PhotonNetwork.ServerTimestamp, bob.photonID, "red");
-			Assert.Same(red, bob.curEntity.flagAttached);
+			From(tim, "RPCgrabFlag", PhotonNetwork.ServerTimestamp, tim.photonID, "blue");
+			Assert.Same(FlagManager.s.flagBlue, tim.curEntity.flagAttached);
 			Host.Run(100 * 60);
 			me.timeOfLastActivity = Time.time; // driving about, not idle
-			Assert.True(Host.RunUntil(() => !bob.curEntity.flagAttached, 100 * 60 + 10));
-			Assert.Equal("red Flag has Returned To Base!", Game.s.lastInformMsg);
+			Assert.True(Host.RunUntil(() => !tim.curEntity.flagAttached, 100 * 60 + 10));
+			Assert.Equal("blue Flag has Returned To Base!", Game.s.lastInformMsg);
 			From(bob, "RPCgrabFlag", PhotonNetwork.ServerTimestamp + 1, bob.photonID, "red");
 			From(bob, "RPCselfDestruct", bob.photonID, "self destructed!");
 			Assert.Null(bob.curEntity.flagAttached);

@@ -102,7 +102,7 @@ namespace Zalritor {
                 if(cUpForGrabs > deliverTimout) {
 
                     // inform other teams
-                    if(g.hasClient && ownerPentity.player.enemyTeamName == g.client.teamName) {
+                    if(g.hasClient && ownerPentity.player.enemyTeamName == g.client.enemyTeamName) {
                         g.inform(ownerPentity.player.enemyTeamName + " Flag has Returned To Base!");
                     }
 

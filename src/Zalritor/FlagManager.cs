@@ -94,7 +94,7 @@ namespace Zalritor {
                     curPosNumRed = mgExtensions.rndExclude(curPosNumRed, 0, spawns.Count);
                     return curPosNumRed;
                 } else if(teamName == TeamName.Blue) {
-                    curPosNumBlue = mgExtensions.rndExclude(curPosNumBlue, 0, spawns.Count);
+                    curPosNumBlue = mgExtensions.rndExclude(curPosNumRed, 0, spawns.Count);
                     return curPosNumBlue;
                 } else
                     return 0;
