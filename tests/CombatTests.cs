@@ -97,15 +97,19 @@ namespace Tests {
 			Assert.True(!bob.isAlive && !bob.curEntity.GetComponentInChildren<BulletHole>() && me.killsWon == 1 && me.xpEarned == 25);
 		}
 
-		// Self destruct from the pause menu ends this client's car and tells the others; another player's comes by RPC.
+		// Self destruct from the pause menu ends this client's car, which stops driving though W is held, and tells the others;
+		// another player's comes by RPC.
 		[Fact]
 		public void SelfDestruct() {
 			Player me = Join("Arena");
 			Player bob = Remote("Bob", "blue");
+			Host.Hold("w");
+			Host.Run(60);
 			Host.Press("escape");
 			Host.Step();
 			Assert.True(UIHost.Click("SelfDestruct"));
 			Assert.True(!me.isAlive && Sent("RPCselfDestruct", me.photonID, "self destructed!"));
+			Assert.True(Host.RunUntil(() => me.curEntity.curVelMag < 2, 400));
 			From(bob, "RPCselfDestruct", bob.photonID, "self destructed!");
 			Assert.True(!bob.isAlive && Game.s.lastInformMsg == "Bob self destructed!");
 		}

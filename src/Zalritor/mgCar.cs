@@ -56,8 +56,12 @@ namespace Zalritor {
 			OnDeath.AddListener(() => { if (carSound) carSound.explode(); });
 		}
 
-		// The client drives the car it sits in: W/S throttle, A/D steer, Left Shift turbo while the tank has juice.
+		// The client drives the car it sits in: W/S throttle, A/D steer, Left Shift turbo while the tank has juice; a dead car's go to zero.
 		void Update() {
+			if (!isAlive) {
+				throttle = engineThrottle = steer = 0;
+				turboActive = false;
+			}
 			if (!player || !player.isClient || player.drivingCar != this || !isAlive || Game.s.isChatFocused) {
 				return;
 			}
