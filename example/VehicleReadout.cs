@@ -5,12 +5,13 @@ using Zalritor;
 using static Example.Scenes;
 
 namespace Example {
-	// The vehicle maps' readout: each frame it writes into its Texts what the client drives (position, speed, health,
-	// turbo, wheels, lake, and for a jet its runway, gear, contrail and exhaust), the pickup cars' drivers, and the
-	// fight (kills, XP earned, every player's health), so `show` prints it.
+	// The vehicle and mode maps' readout: each frame it writes into its Texts what the client drives (position, speed, health,
+	// turbo, wheels, lake, and for a jet its runway, gear, contrail and exhaust), the pickup cars' drivers, the soccer ball
+	// and its last toucher, and the fight (kills, XP earned, every player's team, position, health and race place), so `show` prints it.
 	public class VehicleReadout : MonoBehaviour {
 		public Text vehicle, fight;
-		static string Health(Player p) => p.nickname + " " + (p.curEntity ? p.curEntity.health.ToString("0") : "-") + " hp " + p.killsWon + " kills";
+		static string Health(Player p) => p.nickname + " " + p.teamName + (p.curEntity ? " at " + V(p.curEntity.tf.position, "0") + " " +
+			p.curEntity.health.ToString("0") : " -") + " hp " + p.killsWon + " kills" + (p.rankWon > 0 ? " place " + p.rankWon : "");
 
 		void Update() {
 			Game g = Game.s;
@@ -33,6 +34,10 @@ namespace Example {
 			}
 			if (CarManager.s && CarManager.s.cars != null) {
 				t += "\n" + string.Join(", ", CarManager.s.cars.Select(c => "pickup " + c.netID + ": " + (c.hasPlayer ? c.player.nickname : "free")));
+			}
+			if (SoccarBall.s) {
+				t += "\nball at " + V(SoccarBall.s.tf.position) + " speed " + SoccarBall.s.rb.velocity.magnitude.ToString("0.0") +
+					" touched by " + (SoccarBall.s.lastTouchedBy ? SoccarBall.s.lastTouchedBy.nickname : "nobody");
 			}
 			vehicle.text = t;
 			fight.text = "you: " + Health(g.client) + ", xp " + g.client.xpEarned + "\n" + string.Join(", ", g.otherPlayers.Select(Health));

@@ -24,7 +24,7 @@ namespace Tests {
 			Assert.True(Sent("RPCdoDamage", me.photonID, bot.photonID, -40f) && Sent("RPCnewHealth", bot.photonID, 60f));
 			Assert.True(Host.RunUntil(() => !bot.isAlive, 120));
 			Assert.True(me.killsWon == 1 && me.xpEarned == 25 && Game.s.teamRedKills == 1);
-			Assert.Equal("Bot 2 was killed by Ann!", Game.s.lastInformMsg);
+			Assert.Equal(bot.nickname + " was killed by Ann!", Game.s.lastInformMsg);
 			Assert.Contains("+25xp", UIHost.Texts());
 		}
 

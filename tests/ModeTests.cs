@@ -74,16 +74,22 @@ namespace Tests {
 			Assert.True(FlagManager.s.flagBlue.attachedToBase);
 		}
 
+		// The bots wait for the kick-off countdown as the client does, then drive the ball (through the physics) into a goal;
+		// a goal turns every net yellow.
 		[Fact]
 		public void BotsScoreGoalsAndTheNextRoundResetsBallAndCars() {
 			Player me = Join("Soccar");
-			MeshRenderer net = GameObject.Find("GoalBlue").GetComponent<MeshRenderer>();
+			MeshRenderer net = GameObject.Find("GoalBlue").GetComponent<MeshRenderer>(), redNet = GameObject.Find("GoalRed").GetComponent<MeshRenderer>();
 			Color white = net.materials[0].color;
+			Assert.True(GameManager.s.countingToNextRound);
+			Assert.True(Host.RunUntil(() => !GameManager.s.countingToNextRound, 200));
+			Assert.All(BotManager.s.bots, b => Assert.True(Vector3.Distance(b.tf.position, b.curEntity.homeBase.spawnTF.position) < 3));
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.GoalWon, 1200));
 			Player scorer = BotManager.s.bots.Single(b => b.goalsWon == 1);
 			Assert.Equal(1, scorer.teamNameEnum == TeamName.Red ? Game.s.teamRedGoals : Game.s.teamBlueGoals);
 			Assert.Equal(Game.s.teamRedGoals, (int)PhotonNetwork.room.CustomProperties["redGoals"]);
 			Assert.Equal(Color.yellow, net.materials[0].color);
+			Assert.Equal(Color.yellow, redNet.materials[0].color);
 			DriveTo(me, new Vector3(30, 1, 30));
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Battle, 600));
 			Assert.Equal(white, net.materials[0].color);
@@ -105,6 +111,23 @@ namespace Tests {
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 200));
 			Host.Run(9 * 60);
 			Assert.Equal(GameState.Results, Game.s.gameState);
+		}
+
+		// In a room without bots the client's car drives the ball: the physics pushes it ahead with the car's speed, and when
+		// they part the ball's own collision names the client its toucher, whose goal it is.
+		[Fact]
+		public void ClientsCarDrivesTheBallIntoTheGoal() {
+			Host.LoadScene("Lobby");
+			Scenes.RemoteRoom("Fun", "Soccar", "Max");
+			Player me = Join("Soccar", room: "Fun");
+			Assert.Empty(BotManager.s.bots);
+			Host.Hold("w");
+			Assert.True(Host.RunUntil(() => SoccarBall.s.rb.velocity.magnitude > 20, 300));
+			Host.Release("w");
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.GoalWon, 300));
+			Assert.Same(me, SoccarBall.s.lastTouchedBy);
+			Assert.Equal(1, me.goalsWon);
+			Assert.Equal(1, Game.s.teamBlueGoals);
 		}
 
 		// A joiner (not the master) takes the ball's last toucher from the room.
@@ -136,10 +159,25 @@ namespace Tests {
 			Assert.Equal(new[] { "Bot 1", "Bot 2", "Bot 3", me.nickname }, ResultNames());
 		}
 
+		// The client first at the finish: the bots race on and take places 2 to 4 in the order they cross the line.
+		[Fact]
+		public void BotsRaceOnAfterTheClientFinishes() {
+			Player me = Join("Race");
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Racing, 300));
+			Host.Run(5 * 60);
+			DriveTo(me, Game.s.finishBox.transform.position + new Vector3(-10, 1, 0)); // in its lane, out of the bots' way
+			Assert.Equal(1, me.rankWon);
+			Assert.True(Host.RunUntil(() => BotManager.s.bots.All(b => b.rankWon > 0), 600));
+			Assert.Equal(GameState.FinishRace, Game.s.gameState);
+			Player[] crossed = BotManager.s.bots.OrderBy(b => b.rankWonElapsedTime).ToArray();
+			Assert.Equal(new[] { 2, 3, 4 }, crossed.Select(b => b.rankWon));
+			Assert.True(crossed[0].rankWonElapsedTime > me.rankWonElapsedTime);
+		}
+
 		// The cows run for the escape zone while the bots take some; rescues pay at once, the rest at the results; Continue goes to the lobby.
 		[Fact]
 		public void DefendPaysRescuesAndSurvivorsAndContinuesToTheLobby() {
-			Join("Defend");
+			DriveTo(Join("Defend"), new Vector3(150, 1, 40)); // out of the bots' range
 			GameManagerDefend gm = GameManagerDefend.s;
 			CanvasDefender hud = (CanvasDefender)CanvasGame.s;
 			Assert.Equal(4, gm.totalVictims);
@@ -155,8 +193,9 @@ namespace Tests {
 			Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
 		}
 
-		// An enemy destroyed pays at once; each life lost brings the vehicle back at the escape vehicle's spawn; the last one
-		// ends the round, which then pays nothing more.
+		// An enemy destroyed pays at once; the bots shoot the client's car in their range (RPCdoDamage, the bot the shooter),
+		// and each kill of it (GameManager.botKill) costs a life and brings the vehicle back at the escape vehicle's spawn;
+		// the last one ends the round, which then pays nothing more.
 		[Fact]
 		public void DefendEndsWhenTheLastLifeIsLost() {
 			Player me = Join("Defend");
@@ -165,9 +204,14 @@ namespace Tests {
 			bot.curEntity.updateHealth(0, PlayerEntity.InjuryCause.Projectile);
 			Assert.Equal(50, ClientData.s.Bucks);
 			Assert.Equal("1/3", hud.numEnemiesDestroyedTxt.text);
-			GameManager.s.botKill(bot, me);
-			Assert.Equal(2, GameManagerDefend.s.playerLivesRemaining);
-			Assert.Equal(GameObject.Find("EscapeVehicleSpawn").transform.position, me.curEntity.tf.position);
+			// the client drives beside a bot until the bots' shots have cost it a life
+			Assert.True(Host.RunUntil(() => {
+				if (GameManagerDefend.s.playerLivesRemaining == 2) return true;
+				me.curEntity.tf.position = BotManager.s.bots[1].tf.position + new Vector3(20, 0, 0);
+				return false;
+			}, 400));
+			Assert.Equal(1, BotManager.s.bots.Sum(b => b.killsWon));
+			Assert.True(Vector3.Distance(GameObject.Find("EscapeVehicleSpawn").transform.position, me.curEntity.tf.position) < 1);
 			Assert.Equal("2", hud.numLifesTxt.text);
 			GameManager.s.botKill(bot, me);
 			GameManager.s.botKill(bot, me);
@@ -177,11 +221,13 @@ namespace Tests {
 			Assert.Equal(50, ClientData.s.Bucks);
 		}
 
-		// Bots fill the room while the client is alone, leave when a human joins and come back when he leaves.
+		// Bots fill the room while the client is alone, each on the weaker team (two a side with the client), leave when a human
+		// joins and come back when he leaves.
 		[Fact]
 		public void BotsLeaveWhenAHumanJoins() {
 			Join("Soccar");
 			Assert.Equal(3, BotManager.s.bots.Count);
+			Assert.Equal(2, Game.s.getAllPlayers().Count(p => p.teamNameEnum == TeamName.Red));
 			Assert.Equal(3, Game.s.otherPlayers.Count);
 			Player bob = Remote("Bob", "blue");
 			Host.Run(2);

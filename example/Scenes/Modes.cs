@@ -2,7 +2,7 @@ using UnityEngine;
 using Zalritor;
 
 namespace Example {
-	// The maps of the other modes, on the shared map builder, each with bots (BotManager) for a client alone:
+	// The maps of the other modes, on the shared map builder, each with bots (BotManager) for a client alone and the readout:
 	// Soccar (soccer: the ball, two goals), Race (the finish line), Defend (victims' homes, the escape zone and its HUD).
 	public static partial class Scenes {
 		static void RegisterModes() {
@@ -25,9 +25,10 @@ namespace Example {
 			b.GetComponent<Base>().spawnTF.rotation = Quaternion.LookRotation(facing);
 		}
 
-		// Red defends the red goal at -z and scores in the blue one at +z; a goal turns its net to the goal colour.
+		// Red defends the red goal at -z and scores in the blue one at +z; a goal turns both nets yellow. The ball slows as it rolls.
 		static void SoccarObjects() {
 			Bots(3, 20);
+			Readout();
 			SetField(Object.FindObjectOfType<GameManager>(), "sndCountGetReady", AudioClip.Create("GetReady", 44100, 1, 44100, false));
 			MoveBase("red", new Vector3(0, 0, -60), Vector3.forward);
 			MoveBase("blue", new Vector3(0, 0, 60), Vector3.back);
@@ -36,6 +37,7 @@ namespace Example {
 			ball.transform.position = new Vector3(0, 1, 0);
 			ball.transform.localScale = Vector3.one * 2;
 			SoccarBall sb = ball.AddComponent<SoccarBall>();
+			ball.GetComponent<Rigidbody>().drag = 0.2f;
 			sb.goalZ = 120;
 			sb.explodePrefabs = new[] { Prefab("GoalBlast", null) };
 			sb.bounceSounds = new[] { AudioClip.Create("Bounce", 4410, 1, 44100, false) };
@@ -47,9 +49,11 @@ namespace Example {
 			}
 		}
 
-		// Both teams start side by side; the finish line (Game.finishBox) is 300 ahead.
+		// Both teams start side by side; the finish line (Game.finishBox) is 300 ahead. The bots are quick enough to cross it
+		// within the 10 s the board shows after the client car's win.
 		static void RaceObjects() {
-			Bots(3, 18);
+			Bots(3, 25);
+			Readout();
 			MoveBase("red", new Vector3(-5, 0, -150), Vector3.forward);
 			MoveBase("blue", new Vector3(5, 0, -150), Vector3.forward);
 			GameObject finish = Obj("Finish", null, new Vector3(0, 0, 150));
@@ -62,6 +66,7 @@ namespace Example {
 		static void DefendObjects() {
 			// 10 m/s once the cars' ground friction (0.99 a step) has taken its part.
 			Bots(3, 10.1f);
+			Readout();
 			MoveBase("blue", new Vector3(0, 0, 180), Vector3.back);
 			GameManagerDefend gm = Object.FindObjectOfType<GameManagerDefend>();
 			gm.victimPrefab = Prefab("Cow", c => {

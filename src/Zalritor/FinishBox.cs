@@ -11,7 +11,7 @@ namespace Zalritor {
 			showChildren(false);
 		}
 
-		// In a race the finish box is the finish line: the client's car ends its race there, a bot's car gets its place.
+		// In a race the finish box is the finish line: the client's car ends its race there, a bot's car gets its place (also after the client's).
 		void OnTriggerEnter(Collider col) {
 			mgCar car = col.GetComponentInParent<mgCar>();
 			if (Game.playMode != PlayMode.Race || !car || !car.player || car.rankWon > 0) {
@@ -19,7 +19,7 @@ namespace Zalritor {
 			}
 			if (car.player.isClient && Game.s.gameState == GameState.Racing) {
 				Game.s.startGameState(GameState.FinishRace);
-			} else if (car.player.isBot && Game.s.gameActive) {
+			} else if (car.player.isBot && (Game.s.gameActive || Game.s.gameState == GameState.FinishRace)) {
 				car.netcar.rankWonBot(car.player.photonID);
 			}
 		}

@@ -625,6 +625,8 @@ namespace Zalritor
             if (g.gameState == GameState.Battle) { g.inform(msg, 2f); }
 
             if (killedEntity.player.soldier && killedEntity.player.drivingCar == killedEntity) { killedEntity.updateHealth(0, PlayerEntity.InjuryCause.CarExplosion); }
+
+            if (playerKiller.isBot) { g.gameManager.botKill(playerKiller, playerKilled); } // a bot's kill (in Defend it costs a life)
         }
 
         [PunRPC]

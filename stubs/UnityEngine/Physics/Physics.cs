@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Physics: gravity, ray and sphere casts, and the fixed step that moves bodies, keeps them out of static ground and sends trigger and collision messages.
+// Stand-in for UnityEngine's Physics: gravity, ray and sphere casts, and the fixed step that moves bodies, keeps them out of static ground and apart from each other, and sends trigger and collision messages.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -180,17 +180,30 @@ namespace UnityEngine {
 				int d = Dynamic(p.ra) ? p.ia : p.ib, s = d == p.ia ? p.ib : p.ia;
 				if (!Overlap(es[d].s, es[s].s, out Vector3 n, out float depth, out _)) continue;
 				Rigidbody body = es[d].rb;
-				Vector3 push = n * depth;
-				body.transform.position += push;
+				Push(es, body, n * depth);
 				float vn = Vector3.Dot(body.velocity, n);
 				if (vn < 0) body.velocity -= n * vn;
-				for (int k = 0; k < es.Length; k++) if (ReferenceEquals(es[k].rb, body)) es[k].s.c += push;
+			}
+			// Two moving bodies are pushed apart, each by the other's share of their mass, and when they close in along the
+			// normal both go on at the speed of their shared momentum there.
+			foreach (var p in found.Values) {
+				if (p.trigger || !Dynamic(p.ra) || !Dynamic(p.rb) || !Overlap(es[p.ia].s, es[p.ib].s, out Vector3 n, out float depth, out _)) continue;
+				float m = p.ra.mass + p.rb.mass, va = Vector3.Dot(p.ra.velocity, n), vb = Vector3.Dot(p.rb.velocity, n), v = (p.ra.mass * va + p.rb.mass * vb) / m;
+				Push(es, p.ra, n * (depth * p.rb.mass / m));
+				Push(es, p.rb, -n * (depth * p.ra.mass / m));
+				if (va < vb) { p.ra.velocity += n * (v - va); p.rb.velocity += n * (v - vb); }
 			}
 			var before = touching;
 			touching = found;
 			found = before;
 			foreach (var kv in touching) Notify(kv.Value, before.ContainsKey(kv.Key) ? 1 : 0);
 			foreach (var kv in before) if (!touching.ContainsKey(kv.Key)) Notify(kv.Value, 2);
+		}
+
+		// Moves a body and its colliders' shapes.
+		static void Push(Entry[] es, Rigidbody body, Vector3 push) {
+			body.transform.position += push;
+			for (int k = 0; k < es.Length; k++) if (ReferenceEquals(es[k].rb, body)) es[k].s.c += push;
 		}
 
 		// phase: 0 enter, 1 stay, 2 exit
