@@ -117,17 +117,17 @@ namespace Tests {
 		// they part the ball's own collision names the client its toucher, whose goal it is.
 		[Fact]
 		public void ClientsCarDrivesTheBallIntoTheGoal() {
-			Host.LoadScene("Lobby");
-			Scenes.RemoteRoom("Fun", "Soccar", "Max");
-			Player me = Join("Soccar", room: "Fun");
+			Player me = Join("Soccar");
+			Program.Command("join Bob red");
 			Assert.Empty(BotManager.s.bots);
+			Assert.True(Host.RunUntil(() => !GameManager.s.countingToNextRound, 300));
 			Host.Hold("w");
 			Assert.True(Host.RunUntil(() => SoccarBall.s.rb.velocity.magnitude > 20, 300));
 			Host.Release("w");
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.GoalWon, 300));
 			Assert.Same(me, SoccarBall.s.lastTouchedBy);
 			Assert.Equal(1, me.goalsWon);
-			Assert.Equal(1, Game.s.teamBlueGoals);
+			Assert.Equal(1, Game.s.teamRedGoals);
 		}
 
 		// A joiner (not the master) takes the ball's last toucher from the room.

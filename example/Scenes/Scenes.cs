@@ -16,6 +16,12 @@ namespace Example {
 			RegisterModes();
 			RegisterCity();
 			RegisterCraft();
+			// Another player's game puts its car at its team's spawn, as the client's own game does, and sends that state.
+			PhotonHost.RemoteSpawned = go => {
+				Zalritor.PlayerEntity e = go.GetComponent<Zalritor.Player>()?.curEntity;
+				if (e && e.homeBase) PhotonHost.Deliver(go.GetPhotonView(), e.homeBase.spawnTF.position, e.homeBase.spawnTF.rotation, Vector3.zero,
+					Vector3.zero, Vector3.zero, 1f, 1f, 0f, false);
+			};
 		}
 
 		// A plain object under a parent, at a local position.

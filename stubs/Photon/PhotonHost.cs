@@ -5,6 +5,9 @@ using ExitGames.Client.Photon;
 using UnityEngine;
 
 public static class PhotonHost {
+	// The host's part of another player's game for an object of theirs spawned here (where their game puts it).
+	public static Action<GameObject> RemoteSpawned;
+
 	// A room made by other players, listed in the lobby and joinable; its first player is the master (actor 1). Each player has
 	// instantiated playerPrefab (if any) at the origin: a joiner gets these objects.
 	public static Room AddRemoteRoom(string name, int maxPlayers, Hashtable roomProps, string[] lobbyProps, string playerPrefab, params (string nickname, Hashtable props)[] players) {

@@ -202,6 +202,7 @@ public static class PhotonNetwork {
 			}
 		} finally { Engine.EndDefer(); }
 		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner, time, go.GetPhotonView()), SendMessageOptions.DontRequireReceiver);
+		if (!owner.IsLocal) PhotonHost.RemoteSpawned?.Invoke(go);
 		return go;
 	}
 
