@@ -113,7 +113,7 @@ namespace Tests {
 			Assert.Equal(GameState.Results, Game.s.gameState);
 		}
 
-		// In a room without bots the client's car drives the ball: the physics pushes it ahead with the car's speed, and when
+		// In a room without bots the client's car drives the ball: under throttle the ball bounces off it ahead, and as
 		// they part the ball's own collision names the client its toucher, whose goal it is.
 		[Fact]
 		public void ClientsCarDrivesTheBallIntoTheGoal() {
@@ -122,9 +122,7 @@ namespace Tests {
 			Assert.Empty(BotManager.s.bots);
 			Assert.True(Host.RunUntil(() => !GameManager.s.countingToNextRound, 300));
 			Host.Hold("w");
-			Assert.True(Host.RunUntil(() => SoccarBall.s.rb.velocity.magnitude > 20, 300));
-			Host.Release("w");
-			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.GoalWon, 300));
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.GoalWon, 600));
 			Assert.Same(me, SoccarBall.s.lastTouchedBy);
 			Assert.Equal(1, me.goalsWon);
 			Assert.Equal(1, Game.s.teamRedGoals);

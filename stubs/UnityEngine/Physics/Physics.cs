@@ -143,6 +143,7 @@ namespace UnityEngine {
 		static readonly string[] triggerMsg = { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit" },
 			collisionMsg = { "OnCollisionEnter", "OnCollisionStay", "OnCollisionExit" };
 
+		const float bounce = 0.5f;
 		static bool Dynamic(Rigidbody r) => r != null && !r.isKinematic;
 		static Vector3 Vel(Rigidbody r) => r != null ? r.velocity : Vector3.zero;
 
@@ -185,13 +186,14 @@ namespace UnityEngine {
 				if (vn < 0) body.velocity -= n * vn;
 			}
 			// Two moving bodies are pushed apart, each by the other's share of their mass, and when they close in along the
-			// normal both go on at the speed of their shared momentum there.
+			// normal they bounce off each other (their colliders' bounciness): each leaves the speed of their shared momentum there by
+			// `bounce` of what it closed in by, the other way, so a ball pushed by a car leaves it.
 			foreach (var p in found.Values) {
 				if (p.trigger || !Dynamic(p.ra) || !Dynamic(p.rb) || !Overlap(es[p.ia].s, es[p.ib].s, out Vector3 n, out float depth, out _)) continue;
 				float m = p.ra.mass + p.rb.mass, va = Vector3.Dot(p.ra.velocity, n), vb = Vector3.Dot(p.rb.velocity, n), v = (p.ra.mass * va + p.rb.mass * vb) / m;
 				Push(es, p.ra, n * (depth * p.rb.mass / m));
 				Push(es, p.rb, -n * (depth * p.ra.mass / m));
-				if (va < vb) { p.ra.velocity += n * (v - va); p.rb.velocity += n * (v - vb); }
+				if (va < vb) { p.ra.velocity += n * ((v - va) * (1 + bounce)); p.rb.velocity += n * ((v - vb) * (1 + bounce)); }
 			}
 			var before = touching;
 			touching = found;
