@@ -9,7 +9,8 @@ namespace Tests {
 		static Player Bot() => Game.s.otherPlayers.Single(p => p.isBot && p.teamName == "blue");
 
 		// The jet comes down short of the blue base and shoots its bot: this client, the master, applies the hits
-		// (RPCdoDamage, RPCnewHealth), announces the kill and scores it (RPCnewKill, team kills, XP).
+		// (RPCdoDamage, RPCnewHealth), announces the kill and scores it (RPCnewKill, team kills, XP). The next round brings the
+		// bot back at its base with full health.
 		[Fact]
 		public void ShotsKillABot() {
 			Player me = Join("Carrier");
@@ -27,6 +28,11 @@ namespace Tests {
 			Assert.True(me.killsWon == 1 && me.xpEarned == 25 && Game.s.teamRedKills == 1);
 			Assert.Equal(bot.nickname + " was killed by Ann!", Game.s.lastInformMsg);
 			Assert.Contains("+25xp", UIHost.Texts());
+			Game.s.beganTimeLeft = Time.time - Game.s.startTime + 1;
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 120));
+			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Battle, 900));
+			Assert.True(bot.isAlive && bot.curEntity.health == bot.curEntity.maxHealth);
+			Assert.True(Vector3.Distance(bot.curEntity.homeBase.spawnTF.position, bot.curEntity.tf.position) < 1.5f);
 		}
 
 		// On the deck the turret turns to the mouse and the gun fires rockets while the button is held, shown to the other

@@ -881,6 +881,11 @@ namespace Zalritor {
 			winningTeam = "";
 			if (hasClient) {
 				client.curEntity.beginNextRound();
+				if (BotManager.s) {
+					foreach (var bot in BotManager.s.bots) {
+						bot.curEntity.beginNextRound();
+					}
+				}
 			}
 			if (playMode == PlayMode.Defend) {
 				print("Defend game: beginNextRound!");
