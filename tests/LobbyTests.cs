@@ -266,7 +266,7 @@ namespace Tests {
 
 		// ---- ads and sponsor
 
-		// The offer comes 4 h after the last login and ends with that login; a failed ad adds no XP.
+		// The offer comes 4 h after the last login and ends with that login, an open one too; a failed ad adds no XP.
 		[Fact]
 		public void DailyXPOfferThroughRewardedAd() {
 			backend.AddAccount("bob", "bobpass", "Bob").LastLogin = DateTime.UtcNow.AddHours(-3);
@@ -297,10 +297,11 @@ namespace Tests {
 			Host.Run(5);
 			LogIn("cat", "catpass");
 			Assert.True(Shown("EARN 5,000 XP"));
+			UIHost.Click("EarnXP");
 			UIHost.Click("Back");
 			Host.Run(5);
 			Register("dan", "danpass", "Dan");
-			Assert.False(GameObject.Find("EarnXP"));
+			Assert.False(GameObject.Find("EarnXP") || GameObject.Find("WatchAd"));
 		}
 
 		// The midgame ad comes on a lobby load after 90 s of play, not at the start (its skip right after the garage:

@@ -33,6 +33,7 @@ namespace Zalritor{
             phpLogin.OnLoggedOut.AddListener(() => {
                 loginIsQualified = false;
                 if (openBtn != null) openBtn.gameObject.SetActive(false);
+                if (offerRewardPanel != null) offerRewardPanel.SetActive(false);
             });
 
             if (phpLogin.logged && loginIsQualified) {
