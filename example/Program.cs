@@ -30,13 +30,15 @@ namespace Example {
 			return 0;
 		}
 
-		// The start's arguments: "TEST" makes a TEST build (its product name holds "TEST", so the developer hotkeys act); another
-		// names the scene to start in, else the Lobby.
+		// The start's arguments: "TEST" makes a TEST build (its product name holds "TEST", so the developer hotkeys act);
+		// "PACED" runs frames at the game's pace by the wall clock (Application.targetFrameRate a second); another names the
+		// scene to start in, else the Lobby.
 		public static string Options(string[] args) {
 			if (Array.IndexOf(args, "TEST") >= 0) {
 				Host.ProductName += " TEST";
 			}
-			return Array.Find(args, a => a != "TEST") ?? "Lobby";
+			Host.Paced = Array.IndexOf(args, "PACED") >= 0;
+			return Array.Find(args, a => a != "TEST" && a != "PACED") ?? "Lobby";
 		}
 
 		// One typed command; false to stop.

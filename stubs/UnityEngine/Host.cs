@@ -1,7 +1,9 @@
 // Stand-in for the engine's own part (no Unity counterpart): scenes and prefabs by name, the frame loop, input, and a full reset for tests.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
@@ -45,7 +47,19 @@ namespace UnityEngine {
 
 		// ---- frames
 
-		public static void Step() => Engine.Step();
+		// Set by the start: each frame waits for its turn by the wall clock, Application.targetFrameRate of them a second when
+		// the game names a rate, as Unity runs them; else frames run as fast as they go.
+		public static bool Paced;
+		static readonly Stopwatch clock = Stopwatch.StartNew();
+		static double nextFrame;
+		public static void Step() {
+			if (Paced && Application.targetFrameRate > 0) {
+				double now = clock.Elapsed.TotalSeconds;
+				if (nextFrame > now) Thread.Sleep(TimeSpan.FromSeconds(nextFrame - now));
+				nextFrame = Math.Max(now, nextFrame) + 1.0 / Application.targetFrameRate;
+			}
+			Engine.Step();
+		}
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
 		public static bool RunUntil(Func<bool> condition, int maxFrames) {
 			for (int i = 0; i < maxFrames; i++) {
