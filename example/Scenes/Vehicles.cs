@@ -123,9 +123,11 @@ namespace Example {
 
 		// The red carrier heads south from the middle to the blue base, which lies past where its jets come down, the blue
 		// one heads north to the east; a heart floats past the red runway, a cannon stands on the red deck and a bot at
-		// each base, the red one west of the red carrier.
+		// each base, the red one west of the red carrier. The ground reaches 2000 out, as far as the jets fly (a heart comes
+		// back up to 1100 ahead of its shooter).
 		static void CarrierObjects() {
 			GameObject.Find("Game").GetComponent<GameManager>().playerPrefab = JetPlayerPrefab();
+			GameObject.Find("Ground").transform.localScale = new Vector3(4000, 1, 4000);
 			GameObject.Find("BaseTeam-red").transform.position = new Vector3(-60, 0, 100);
 			GameObject.Find("BaseTeam-blue").transform.position = new Vector3(0, 0, -190);
 			Carrier(TeamName.Red, new Vector3(0, 30, 60), Vector3.back);
