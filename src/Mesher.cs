@@ -107,8 +107,8 @@ public class Mesher {
 		Vector4 _tangent = new Vector4(1f, 0f, 0f, -1f);
 
 		int index = 0;
-		float uvFactorX = 1.0f/n;
-		float uvFactorY = 1.0f/n;
+		float uvFactorX = 1.0f/n1;
+		float uvFactorY = 1.0f/n1;
 		// Circumference 2*PI*r equals 4*size.x, so four terrain widths wrap once around. Example:
 		// size.x 1000 gives radius of about 636.6.
 		float radius = xzCoef * 4f/Mathf.PI / 2;
@@ -158,6 +158,9 @@ public class Mesher {
 					index += 6;
 				}
 			}
+		}
+		if (numVertices > 65535) {
+			m.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 		}
 		m.vertices = vertices;
 		m.uv = uvs;
@@ -301,6 +304,9 @@ public class Mesher {
 					index += 6;
 				}
 			}
+		}
+		if (numVertices > 65535) {
+			m.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 		}
 		m.vertices = vertices;
 		m.uv = uvs;

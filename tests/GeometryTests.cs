@@ -10,6 +10,11 @@ namespace Tests {
 			Demo();
 			Assert.Contains(UIHost.Texts(), t => t.StartsWith("bezier (1, 1, 0) d (2, 0, 0) cubic (1.5, 1, 0) d (3, 0, 0)\nmesh size (200, 50, 100) planet r 127.3..152.3" +
 				"\ntile (2.00, 4.00) == (2, 4) True sizer order 2,3,1 clusters 2,2,1\n"));
+			// At Unity's default heightmap resolution the meshes need 32-bit indices.
+			Terrain terrain = Get<Terrain>("Terrain");
+			terrain.terrainData.heightmapResolution = 513;
+			Assert.All(new[] { new Mesher().createMeshFromTerrain(terrain), new Mesher().createPlanetFromTerrain(terrain, Vector3.up, Vector3.right, Vector3.forward) },
+				g => Assert.Equal(513 * 513, g.GetComponent<MeshFilter>().sharedMesh.vertices.Length));
 		}
 
 		[Fact]

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Mesh and MeshFilter: vertex data with real RecalculateNormals/RecalculateBounds, and the meshes and renderer that CreatePrimitive gives.
+// Stand-in for UnityEngine's Mesh, MeshFilter and Rendering.IndexFormat: vertex data with real RecalculateNormals/RecalculateBounds, and the meshes and renderer that CreatePrimitive gives.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -8,8 +8,16 @@ namespace UnityEngine {
 		Vector4[] tans = new Vector4[0];
 		int[] tris = new int[0];
 
-		// Arrays are copied in and out, as Unity does.
-		public Vector3[] vertices { get => (Vector3[])verts.Clone(); set => verts = (Vector3[])value.Clone(); }
+		public Rendering.IndexFormat indexFormat { get; set; }
+
+		// Arrays are copied in and out, as Unity does; with 16-bit indices more than 65535 vertices are refused, as Unity does.
+		public Vector3[] vertices {
+			get => (Vector3[])verts.Clone();
+			set {
+				if (value.Length > 65535 && indexFormat == Rendering.IndexFormat.UInt16) Debug.LogError("Mesh.vertices is too large for 16-bit indices.");
+				else verts = (Vector3[])value.Clone();
+			}
+		}
 		public Vector3[] normals { get => (Vector3[])norms.Clone(); set => norms = (Vector3[])value.Clone(); }
 		public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = (Vector2[])value.Clone(); }
 		public Vector4[] tangents { get => (Vector4[])tans.Clone(); set => tans = (Vector4[])value.Clone(); }
@@ -72,4 +80,8 @@ namespace UnityEngine {
 	public class MeshFilter : Component {
 		public Mesh sharedMesh { get; set; }
 	}
+}
+
+namespace UnityEngine.Rendering {
+	public enum IndexFormat { UInt16, UInt32 }
 }
