@@ -196,9 +196,13 @@ namespace Tests {
 			Click();
 			Assert.Equal(BlockType.driver, uc.getBlockAt(new Vector3(4, 1, 11)).type);
 			Assert.Equal(BlockType.wheel, uc.getBlockAt(new Vector3(3, 1, 11)).type);
+			// The test terrain that the car is driven on comes out when the car is entered.
+			GameObject testTerrain = GameObject.Find("testTerrain");
+			testTerrain.SetActive(false);
 			Host.Press("e");
 			Host.Step();
 			Assert.Same(car, Game.s.client.drivingCar);
+			Assert.True(testTerrain.activeSelf);
 			Assert.Null(GameObject.Find("UniCanvas"));
 			Host.Hold("w");
 			Host.Run(120);
@@ -251,6 +255,10 @@ namespace Tests {
 			Assert.DoesNotContain(seat, uc.blocks.Values);
 			Assert.False(seatObj);
 			Assert.Equal(new Vector3(10, 1, 11), uc.uniPlayer.curDriverBlock.position);
+			// Placed at the world's edge, the seat stands past its last chunk.
+			Aim(new Vector3(15, 0.5f, 15));
+			Click();
+			Assert.Equal(new Vector3(15, 1, 16), uc.uniPlayer.curDriverBlock.position);
 		}
 	}
 }

@@ -88,8 +88,10 @@ namespace Renvofen{
 			chunkManager.init();
 		}
 		public void enableWalls (bool _bool) {
-			wallsParent.gameObject.SetActive (_bool);
-			GameObject.Find("uniGround").SetActive(false);
+			if (wallsParent) {
+				wallsParent.gameObject.SetActive (_bool);
+			}
+			System.Array.Find(FindObjectsOfType<GameObject>(true), g => g.name == "uniGround").SetActive(false);
 		}
 		void buildWalls () {
 			bool isVisible = false;
@@ -130,7 +132,7 @@ namespace Renvofen{
 
 		public void startTestMode () {
 			enableWalls (false);
-			GameObject.Find("testTerrain").SetActive (true);
+			System.Array.Find(FindObjectsOfType<GameObject>(true), g => g.name == "testTerrain").SetActive (true);
 		}
 		#region AlgebraView: Marching Cubes
 		[HideInInspector]
@@ -459,7 +461,8 @@ namespace Renvofen{
 			}
 
 			if (shouldInstantiate) {
-				Transform prefabTF = chunkManager.getChunkContaining(pos).transform;
+				Chunk prefabChunk = chunkManager.getChunkContaining(pos);
+				Transform prefabTF = prefabChunk ? prefabChunk.transform : null;
 				if (prefabTF == null){
 					prefabTF = worldTF;
 				}

@@ -141,8 +141,11 @@ namespace Renvofen {
 					startInventoryTypes[i] = _block.type;
 					i++;
 				}
-				// A new anchor transform is created each time edit mode is switched on. The ghost
-				// eases toward it in FixedUpdate.
+				// A new anchor transform replaces the last one each time edit mode is switched on. The
+				// ghost eases toward it in FixedUpdate.
+				if (toolPosTF) {
+					Destroy(toolPosTF.gameObject);
+				}
 				toolPosTF = new GameObject().transform;
 				toolPosTF.name = "ptf";
 				toolPosTF.rotation = Block.RotationTypes[0];

@@ -39,9 +39,10 @@ namespace UnityEngine {
 		public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 		public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
 
-		// Active objects of loaded scenes only (not prefabs).
+		// Active objects of loaded scenes only (not prefabs), unless inactive ones are asked for too.
 		public static Object FindObjectOfType(Type type) => Engine.Find(type, false).FirstOrDefault();
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.Find(typeof(T), false).Cast<T>().ToArray();
+		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.Find(typeof(T), includeInactive).Cast<T>().ToArray();
 	}
 }
