@@ -140,6 +140,7 @@ namespace Tests {
 			PhotonNetwork.room.SetCustomProperties(PhotonNetwork.room.CustomProperties);
 			Host.Run(12);
 			Assert.Same(max, SoccarBall.s.lastTouchedBy);
+			Assert.Equal(0, FlagManager.s.GetFlagPosNum(TeamName.Red)); // a map without flag spawns, a client present
 		}
 
 		// Bots race to the finish line and take places 1 to 3; the client's car comes 4th, ranked by the master with its time.

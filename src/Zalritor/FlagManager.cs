@@ -125,8 +125,8 @@ namespace Zalritor {
                 posNumDistances.Add(i, dist);
             }
 
-            // get the spawn with the maximum distance to all nearby teammates
-            return posNumDistances.Aggregate((l, r) => l.Value > r.Value ? l : r).Key;
+            // get the spawn with the maximum distance to all nearby teammates (0 on a map without spawns)
+            return posNumDistances.Count == 0 ? 0 : posNumDistances.Aggregate((l, r) => l.Value > r.Value ? l : r).Key;
         }
 
         public void dropAllFlags(string cause) {
