@@ -48,6 +48,19 @@ namespace Tests {
 			Assert.Equal("", PhotonNetwork.room.CustomProperties["flagOwner_blue"]);
 		}
 
+		// A flag without a Trail (an optional child) is grabbed all the same: the room names its carrier.
+		[Fact]
+		public void FlagWithoutTrailIsGrabbed() {
+			Player me = Join("Arena");
+			Flag old = FlagManager.s.flagBlue;
+			old.tf.Find("Trail").name = "Smoke";
+			Flag blue = Object.Instantiate(old, old.tf.parent);
+			Object.Destroy(old.gameObject);
+			Host.Step();
+			DriveTo(me, blue.tf.position);
+			Assert.Equal("" + me.photonID, PhotonNetwork.room.CustomProperties["flagOwner_blue"]);
+		}
+
 		// A teammate carrying the enemy flag drops it after 200 s (his team is told) and an enemy carrying ours when he dies;
 		// a teammate's capture gives assist XP.
 		[Fact]

@@ -188,13 +188,13 @@ namespace Zalritor {
                     clothMaterial.color = new Color(clothMaterial.color.r, clothMaterial.color.g, clothMaterial.color.b, 0.2f);
                 }
 
-                if(hideTrailWhileGrabbed) {
+                if(hideTrailWhileGrabbed && trailFX) {
                     trailFX.SetActive(false);
                 }
             } else {
                 clothMaterial.color = new Color(clothMaterial.color.r, clothMaterial.color.g, clothMaterial.color.b, 0.2f);
 
-                if(hideTrailWhileGrabbed) {
+                if(hideTrailWhileGrabbed && trailFX) {
                     trailFX.SetActive(true);
                 }
             }
@@ -224,7 +224,7 @@ namespace Zalritor {
 
             icon.SetActive(true);
 
-            if(hideTrailWhileGrabbed) {
+            if(hideTrailWhileGrabbed && trailFX) {
                 trailFX.SetActive(true);
             }
 
