@@ -63,6 +63,9 @@ namespace Tests {
 			Account guest = backend.Accounts.Single(a => a.IsGuest);
 			Assert.Equal(guest.Login, phpLogin.formLogin);
 			Assert.True(Shown(guest.Nickname));
+			bool saved = false;
+			Game.s.updateAndSaveClientXP(phpLogin.curXP, () => saved = true); // no new XP to save, yet the caller goes on
+			Assert.True(saved);
 		}
 
 		// The form: letters, digits and spaces only; a password of 5 or more; a cleaned nickname; Cancel goes back to

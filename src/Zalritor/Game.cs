@@ -780,6 +780,10 @@ namespace Zalritor {
 					savingData = false;
 				}
 			}
+			if (!savingData && savedXPCallback != null) {
+				savedXPCallback();
+				savedXPCallback = null;
+			}
 		}
 
 		[System.NonSerialized] public bool savingData;
@@ -842,6 +846,7 @@ namespace Zalritor {
 			savingData = false;
 			if (savedXPCallback != null) {
 				savedXPCallback();
+				savedXPCallback = null;
 			}
 			print ("DONE!  savingData=" + savingData);
 		}
