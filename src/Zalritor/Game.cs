@@ -843,6 +843,7 @@ namespace Zalritor {
 					informBottom("...Please Wait...");
 				}
 			}
+			www.Dispose();
 			savingData = false;
 			if (savedXPCallback != null) {
 				savedXPCallback();
