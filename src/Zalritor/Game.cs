@@ -899,9 +899,9 @@ namespace Zalritor {
 			}
 			if (arenaMode == ArenaMode.CaptureTheFlag) {
 				FlagManager.s.dropAllFlags("New Round Started");
-				if (arenaMode == ArenaMode.TeamDeathMatch) {
-					CanvasGame.s.showPanelTeamInfo(true);
-				}
+			}
+			if (arenaMode == ArenaMode.TeamDeathMatch) {
+				CanvasGame.s.showPanelTeamInfo(true);
 			}
 
 			gameManager.sortedPlayerList = null;
