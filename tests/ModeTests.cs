@@ -194,7 +194,10 @@ namespace Tests {
 			CanvasDefender hud = (CanvasDefender)CanvasGame.s;
 			Assert.Equal(4, gm.totalVictims);
 			Assert.True(Host.RunUntil(() => gm.numVictimsRescued == 1, 3000));
+			hud.showResults(false); // the results view hidden: nothing paid, the game runs on
+			Host.Run(2);
 			Assert.Equal(50, ClientData.s.Bucks);
+			Assert.Equal(1f, Time.timeScale);
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 3000));
 			Assert.Equal(2, gm.totalVictimsAbducted);
 			Assert.Equal("You Defended 2 Cows!", hud.resultTxt.text);

@@ -111,11 +111,11 @@ namespace Zalritor {
         }
 
         /// <summary>
-        /// Sets showingResults, which stops stats updates and starts the slow-motion in FixedUpdate
-        /// until the continue button resets it.
+        /// Sets showingResults to _bool; showing stops stats updates and starts the slow-motion in
+        /// FixedUpdate until the continue button resets it.
         /// </summary>
         public void showResults(bool _bool) {
-            showingResults = true;
+            showingResults = _bool;
             panelResults.SetActive(_bool);
             panelStats.SetActive(!_bool);
             panelDash.SetActive(!_bool);
@@ -149,8 +149,9 @@ namespace Zalritor {
                 // kills and rescues were already paid during play, only add the survival bonuses
                 int alreadyEarned = GameManager.s.totalEnemiesKilled * bucksPerEnemy + gmanDefend.totalBucksEarnedForRescues;
                 // In the example above only 1350 - (500 + 200) = 650 is credited, since the rest
-                // was paid during play.
-                ClientData.s.Bucks += totalBucks - alreadyEarned;
+                // was paid during play. Hiding the results pays nothing.
+                if(_bool)
+                    ClientData.s.Bucks += totalBucks - alreadyEarned;
             }
 
             scoreTxt.text = "+$" + totalBucks.Commas();
