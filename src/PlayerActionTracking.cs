@@ -29,10 +29,11 @@ public class PlayerActionTracking : MonoBehaviour
     }
 
     public PlayerAction GetMostRecentAction(ActionType type) {
-        // Searches newest to oldest; returns null when no action of that type exists.
-        for (int i = actions.Count - 1; i >= 0; i--) {
-            if (actions[i].type == type) {
-                return actions[i];
+        // Searches the registered instance's list, newest to oldest; returns null when no action of
+        // that type exists.
+        for (int i = s.actions.Count - 1; i >= 0; i--) {
+            if (s.actions[i].type == type) {
+                return s.actions[i];
             }
         }
         return null;

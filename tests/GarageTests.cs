@@ -159,7 +159,7 @@ namespace Tests {
 			Assert.True(UIHost.Click("ExitToLobby"));
 			Host.Step();
 			Assert.Equal("Lobby", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-			Assert.NotNull(PlayerActionTracking.s.GetMostRecentAction(PlayerActionTracking.ActionType.ClickedReturnToLobbyFromGarage));
+			Assert.All(Object.FindObjectsOfType<PlayerActionTracking>(), t => Assert.NotNull(t.GetMostRecentAction(PlayerActionTracking.ActionType.ClickedReturnToLobbyFromGarage))); // the Lobby's copy too
 			Assert.False(LobbyAd());
 			Host.Run(10 * 60);
 			Assert.True(LobbyAd());
