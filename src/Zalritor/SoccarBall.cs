@@ -325,7 +325,7 @@ namespace Zalritor
 				
 				var dist = (lastPos - pos).magnitude;
 
-				if (Physics.SphereCast(new Ray(lastPos, (pos - lastPos).normalized), col.radius, out hit, dist, 1 << (LayerMask.NameToLayer("Ground") | LayerMask.NameToLayer("Default"))))
+				if (Physics.SphereCast(new Ray(lastPos, (pos - lastPos).normalized), col.radius, out hit, dist, 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("Default")))
 				{
 					vel = Vector3.Reflect(vel, hit.normal);
 					futureBouncePos = hit.point;
