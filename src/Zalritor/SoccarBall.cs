@@ -437,7 +437,7 @@ namespace Zalritor
 			{
 				RaycastHit hit;
 				Vector3 above = Vector3.up;
-				if (Physics.Raycast(above, tf.position, out hit, (tf.position - above).magnitude, 1 << LayerMask.NameToLayer("Ground")))
+				if (Physics.Raycast(above, tf.position - above, out hit, (tf.position - above).magnitude, 1 << LayerMask.NameToLayer("Ground")))
 				{
 					tf.position = hit.point + (above - tf.position).normalized * col.radius;
 					db.p("Out of bounds!  Hit: " + hit.collider.gameObject.name);
