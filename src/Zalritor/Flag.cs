@@ -63,9 +63,10 @@ namespace Zalritor {
 
             clothMaterial = clothRenderer.material;
 
-            // The starting transform is kept as the return-to-base point; updateStartPos can move
-            // it later.
+            // The starting transform, with the flag's own scale, is kept as the return-to-base point;
+            // updateStartPos can move it later.
             startTrans = tf.Copy();
+            startTrans.localScale = tf.localScale;
 
             if(tf.Find("Trail") != null)
                 trailFX = tf.Find("Trail").gameObject;
@@ -234,7 +235,7 @@ namespace Zalritor {
 
             tf.position = startTrans.position;
             tf.rotation = startTrans.rotation;
-            tf.localScale = Vector3.one;
+            tf.localScale = startTrans.localScale;
 
             // Re-enabling the collider makes the flag grabbable again and stops the carry timer in
             // FixedUpdate.
