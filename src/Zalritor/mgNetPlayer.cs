@@ -559,18 +559,18 @@ namespace Zalritor
         [PunRPC]
         void RPCselfDestruct(int carPhotonID, string msg)
         {
+            Player player = g.getPlayerWithPhotonID(carPhotonID);
+            if (player == null) { return; }
+
             // display message
 
-            msg = g.getPlayerWithPhotonID(carPhotonID).nickname + " " + msg;
+            msg = player.nickname + " " + msg;
             if (g.gameState == GameState.Battle || g.gameState == GameState.Racing)
             {
                 g.inform(msg, 1f);
             }
 
             // simulate destruction for this car
-            Player player = g.getPlayerWithPhotonID(carPhotonID);
-            if (player == null) { return; }
-
             player.curEntity.updateHealth(0, PlayerEntity.InjuryCause.Suicide);
         }
 
