@@ -401,11 +401,11 @@ namespace Zalritor{
 		#region StartGame
 		public virtual void startClient(string chooseTeamName){
 			// Without a garage, the team choice decides the vehicle: blue uses car 1 and red uses
-			// car 2. This check runs before lowercasing, so a capitalized "Blue" maps to car 2.
+			// car 2, whatever the case of the team name.
+			chooseTeamName = chooseTeamName.ToLower();
 			if (assignEntityChoiceByTeamChoice || (!GameData.s.settings.hasGarage && Game.chosenCarNum == 0)){
 				Game.chosenCarNum = (chooseTeamName == "blue") ? 1:2;
             }
-			chooseTeamName = chooseTeamName.ToLower();
             print("startClient()  chooseTeamName=" + chooseTeamName);
 			myProps = new ExitGames.Client.Photon.Hashtable();
 
