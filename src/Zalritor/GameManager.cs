@@ -1086,8 +1086,8 @@ namespace Zalritor{
 			int numEnemies = g.getTeamEnemies(g.client).Length;
 			if (BotManager.s && BotManager.s.bots != null && BotManager.s.bots.Count > 0){
 				// With bots in the room, the enemy count is clamped to between 1 and bots/4.
-				// Example: 8 bots cap it at 2.
-				numEnemies = Mathf.Clamp(numEnemies, 1, Mathf.FloorToInt((float)((float)BotManager.s.bots.Count) / 4.0f));
+				// Example: 8 bots cap it at 2, fewer than 8 at 1.
+				numEnemies = Mathf.Clamp(numEnemies, 1, Mathf.Max(1, Mathf.FloorToInt((float)((float)BotManager.s.bots.Count) / 4.0f)));
 			}
 			// Example: coef 10 with 3 enemies gives 40 before the distance, map and earn scaling.
 			int flagXPReward = Mathf.FloorToInt(GameData.s.settings.flagWinBonusCoef * (numEnemies + 1));
