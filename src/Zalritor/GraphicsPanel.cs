@@ -119,10 +119,11 @@ namespace Zalritor
             {
                 case "Shadows":
                     // Shadows on uses the distance at index 5 and quality level 5. Shadows off
-                    // only cuts the distance to 1 and leaves the quality level unchanged.
-                    QualitySettings.shadowDistance = toggle ? Optimizer.s.shadowDistances[5] : 1;
+                    // only cuts the distance to 1 and leaves the quality level unchanged. The level
+                    // comes first: setting it resets the shadow distance.
                     if (toggle)
                         QualitySettings.SetQualityLevel(5);
+                    QualitySettings.shadowDistance = toggle ? Optimizer.s.shadowDistances[5] : 1;
                     break;
                 case "Trees":
                     // When the Trees button is hidden the player cannot choose, so the room or map
