@@ -22,6 +22,7 @@ public class GameEditor : MonoBehaviour
     BotManager botManager;
     bool botsEnabled = true;
     bool maxUpgrades;
+    float turboBurnRate = 1; // the car's burn rate before infinite turbo
 
     // [System.NonSerialized] fields
     [System.NonSerialized] public bool disableBotShooting;
@@ -136,7 +137,13 @@ public class GameEditor : MonoBehaviour
         }
 
         if (Input.GetKeyDown(KeyCode.T) && shiftHeld)
+        {
             infiniTurbo = !infiniTurbo;
+            if (infiniTurbo)
+                turboBurnRate = Game.s.client.curEntity.turboJuiceBurnRate;
+            else
+                Game.s.client.curEntity.turboJuiceBurnRate = turboBurnRate;
+        }
 
         if (Input.GetKeyDown(KeyCode.M) && shiftHeld)
         {
