@@ -5,7 +5,8 @@ namespace Zalritor
 {
 	/// <summary>
 	/// Swaps one material slot to goalMat on a goal and restores it on the next round; subscribes
-	/// in Start, so SoccarBall.s must already be set by the ball's Awake.
+	/// in Start, so SoccarBall.s must already be set by the ball's Awake, and unsubscribes when
+	/// destroyed (Start runs once, so a disabled object keeps its handlers).
 	/// </summary>
 	public class GoalMaterialChange : MonoBehaviour
 	{
@@ -27,7 +28,7 @@ namespace Zalritor
 			}
 		}
 		
-		void OnDisable()
+		void OnDestroy()
 		{
 			if (SoccarBall.s)
 			{
