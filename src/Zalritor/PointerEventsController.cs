@@ -20,9 +20,8 @@ namespace Zalritor {
 		}
 
 		public void OnPointerExit(PointerEventData eventData) {
-			if (btn == null || btn.IsInteractable()) {
-				Game.setCursorHover (false);
-			}
+			// Reset even when the control has become disabled while hovered (e.g. once clicked).
+			Game.setCursorHover (false);
 		}
 	}
 }
