@@ -48,6 +48,19 @@ namespace Tests {
 			Assert.Equal("", PhotonNetwork.room.CustomProperties["flagOwner_blue"]);
 		}
 
+		// A flag without a Trail (an optional child) is grabbed all the same: the room names its carrier.
+		[Fact]
+		public void FlagWithoutTrailIsGrabbed() {
+			Player me = Join("Arena");
+			Flag old = FlagManager.s.flagBlue;
+			old.tf.Find("Trail").name = "Smoke";
+			Flag blue = Object.Instantiate(old, old.tf.parent);
+			Object.Destroy(old.gameObject);
+			Host.Step();
+			DriveTo(me, blue.tf.position);
+			Assert.Equal("" + me.photonID, PhotonNetwork.room.CustomProperties["flagOwner_blue"]);
+		}
+
 		// A teammate carrying the enemy flag drops it after 200 s (his team is told) and an enemy carrying ours when he dies;
 		// a teammate's capture gives assist XP.
 		[Fact]
@@ -140,6 +153,7 @@ namespace Tests {
 			PhotonNetwork.room.SetCustomProperties(PhotonNetwork.room.CustomProperties);
 			Host.Run(12);
 			Assert.Same(max, SoccarBall.s.lastTouchedBy);
+			Assert.Equal(0, FlagManager.s.GetFlagPosNum(TeamName.Red)); // a map without flag spawns, a client present
 		}
 
 		// Bots race to the finish line and take places 1 to 3; the client's car comes 4th, ranked by the master with its time.
@@ -180,7 +194,10 @@ namespace Tests {
 			CanvasDefender hud = (CanvasDefender)CanvasGame.s;
 			Assert.Equal(4, gm.totalVictims);
 			Assert.True(Host.RunUntil(() => gm.numVictimsRescued == 1, 3000));
+			hud.showResults(false); // the results view hidden: nothing paid, the game runs on
+			Host.Run(2);
 			Assert.Equal(50, ClientData.s.Bucks);
+			Assert.Equal(1f, Time.timeScale);
 			Assert.True(Host.RunUntil(() => Game.s.gameState == GameState.Results, 3000));
 			Assert.Equal(2, gm.totalVictimsAbducted);
 			Assert.Equal("You Defended 2 Cows!", hud.resultTxt.text);

@@ -63,9 +63,10 @@ namespace Zalritor {
 
             clothMaterial = clothRenderer.material;
 
-            // The starting transform is kept as the return-to-base point; updateStartPos can move
-            // it later.
+            // The starting transform, with the flag's own scale, is kept as the return-to-base point;
+            // updateStartPos can move it later.
             startTrans = tf.Copy();
+            startTrans.localScale = tf.localScale;
 
             if(tf.Find("Trail") != null)
                 trailFX = tf.Find("Trail").gameObject;
@@ -188,13 +189,13 @@ namespace Zalritor {
                     clothMaterial.color = new Color(clothMaterial.color.r, clothMaterial.color.g, clothMaterial.color.b, 0.2f);
                 }
 
-                if(hideTrailWhileGrabbed) {
+                if(hideTrailWhileGrabbed && trailFX) {
                     trailFX.SetActive(false);
                 }
             } else {
                 clothMaterial.color = new Color(clothMaterial.color.r, clothMaterial.color.g, clothMaterial.color.b, 0.2f);
 
-                if(hideTrailWhileGrabbed) {
+                if(hideTrailWhileGrabbed && trailFX) {
                     trailFX.SetActive(true);
                 }
             }
@@ -224,7 +225,7 @@ namespace Zalritor {
 
             icon.SetActive(true);
 
-            if(hideTrailWhileGrabbed) {
+            if(hideTrailWhileGrabbed && trailFX) {
                 trailFX.SetActive(true);
             }
 
@@ -234,7 +235,7 @@ namespace Zalritor {
 
             tf.position = startTrans.position;
             tf.rotation = startTrans.rotation;
-            tf.localScale = Vector3.one;
+            tf.localScale = startTrans.localScale;
 
             // Re-enabling the collider makes the flag grabbable again and stops the carry timer in
             // FixedUpdate.

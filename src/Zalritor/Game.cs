@@ -780,6 +780,10 @@ namespace Zalritor {
 					savingData = false;
 				}
 			}
+			if (!savingData && savedXPCallback != null) {
+				savedXPCallback();
+				savedXPCallback = null;
+			}
 		}
 
 		[System.NonSerialized] public bool savingData;
@@ -839,9 +843,11 @@ namespace Zalritor {
 					informBottom("...Please Wait...");
 				}
 			}
+			www.Dispose();
 			savingData = false;
 			if (savedXPCallback != null) {
 				savedXPCallback();
+				savedXPCallback = null;
 			}
 			print ("DONE!  savingData=" + savingData);
 		}
@@ -893,9 +899,9 @@ namespace Zalritor {
 			}
 			if (arenaMode == ArenaMode.CaptureTheFlag) {
 				FlagManager.s.dropAllFlags("New Round Started");
-				if (arenaMode == ArenaMode.TeamDeathMatch) {
-					CanvasGame.s.showPanelTeamInfo(true);
-				}
+			}
+			if (arenaMode == ArenaMode.TeamDeathMatch) {
+				CanvasGame.s.showPanelTeamInfo(true);
 			}
 
 			gameManager.sortedPlayerList = null;

@@ -401,11 +401,11 @@ namespace Zalritor{
 		#region StartGame
 		public virtual void startClient(string chooseTeamName){
 			// Without a garage, the team choice decides the vehicle: blue uses car 1 and red uses
-			// car 2. This check runs before lowercasing, so a capitalized "Blue" maps to car 2.
+			// car 2, whatever the case of the team name.
+			chooseTeamName = chooseTeamName.ToLower();
 			if (assignEntityChoiceByTeamChoice || (!GameData.s.settings.hasGarage && Game.chosenCarNum == 0)){
 				Game.chosenCarNum = (chooseTeamName == "blue") ? 1:2;
             }
-			chooseTeamName = chooseTeamName.ToLower();
             print("startClient()  chooseTeamName=" + chooseTeamName);
 			myProps = new ExitGames.Client.Photon.Hashtable();
 
@@ -1086,8 +1086,8 @@ namespace Zalritor{
 			int numEnemies = g.getTeamEnemies(g.client).Length;
 			if (BotManager.s && BotManager.s.bots != null && BotManager.s.bots.Count > 0){
 				// With bots in the room, the enemy count is clamped to between 1 and bots/4.
-				// Example: 8 bots cap it at 2.
-				numEnemies = Mathf.Clamp(numEnemies, 1, Mathf.FloorToInt((float)((float)BotManager.s.bots.Count) / 4.0f));
+				// Example: 8 bots cap it at 2, fewer than 8 at 1.
+				numEnemies = Mathf.Clamp(numEnemies, 1, Mathf.Max(1, Mathf.FloorToInt((float)((float)BotManager.s.bots.Count) / 4.0f)));
 			}
 			// Example: coef 10 with 3 enemies gives 40 before the distance, map and earn scaling.
 			int flagXPReward = Mathf.FloorToInt(GameData.s.settings.flagWinBonusCoef * (numEnemies + 1));

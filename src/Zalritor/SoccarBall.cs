@@ -325,7 +325,7 @@ namespace Zalritor
 				
 				var dist = (lastPos - pos).magnitude;
 
-				if (Physics.SphereCast(new Ray(lastPos, (pos - lastPos).normalized), col.radius, out hit, dist, 1 << (LayerMask.NameToLayer("Ground") | LayerMask.NameToLayer("Default"))))
+				if (Physics.SphereCast(new Ray(lastPos, (pos - lastPos).normalized), col.radius, out hit, dist, 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("Default")))
 				{
 					vel = Vector3.Reflect(vel, hit.normal);
 					futureBouncePos = hit.point;
@@ -437,7 +437,7 @@ namespace Zalritor
 			{
 				RaycastHit hit;
 				Vector3 above = Vector3.up;
-				if (Physics.Raycast(above, tf.position, out hit, (tf.position - above).magnitude, 1 << LayerMask.NameToLayer("Ground")))
+				if (Physics.Raycast(above, tf.position - above, out hit, (tf.position - above).magnitude, 1 << LayerMask.NameToLayer("Ground")))
 				{
 					tf.position = hit.point + (above - tf.position).normalized * col.radius;
 					db.p("Out of bounds!  Hit: " + hit.collider.gameObject.name);
