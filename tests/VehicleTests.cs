@@ -78,7 +78,7 @@ namespace Tests {
 
 		// E takes the pickup car beside the spawn through the master (this client) and leaves it for the own car; the camera
 		// follows the car driven, so a shot at the screen's centre flies ahead of the pickup, not into the own car. Another
-		// player's request to the master gets it the other one.
+		// player's request to the master gets it the other one; a third player's requests to enter or leave that one are refused.
 		[Fact]
 		public void PickupCarsAreTakenThroughTheMaster() {
 			Player me = Join("Arena");
@@ -103,6 +103,10 @@ namespace Tests {
 			Player bob = Remote("Bob", "blue");
 			From(bob, "RPCenterCar", 2, bob.photonID);
 			Assert.True(CarManager.s.cars[1].player == bob && Sent("RPCmasterInsertPlayer", 2, bob.photonID));
+			Player cat = Remote("Cat", "blue");
+			From(cat, "RPCenterCar", 2, cat.photonID);
+			From(cat, "RPCexitCar", 2, cat.photonID, false);
+			Assert.True(CarManager.s.cars[1].player == bob && !Sent("RPCmasterInsertPlayer", 2, cat.photonID) && !Sent("RPCmasterExitPlayer", 2, cat.photonID));
 		}
 
 		// The jet is held on its carrier's runway, then flies off with its take-off sound: the throttle climbs it (the gear

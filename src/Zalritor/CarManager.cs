@@ -67,8 +67,8 @@ namespace Zalritor {
                 foreach (var car in cars) {
                     // Because there's no reliable way to know when the player has disconnected, we'll use this as a unreliable backup
                     if (car.player == null && !car.isPickUp) {
-                        // View ID 0 is passed because the owning player is already gone and only
-                        // the car's net ID matters for ejecting.
+                        // View ID 0 is passed because the owning player is already gone: it finds
+                        // no player, as the car's gone driver reads.
                         exitPlayer(car.netID, 0, false);
                     }
                 }
@@ -100,9 +100,8 @@ namespace Zalritor {
             var player = Game.s.getPlayerWithPhotonID(_playerViewID);
             var car = getCarByNetID(_carNetID);
             print("insertPlayer: " + _carNetID + ":" + _playerViewID + ":" + car);
-            // Runs for a free car and also for a car held by a different player; in that case the
-            // car's own insertPlayer handles the occupant.
-            if (car && car.player != player) {
+            // Runs only for a free car and a known player; a car held by anyone is handled below.
+            if (car && car.player == null && player) {
                 print ("Inserting player: " + _playerViewID + " into Car: " + _carNetID );
                 car.insertPlayer(player, false);
                 return true;
@@ -125,7 +124,8 @@ namespace Zalritor {
         public bool exitPlayer (int _netID, int _viewID, bool carIsExploding) {
             var player = Game.s.getPlayerWithPhotonID(_viewID);
             var car = getCarByNetID(_netID);
-            if (car != null && car.hasPlayer) {
+            // Only the car's own driver gets out.
+            if (car != null && car.hasPlayer && car.player == player) {
                 print ("Exiting player: " + _viewID + " from Car: " + _netID );
                 car.ejectPlayer(carIsExploding);
                 return true;
