@@ -28,8 +28,8 @@ namespace Zalritor {
         }
     
         private void init () {
+            cars = new List<PlayerEntity>();
             if (carPrefabs.Length > 0 && carSpawnsObj) {
-                cars = new List<PlayerEntity>();
                 // Net IDs start at 1 and rise by one per spawn point in child order, so every peer
                 // gets the same ID for the same point only if the children are in the same order.
                 cCarNetID = 1;
@@ -57,7 +57,7 @@ namespace Zalritor {
             }
 
             // Started even when nothing was spawned; with no prefabs or spawn object, cars stays
-            // null and the janitor throws on its first check.
+            // empty and the janitor ends at its first check.
             StartCoroutine( carJanitor() );
         }
 
