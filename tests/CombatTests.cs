@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -54,6 +55,22 @@ namespace Tests {
 			Host.Run(30);
 			Assert.True(Host.FindAll<mgProjectile>().Count(p => p.pentity == me.curEntity) > 2 && Sent("RPCshowFireAim", me.photonID));
 			Assert.Single(Host.FindAll<mgProjectile>(), p => !p.pentity);
+		}
+
+		// A gun that turns a child of its own (its barrel) aims that child at the mouse and fires along it.
+		[Fact]
+		public void AGunTurnsItsBarrel() {
+			Join("Carrier");
+			Transform cannon = GameObject.Find("Cannon").transform, barrel = new GameObject("Barrel").transform;
+			barrel.SetParent(cannon, false);
+			typeof(Gun).GetField("rotateObj", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cannon.GetComponent<Gun>(), barrel.gameObject);
+			Vector3 target = cannon.position + new Vector3(-40, 5, -60);
+			Aim(target);
+			Host.Run(240);
+			Assert.InRange(Vector3.Angle(barrel.forward, target - barrel.position), 0, 5);
+			Host.Press(KeyCode.Mouse0);
+			Host.Step();
+			Assert.InRange(Vector3.Angle(Host.FindAll<mgProjectile>().Single(p => !p.pentity).transform.forward, barrel.forward), 0, 1);
 		}
 
 		// A rocket on the heart counts as a kill and the heart floats on, far ahead of the client.

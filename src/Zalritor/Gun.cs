@@ -37,9 +37,9 @@ namespace Zalritor
             {
                 // shoot fired missile
                 GameObject bullet = Instantiate(projectileObj, launchPosTF.position, Quaternion.identity);
-                // The bullet is aimed along this gun's forward, not towards the cursor, so shots
+                // The bullet is aimed along rotateObj's forward, not towards the cursor, so shots
                 // follow the current, possibly lagging, rotation.
-                bullet.transform.LookAt(bullet.transform.position + transform.forward);
+                bullet.transform.LookAt(bullet.transform.position + rotateObj.transform.forward);
             }
 
 
@@ -49,11 +49,10 @@ namespace Zalritor
             
             Quaternion lookAt = Quaternion.LookRotation((cam.transform.position + rayToCamCenter.direction * 1000) - tf.position, getLocalRotAxis(tf, rotateObjAxis)) ;         
 
-            // Slerp starts from tf's rotation, not rotateObj's, so smoothing only builds up when
-            // rotateObj is this object.
-            rotateObj.transform.rotation = Quaternion.Slerp(tf.rotation, lookAt, speedRot * Time.deltaTime);
-            // Zeroes roll so the gun never banks; reads tf's angles for the same reason as above.
-            rotateObj.transform.localEulerAngles = new Vector3(tf.localEulerAngles.x, tf.localEulerAngles.y, 0);
+            // Slerp starts from rotateObj's own rotation, so the turn is smoothed over the frames.
+            rotateObj.transform.rotation = Quaternion.Slerp(rotateObj.transform.rotation, lookAt, speedRot * Time.deltaTime);
+            // Zeroes roll so the gun never banks.
+            rotateObj.transform.localEulerAngles = new Vector3(rotateObj.transform.localEulerAngles.x, rotateObj.transform.localEulerAngles.y, 0);
         }
 
 
