@@ -36,8 +36,8 @@ namespace Zalritor
 			tf = transform;
 			gun = GetComponent<mgGun>();
 
-			// Turret, Shaft and GunTip stay null when the parent has no "Turret" child, and
-			// FixedUpdate would then throw.
+			// Turret, Shaft and GunTip stay null when the parent has no "Turret" child; FixedUpdate
+			// and recoilTurret then leave the gun as it is.
 			if (tf.parent.Find("Turret"))
 			{
 				turretObj = tf.parent.Find("Turret").gameObject;
@@ -51,7 +51,7 @@ namespace Zalritor
 
 		void FixedUpdate()
 		{
-			if(!gun.isEnabled)
+			if(!gun.isEnabled || !turretObj)
             {
 				return;
             }
@@ -104,6 +104,7 @@ namespace Zalritor
 		/// </summary>
 		public void recoilTurret()
         {
+			if (!turretObj) return;
 			gunTipObj.transform.localPosition = new Vector3(gunTipObj.transform.localPosition.x, gunTipObj.transform.localPosition.y, -retractZ);
 			turretObj.transform.Translate(0, 0, -retractZ * 2);
 		}
