@@ -22,7 +22,7 @@ namespace Zalritor {
 			Vector3 wheelCenterPos = tf.parent.TransformPoint(restPos) + tf.TransformVector(wheelCol.center);
 			
 			// Cast a ray down from the wheel position, hitting something not the car
-			if(Physics.Raycast(wheelCenterPos, -wheelCol.transform.up, out hit, (wheelCol.suspensionDistance + wheelCol.radius) * tf.localScale.y ) && hit.transform.root != transform) {
+			if(Physics.Raycast(wheelCenterPos, -wheelCol.transform.up, out hit, (wheelCol.suspensionDistance + wheelCol.radius) * tf.localScale.y ) && hit.transform.root != tf.root) {
 				//move over to the new position to touch the ground
 				tf.transform.position = hit.point + wheelCol.transform.up*wheelCol.radius * tf.localScale.y;
 			} else {
