@@ -169,6 +169,8 @@ namespace Zalritor {
 
             if (!inited)
                 init();
+            // A garage car's init added no sources (the component goes), so there is nothing to start.
+            if (!skidAudio) return;
 
             audioPlaying = true;
 
@@ -234,7 +236,8 @@ namespace Zalritor {
         }
 
         public void splash () {
-            if (snd_Splash!=null) {
+            // Before init there is no carAudio (nor g), so no splash sounds.
+            if (snd_Splash!=null && carAudio) {
                 carAudio.Stop();
                 carAudio.PlayOneShot(snd_Splash, g.sfxVol);   
             }
