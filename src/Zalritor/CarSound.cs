@@ -268,7 +268,11 @@ namespace Zalritor {
         public void jump () {
             fadeJumpVol = false;
             _jumpVol = jumpVol;
-            AudioSource.PlayClipAtPoint(jumpSound, transform.position, _jumpVol);
+            // On sndJump (there from init on), so stopJump's fade in FixedUpdate quiets and stops it.
+            if (sndJump) {
+                sndJump.volume = _jumpVol;
+                sndJump.PlayOneShot(jumpSound);
+            }
         }
 
         bool fadeJumpVol;
