@@ -169,6 +169,8 @@ namespace Zalritor {
 
             if (!inited)
                 init();
+            // A garage car's init added no sources (the component goes), so there is nothing to start.
+            if (!skidAudio) return;
 
             audioPlaying = true;
 
@@ -234,7 +236,8 @@ namespace Zalritor {
         }
 
         public void splash () {
-            if (snd_Splash!=null) {
+            // Before init there is no carAudio (nor g), so no splash sounds.
+            if (snd_Splash!=null && carAudio) {
                 carAudio.Stop();
                 carAudio.PlayOneShot(snd_Splash, g.sfxVol);   
             }
@@ -265,7 +268,11 @@ namespace Zalritor {
         public void jump () {
             fadeJumpVol = false;
             _jumpVol = jumpVol;
-            AudioSource.PlayClipAtPoint(jumpSound, transform.position, _jumpVol);
+            // On sndJump (there from init on), so stopJump's fade in FixedUpdate quiets and stops it.
+            if (sndJump) {
+                sndJump.volume = _jumpVol;
+                sndJump.PlayOneShot(jumpSound);
+            }
         }
 
         bool fadeJumpVol;
