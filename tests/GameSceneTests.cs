@@ -321,6 +321,21 @@ namespace Tests {
 			Assert.StartsWith("============ Ann ============", (string)answer.args[0]);
 		}
 
+		// A speed hack found while the team is still being chosen is reported once the player is in.
+		[Fact]
+		public void SpeedHackBeforeTheTeamChoiceIsReported() {
+			Lobby();
+			UIHost.Click("PlayAsGuest");
+			Assert.True(Host.RunUntil(() => UIHost.Click("RoomBtn(Clone)"), 300));
+			UIHost.Click("Map_Arena");
+			Assert.True(Host.RunUntil(() => UIHost.Click("Play"), 10));
+			Assert.True(Host.RunUntil(() => CanvasGame.s && CanvasGame.s.panelChooseTeam.activeSelf, 300));
+			SpeedHackDetector.Callback();
+			Host.Run(90);
+			UIHost.Click("Red");
+			Assert.True(Host.RunUntil(() => Posted("reportPlayer").Any(r => r.Get("type") == "SpeedHack"), 120));
+		}
+
 		// ---- 8. Developer hotkeys and recording
 
 		static void Shift(KeyCode key) {

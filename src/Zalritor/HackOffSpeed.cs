@@ -43,10 +43,11 @@ namespace Zalritor{
 
 
         IEnumerator sendingReport(string type) {
-            if (g == null) {
+            while (g == null) {
                 yield return new WaitForSeconds(.5f);
+                g = Game.s;
             }
-            if (!g.hasClient) {
+            while (!g.hasClient) {
                 yield return new WaitForSeconds(.5f);
             }
 
