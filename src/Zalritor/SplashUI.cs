@@ -100,7 +100,7 @@ namespace Zalritor
 
             // The listener is only added when the button can be useful. Otherwise the button is
             // hidden, and slowUpdate shows it again once the game is windowed.
-            if (Game.s.fullscreenBtnEnabled && !Screen.fullScreen)
+            if (g != null && g.fullscreenBtnEnabled && !Screen.fullScreen)
                 bFullscreen.onClick.AddListener(() => {
                     g.applyPlayerPreferredScreenResolutionToFullScreen();
                     bFullscreen.gameObject.SetActive(false);
