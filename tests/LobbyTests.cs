@@ -326,6 +326,20 @@ namespace Tests {
 			Assert.Equal(new[] { "https://games.example" }, Host.OpenedURLs);
 		}
 
+		// Hidden in fullscreen, the fullscreen button comes back in a window and goes fullscreen.
+		[Fact]
+		public void FullscreenButtonAfterLeavingFullscreen() {
+			Screen.fullScreen = true;
+			Host.LoadScene("Lobby");
+			Game.s.fullscreenBtnEnabled = true;
+			Host.Run(2);
+			Assert.False(SplashUI.s.bFullscreen.gameObject.activeSelf);
+			Screen.fullScreen = false;
+			Host.Run(60);
+			Assert.True(UIHost.Click("Fullscreen"));
+			Assert.True(Screen.fullScreen);
+		}
+
 		// ---- hover cursor
 
 		[Fact]

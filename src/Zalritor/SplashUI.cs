@@ -98,14 +98,13 @@ namespace Zalritor
                 });
             }
 
-            // The listener is only added when the button can be useful. Otherwise the button is
-            // hidden, and slowUpdate shows it again once the game is windowed.
-            if (g != null && g.fullscreenBtnEnabled && !Screen.fullScreen)
-                bFullscreen.onClick.AddListener(() => {
-                    g.applyPlayerPreferredScreenResolutionToFullScreen();
-                    bFullscreen.gameObject.SetActive(false);
-                });
-            else
+            // The button is hidden while it cannot be useful, but its listener is added anyway, since
+            // slowUpdate shows it again once the game is windowed.
+            bFullscreen.onClick.AddListener(() => {
+                g.applyPlayerPreferredScreenResolutionToFullScreen();
+                bFullscreen.gameObject.SetActive(false);
+            });
+            if (g == null || !g.fullscreenBtnEnabled || Screen.fullScreen)
                 bFullscreen.gameObject.SetActive(false);
 
             // Without a Game instance the rest of setup is skipped, so the dropdown, nickname
