@@ -238,7 +238,8 @@ namespace Tests {
 			Assert.Single(Lines());
 		}
 
-		// Kick and ban are a moderator's, block anyone's; a blocked player's lines are gone, and stay gone.
+		// Kick and ban are a moderator's, block anyone's; a blocked player's lines are gone, and stay gone; a ban after a
+		// delete takes the rest of the player's lines.
 		[Fact]
 		public void ModeratorAndBlockCommands() {
 			backend.AddAccount("eve", "evepass", "Eve");
@@ -246,8 +247,11 @@ namespace Tests {
 			backend.AddAccount("mod", "modpass", "Mod");
 			backend.Moderators.Add("mod");
 			Say("eve", "Eve", "spam");
+			Say("eve", "Eve", "more spam");
 			Lobby();
 			LogIn("mod", "modpass");
+			UIHost.Click("Delete");
+			Host.Run(5);
 			Assert.True(Lines().Single().btnKick.gameObject.activeSelf);
 			UIHost.Click("Ban");
 			Host.Run(5);

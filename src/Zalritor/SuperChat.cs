@@ -148,6 +148,7 @@ namespace Zalritor {
 			switch (command) {
 				case "delete": //remove just this one
 					Destroy (msgBtn.gameObject);
+					msgBtns.Remove (msgBtn);
 					print ("DELETED: " + msgBtn.id + "   msg=" + msgBtn.msgText);
 					yield break;
 				case "kick":
@@ -155,8 +156,8 @@ namespace Zalritor {
 				case "block":
 					int i = 0;
 					while(i < msgBtns.Count){
-						if (msgBtns [i].login == msgBtn.login) Destroy (msgBtns [i].gameObject);
-						i++;
+						if (msgBtns [i].login == msgBtn.login) { Destroy (msgBtns [i].gameObject); msgBtns.RemoveAt (i); }
+						else i++;
 					}
 					print (command.ToUpper() + "ED: " + msgBtn.id + "   msg=" + msgBtn.msgText);
 					break;

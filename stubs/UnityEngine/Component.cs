@@ -5,7 +5,8 @@ namespace UnityEngine {
 	public partial class Component : Object {
 		internal GameObject go;
 
-		public GameObject gameObject => go;
+		// A destroyed script's gameObject throws, as in Unity (scripts only: a Transform replaced by a RectTransform still leads to its object).
+		public GameObject gameObject => destroyed && this is MonoBehaviour ? throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed") : go;
 		public Transform transform => go?.tf;
 		public override string name { get => go.name; set => go.name = value; }
 		public string tag { get => go.tag; set => go.tag = value; }
@@ -38,5 +39,10 @@ namespace UnityEngine {
 			set { if (on == value) return; on = value; Engine.Refresh(this); }
 		}
 		public bool isActiveAndEnabled => this is MonoBehaviour m ? m.live : on && go.activeInHierarchy;
+	}
+
+	// Unity's exception for a destroyed object that is used.
+	public class MissingReferenceException : Exception {
+		public MissingReferenceException(string message) : base(message) { }
 	}
 }
