@@ -242,7 +242,7 @@ namespace Zalritor
             // example, "Al" is stored as "-Al-".
             if (s.Length < 3)
             {
-                s = "-" + assignNickname + "-";
+                s = "-" + s + "-";
             }
             phpLogin.formNickname = s;
             PlayerPrefs.SetString("nickname", s);

@@ -469,7 +469,7 @@ namespace Zalritor
 							// sides; for example "ab" becomes "-ab-".
 							if (nn.Length < 3)
 							{
-								nn = "-" + assignNickname + "-";
+								nn = "-" + nn + "-";
 							}
 							formNickname = nn;
 							PlayerPrefs.SetString("nickname", nn);
