@@ -150,6 +150,7 @@ namespace Zalritor{
                 if (type == "cheating") {
                     g.inform("** OOPS: Report Failed! **");
                 }
+                www.Dispose();
                 yield break;
             }
             else{
@@ -157,6 +158,7 @@ namespace Zalritor{
                     g.inform("Thank You!");
                 }
             }
+            www.Dispose();
         }
 
 
@@ -280,11 +282,13 @@ namespace Zalritor{
             }
             if ( www.hasError() || !www.text().Equals("success") ) {
                 g.informBottom("** OOPS: Analysis Failed! **");
+                www.Dispose();
                 yield break;
             }
             else{
                 g.informBottom("Analysis Logged!  Thank You!");
             }
+            www.Dispose();
         }
 
     }

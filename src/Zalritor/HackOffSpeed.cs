@@ -86,6 +86,7 @@ namespace Zalritor{
                             www.useHttpContinue = false;
 
             yield return www.SendWebRequest();
+            www.Dispose();
 
             isSendingReport = false;
         }
