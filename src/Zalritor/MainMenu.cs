@@ -557,9 +557,9 @@ namespace Zalritor
 
 			if ( mgExtensions.hasError(www) ) {
 				splashUI.newsText.text = www.error + "\n(Sorry)\n Cannot connect at this time.\nPlease try again later.";
+				www.Dispose();
 			}
 			else {
-				// On the error path the request is not disposed.
 				splashUI.newsText.text = mgExtensions.text(www);
 				www.Dispose();
 			}
