@@ -98,6 +98,7 @@ namespace Zalritor {
 
 
 			string result = www.text ();
+			www.Dispose ();
 			isMod = result == "true";
 			phpLogin.chatBanned = (result == "chatBanned");
 		}
@@ -140,10 +141,12 @@ namespace Zalritor {
 
 			if (www.hasError ()) {
 				print (url + " : "+www.error + " : " + www.downloadHandler.text);
+				www.Dispose ();
 				yield break;
 			}
 
 			print("www.text=" + www.text());
+			www.Dispose ();
 
 			switch (command) {
 				case "delete": //remove just this one
@@ -254,6 +257,7 @@ namespace Zalritor {
 			{
 				print (www.error + ":" + www.text());
 			}
+			www.Dispose ();
 			StartCoroutine(getLobbyChat());
 		}
 
@@ -277,6 +281,7 @@ namespace Zalritor {
 				www.Dispose ();
 				yield break;
 			}
+			www.Dispose ();
 
 			startGetLobbyNicknames ();
 			startGetLobbyChat ();
@@ -302,6 +307,7 @@ namespace Zalritor {
 			}
 
 			string result = www.text ();
+			www.Dispose ();
 			lobbyNicknames = result.Split ('~');
 			string lobbyTxt = "";
 			if (lobbyNicknames.Length > 0) {
@@ -336,6 +342,7 @@ namespace Zalritor {
 				www.Dispose ();
 				yield break;
 			}
+			www.Dispose ();
 		}
 
 
