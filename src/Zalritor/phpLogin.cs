@@ -336,6 +336,7 @@ namespace Zalritor
 				// retries out.
 				disconnectCause = "";
 			}
+			www.Dispose();
 
 			yield return new WaitForSeconds(1);
 			loggingDisconnect = false;
@@ -635,17 +636,20 @@ namespace Zalritor
 							logged = false;
 							loggedWithIP = "";
 							lockForms = true;
+							www.Dispose();
 							yield break;
 						}
 						else
 						{
 							print("WARNING: www.text()==" + mgExtensions.text(www));
+							www.Dispose();
 							loggedWithIP = "";
 						}
 					}
 				}
 				else
 				{
+					www.Dispose();
 					becomeLogged();
 					isGuest = false; // mark this player as player, NOT guest
 					Game.login = formLogin;
@@ -668,6 +672,7 @@ namespace Zalritor
 						logged = false;
 						loggedWithIP = "";
 						lockForms = true;
+						www.Dispose();
 						yield break;
 					}
 					case "missingLoginOrPass":
@@ -820,13 +825,15 @@ namespace Zalritor
 			if (mgExtensions.hasError(www))
 			{
 				print(www.error);
+				www.Dispose();
 			}
 			else
 			{
-				// The rank reply must be a bare integer, otherwise int.Parse throws and the
-				// request is not disposed.
-				var val = int.Parse(mgExtensions.text(www));
+				// The rank reply must be a bare integer, otherwise int.Parse throws (the request
+				// is disposed before).
+				var txt = mgExtensions.text(www);
 				www.Dispose();
+				var val = int.Parse(txt);
 				curRank = val;
 				Game.curRank = curRank;
 				if (splashUI)
@@ -1028,6 +1035,7 @@ namespace Zalritor
 			{
 				print("countryCode DB ERROR:" + www.error + ":" + mgExtensions.text(www));
 			}
+			www.Dispose();
 		}
 		
 		#endregion
