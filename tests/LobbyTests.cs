@@ -241,7 +241,8 @@ namespace Tests {
 			Assert.Single(Lines());
 		}
 
-		// Kick and ban are a moderator's, block anyone's; a blocked player's lines are gone, and stay gone.
+		// Kick and ban are a moderator's, block anyone's; a blocked player's lines are gone, and stay gone; a ban after a
+		// delete takes the rest of the player's lines.
 		[Fact]
 		public void ModeratorAndBlockCommands() {
 			backend.AddAccount("eve", "evepass", "Eve");
@@ -249,8 +250,11 @@ namespace Tests {
 			backend.AddAccount("mod", "modpass", "Mod");
 			backend.Moderators.Add("mod");
 			Say("eve", "Eve", "spam");
+			Say("eve", "Eve", "more spam");
 			Lobby();
 			LogIn("mod", "modpass");
+			UIHost.Click("Delete");
+			Host.Run(5);
 			Assert.True(Lines().Single().btnKick.gameObject.activeSelf);
 			UIHost.Click("Ban");
 			Host.Run(5);
@@ -327,6 +331,20 @@ namespace Tests {
 			Host.Click(Screen.width / 2, Screen.height / 2);
 			Host.Run(2);
 			Assert.Equal(new[] { "https://games.example" }, Host.OpenedURLs);
+		}
+
+		// Hidden in fullscreen, the fullscreen button comes back in a window and goes fullscreen.
+		[Fact]
+		public void FullscreenButtonAfterLeavingFullscreen() {
+			Screen.fullScreen = true;
+			Host.LoadScene("Lobby");
+			Game.s.fullscreenBtnEnabled = true;
+			Host.Run(2);
+			Assert.False(SplashUI.s.bFullscreen.gameObject.activeSelf);
+			Screen.fullScreen = false;
+			Host.Run(60);
+			Assert.True(UIHost.Click("Fullscreen"));
+			Assert.True(Screen.fullScreen);
 		}
 
 		// ---- hover cursor

@@ -43,10 +43,11 @@ namespace Zalritor{
 
 
         IEnumerator sendingReport(string type) {
-            if (g == null) {
+            while (g == null) {
                 yield return new WaitForSeconds(.5f);
+                g = Game.s;
             }
-            if (!g.hasClient) {
+            while (!g.hasClient) {
                 yield return new WaitForSeconds(.5f);
             }
 
@@ -85,6 +86,7 @@ namespace Zalritor{
                             www.useHttpContinue = false;
 
             yield return www.SendWebRequest();
+            www.Dispose();
 
             isSendingReport = false;
         }

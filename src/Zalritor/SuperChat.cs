@@ -98,6 +98,7 @@ namespace Zalritor {
 
 
 			string result = www.text ();
+			www.Dispose ();
 			isMod = result == "true";
 			phpLogin.chatBanned = (result == "chatBanned");
 		}
@@ -140,14 +141,17 @@ namespace Zalritor {
 
 			if (www.hasError ()) {
 				print (url + " : "+www.error + " : " + www.downloadHandler.text);
+				www.Dispose ();
 				yield break;
 			}
 
 			print("www.text=" + www.text());
+			www.Dispose ();
 
 			switch (command) {
 				case "delete": //remove just this one
 					Destroy (msgBtn.gameObject);
+					msgBtns.Remove (msgBtn);
 					print ("DELETED: " + msgBtn.id + "   msg=" + msgBtn.msgText);
 					yield break;
 				case "kick":
@@ -155,8 +159,8 @@ namespace Zalritor {
 				case "block":
 					int i = 0;
 					while(i < msgBtns.Count){
-						if (msgBtns [i].login == msgBtn.login) Destroy (msgBtns [i].gameObject);
-						i++;
+						if (msgBtns [i].login == msgBtn.login) { Destroy (msgBtns [i].gameObject); msgBtns.RemoveAt (i); }
+						else i++;
 					}
 					print (command.ToUpper() + "ED: " + msgBtn.id + "   msg=" + msgBtn.msgText);
 					break;
@@ -253,6 +257,7 @@ namespace Zalritor {
 			{
 				print (www.error + ":" + www.text());
 			}
+			www.Dispose ();
 			StartCoroutine(getLobbyChat());
 		}
 
@@ -276,6 +281,7 @@ namespace Zalritor {
 				www.Dispose ();
 				yield break;
 			}
+			www.Dispose ();
 
 			startGetLobbyNicknames ();
 			startGetLobbyChat ();
@@ -301,6 +307,7 @@ namespace Zalritor {
 			}
 
 			string result = www.text ();
+			www.Dispose ();
 			lobbyNicknames = result.Split ('~');
 			string lobbyTxt = "";
 			if (lobbyNicknames.Length > 0) {
@@ -335,6 +342,7 @@ namespace Zalritor {
 				www.Dispose ();
 				yield break;
 			}
+			www.Dispose ();
 		}
 
 
