@@ -197,7 +197,7 @@ namespace Renvofen {
 				toolGhost.transform.GetChild(0).localPosition = curToolGhostOffsetPos;
 			} else {
 				print("updateToolGhost:  Instantiate Prefab: " + uc.blockPrefabs[(int)curBlockType-1].name);
-				toolGhost = Instantiate(uc.blockPrefabs[(int)curBlockType-1], tf.position, Quaternion.identity) as GameObject;
+				toolGhost = Instantiate(uc.blockPrefabs[(int)curBlockType-1], tf.position, Quaternion.identity);
 				if(toolGhost.GetComponent<Collider>()) {
 					toolGhost.GetComponent<Collider>().enabled = false;
 				}
@@ -471,7 +471,7 @@ namespace Renvofen {
 			toolGhost.SetActive(false);
 			Ray ray1 = new Ray(camTF.position, camTF.forward);
 			RaycastHit hit1 = new RaycastHit();
-			if(Physics.Raycast(ray1, out hit1, (float)aimRayDist, layerMask)) {
+			if(Physics.Raycast(ray1, out hit1, aimRayDist, layerMask)) {
 				if(curBlockType == BlockType.terraform) {
 					toolPosTF.localPosition = hit1.point;
 					toolGhost.SetActive(true);
@@ -487,9 +487,9 @@ namespace Renvofen {
 						possibleNewBlockPos.x = (Mathf.RoundToInt(possibleNewBlockPos.x/quantizeGrid)*quantizeGrid);
 						possibleNewBlockPos.z = (Mathf.RoundToInt(possibleNewBlockPos.z/quantizeGrid)*quantizeGrid);
 					}
-					possibleNewBlockPos.x = (int)Mathf.RoundToInt(possibleNewBlockPos.x);
-					possibleNewBlockPos.y = (int)Mathf.RoundToInt(possibleNewBlockPos.y);
-					possibleNewBlockPos.z = (int)Mathf.RoundToInt(possibleNewBlockPos.z);
+					possibleNewBlockPos.x = Mathf.RoundToInt(possibleNewBlockPos.x);
+					possibleNewBlockPos.y = Mathf.RoundToInt(possibleNewBlockPos.y);
+					possibleNewBlockPos.z = Mathf.RoundToInt(possibleNewBlockPos.z);
 
 					if(curBlockType == BlockType.wheel) {
 						// Wheels go one further cell out along the normal.
