@@ -176,7 +176,7 @@ namespace Renvofen {
 			uniCanvas.init();
 			// The array is fixed at 10 entries, one per number key 1–9 and 0. Any start types
 			// beyond 10 are dropped because addToInventory returns false.
-			toolInventory = new UniTool[10];
+			toolInventory = new UniTool[maxInventory];
 			for (int i = 0; i < startInventoryTypes.Length; i++) {
 				addToInventory(new UniTool(startInventoryTypes[i]));
 			}
