@@ -495,7 +495,7 @@ namespace Renvofen {
 						// Wheels go one further cell out along the normal.
 						possibleNewBlockPos+=hit1.normal;
 					}
-					Vector3 useMormal = hit1.normal;
+					Vector3 useNormal = hit1.normal;
 					Vector3 stareVector = Vector3.zero;
 					bool isHittingRenvofen = false;
 					Vector3 looksAtBlockPos = Vector3.zero;
@@ -505,7 +505,7 @@ namespace Renvofen {
 					} else {
 						// Steps 0.2 inward along the normal to find the solid block being looked
 						// at.
-						stareVector = -useMormal*0.2f;
+						stareVector = -useNormal*0.2f;
 						looksAtBlockPos = new int3(hit1.point + stareVector).v();
 						looksAtBlock = uc.getSolidBlock(looksAtBlockPos);
 					}
@@ -515,7 +515,7 @@ namespace Renvofen {
 								// On terrain, the aimed block cannot be found along the normal. A
 								// 3×3 layer half a unit down is heated, and if nothing is found
 								// the layer one unit higher is tried.
-								Vector3 look1 = hit1.point + (Vector3.down*0.5f + -useMormal*0.2f + ray1.direction*0.2f);
+								Vector3 look1 = hit1.point + (Vector3.down*0.5f + -useNormal*0.2f + ray1.direction*0.2f);
 								bool didHit = false;
 								foreach(Vector3 stareOffset in Block.flatDirection9Vs) {
 									Vector3 highlightLookAtBlockPos = new int3(look1 + stareOffset).v();
