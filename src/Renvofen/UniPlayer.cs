@@ -603,21 +603,21 @@ namespace Renvofen {
 									uc.blueprintManager.makeBlueprint(toolInventory[curToolSlotNum -1].ID, possibleNewBlockPos, uc, true);
 								} else {
 									if(uc.canEditBlockAt(possibleNewBlockPos)) {
-										bool isPlayerCreated = true;
-										bool doAddRigidbody = true;
+										bool isPhysical = true;
+										bool redrawChunk = true;
 										if(curBlockType == BlockType.driver
 										|| curBlockType == BlockType.wheel) {
-											doAddRigidbody = false;
+											redrawChunk = false;
 										}
 										if(quantizeGrid == 1) {
 											Block newBlock = new Block(1, curBlockType);
 											newBlock.isPlayerCreated = true;
-											uc.addBlock(possibleNewBlockPos, toolPosTF.rotation, ref newBlock, isPlayerCreated, doAddRigidbody);
+											uc.addBlock(possibleNewBlockPos, toolPosTF.rotation, ref newBlock, isPhysical, redrawChunk);
 										} else {
 											foreach (Vector3 offsetDirection in Block.flatDirection9Vs) {
 												Block newBlock = new Block(1, curBlockType);
 												newBlock.isPlayerCreated = true;
-												uc.addBlock(possibleNewBlockPos + offsetDirection, toolPosTF.rotation, ref newBlock, isPlayerCreated, doAddRigidbody);
+												uc.addBlock(possibleNewBlockPos + offsetDirection, toolPosTF.rotation, ref newBlock, isPhysical, redrawChunk);
 											}
 										}
 										// A block placed within 2 units of the player's cell moves
