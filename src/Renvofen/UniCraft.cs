@@ -228,8 +228,8 @@ namespace Renvofen{
 				print ("Connecting ALL blocks in curBlueprint: "+curBlueprint);
 				allConnectedBlocks = curBlueprint.blocks;
 			}
-			Chunk diskfab = chunkManager.buildChunkfabFromBlocks(allConnectedBlocks);
-			diskfab.transform.parent = bodyTF;
+			Chunk chunkfab = chunkManager.buildChunkfabFromBlocks(allConnectedBlocks);
+			chunkfab.transform.parent = bodyTF;
 			
 			if (type == ChunkfabType.Car) {
 				toTrans.GetComponent<Zalritor.PlayerEntity>().isBuilt = true;
