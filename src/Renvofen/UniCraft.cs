@@ -484,10 +484,9 @@ namespace Renvofen{
 
 			//Unity physics: if not being physically built, make normal block kinematic:
 			if (newObj!=null && !isPhysical){
-				var list = newObj.GetComponents(typeof(Behaviour));
 				// Non-physical blocks (the tool ghost) keep only visuals: every Behaviour is
 				// disabled and the rigidbody made kinematic so it does not simulate.
-				foreach (Behaviour comp in list){ if (comp.GetType() != typeof(Renderer)){ comp.enabled = false; } }
+				foreach (Behaviour comp in newObj.GetComponents(typeof(Behaviour))){ if (comp.GetType() != typeof(Renderer)){ comp.enabled = false; } }
 				if (newObj.GetComponent<Rigidbody>() != null){ newObj.GetComponent<Rigidbody>().isKinematic = true; }
 			}
 		}
