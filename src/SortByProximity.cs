@@ -11,9 +11,7 @@ public static class SortByProximity
         /// </summary>
         public int Compare(GameObject a, GameObject b)
         {
-            var t = a.transform.position;
-            var sqrlen = t.sqrMagnitude;
-            return sqrlen.CompareTo(b.transform.position.sqrMagnitude);
+            return a.transform.position.sqrMagnitude.CompareTo(b.transform.position.sqrMagnitude);
         }
     }
  
