@@ -28,21 +28,21 @@ public static class SortByProximity
 
         List<GameObject> SortedList = activeTF.GetAllChildren();
         // This copy is drained as objects are assigned to clusters.
-        List<GameObject> jsonObjs = activeTF.GetAllChildren();
+        List<GameObject> unclusteredObjs = activeTF.GetAllChildren();
         List<GameObject> parentGroups = new List<GameObject>();
  
-        GameObject anchor = activeTF.position.getClosestGameObj(jsonObjs);
+        GameObject anchor = activeTF.position.getClosestGameObj(unclusteredObjs);
  
         var lastPos = activeTF.position;
  
         List<GameObject> parents = null;
         if (clusterToParents) parents = new List<GameObject>();
  
-        while (jsonObjs.Count > 0)
+        while (unclusteredObjs.Count > 0)
         {
             // Each pass takes every remaining object within clusterSize of the first remaining
             // one.
-            List<GameObject> objsInRadius = jsonObjs[0].transform.position.getObjsWithinRadius(jsonObjs, clusterSize);
+            List<GameObject> objsInRadius = unclusteredObjs[0].transform.position.getObjsWithinRadius(unclusteredObjs, clusterSize);
             // An empty result ends the loop so it cannot repeat forever.
             if (objsInRadius.Count == 0)
                 return parents;
@@ -59,7 +59,7 @@ public static class SortByProximity
  
             foreach (GameObject obj in objsInRadius)
             {
-                jsonObjs.Remove(obj);
+                unclusteredObjs.Remove(obj);
  
                 if (clusterToParents)
                 {
