@@ -22,9 +22,8 @@ public class PlayerActionTracking : MonoBehaviour
     }
 
     public void AddAction(ActionType type) {
-        var time = Time.time;
         // Writes to the registered instance's list even when called on another copy.
-        s.actions.Add(new PlayerAction(time, type));
+        s.actions.Add(new PlayerAction(Time.time, type));
         print("Added Action: " + type);
     }
 
