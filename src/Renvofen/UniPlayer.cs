@@ -176,7 +176,7 @@ namespace Renvofen {
 			uniCanvas.init();
 			// The array is fixed at 10 entries, one per number key 1–9 and 0. Any start types
 			// beyond 10 are dropped because addToInventory returns false.
-			toolInventory = new UniTool[10];
+			toolInventory = new UniTool[maxInventory];
 			for (int i = 0; i < startInventoryTypes.Length; i++) {
 				addToInventory(new UniTool(startInventoryTypes[i]));
 			}
@@ -197,7 +197,7 @@ namespace Renvofen {
 				toolGhost.transform.GetChild(0).localPosition = curToolGhostOffsetPos;
 			} else {
 				print("updateToolGhost:  Instantiate Prefab: " + uc.blockPrefabs[(int)curBlockType-1].name);
-				toolGhost = Instantiate(uc.blockPrefabs[(int)curBlockType-1], tf.position, Quaternion.identity) as GameObject;
+				toolGhost = Instantiate(uc.blockPrefabs[(int)curBlockType-1], tf.position, Quaternion.identity);
 				if(toolGhost.GetComponent<Collider>()) {
 					toolGhost.GetComponent<Collider>().enabled = false;
 				}
@@ -471,7 +471,7 @@ namespace Renvofen {
 			toolGhost.SetActive(false);
 			Ray ray1 = new Ray(camTF.position, camTF.forward);
 			RaycastHit hit1 = new RaycastHit();
-			if(Physics.Raycast(ray1, out hit1, (float)aimRayDist, layerMask)) {
+			if(Physics.Raycast(ray1, out hit1, aimRayDist, layerMask)) {
 				if(curBlockType == BlockType.terraform) {
 					toolPosTF.localPosition = hit1.point;
 					toolGhost.SetActive(true);
@@ -487,15 +487,15 @@ namespace Renvofen {
 						possibleNewBlockPos.x = (Mathf.RoundToInt(possibleNewBlockPos.x/quantizeGrid)*quantizeGrid);
 						possibleNewBlockPos.z = (Mathf.RoundToInt(possibleNewBlockPos.z/quantizeGrid)*quantizeGrid);
 					}
-					possibleNewBlockPos.x = (int)Mathf.RoundToInt(possibleNewBlockPos.x);
-					possibleNewBlockPos.y = (int)Mathf.RoundToInt(possibleNewBlockPos.y);
-					possibleNewBlockPos.z = (int)Mathf.RoundToInt(possibleNewBlockPos.z);
+					possibleNewBlockPos.x = Mathf.RoundToInt(possibleNewBlockPos.x);
+					possibleNewBlockPos.y = Mathf.RoundToInt(possibleNewBlockPos.y);
+					possibleNewBlockPos.z = Mathf.RoundToInt(possibleNewBlockPos.z);
 
 					if(curBlockType == BlockType.wheel) {
 						// Wheels go one further cell out along the normal.
 						possibleNewBlockPos+=hit1.normal;
 					}
-					Vector3 useMormal = hit1.normal;
+					Vector3 useNormal = hit1.normal;
 					Vector3 stareVector = Vector3.zero;
 					bool isHittingRenvofen = false;
 					Vector3 looksAtBlockPos = Vector3.zero;
@@ -505,7 +505,7 @@ namespace Renvofen {
 					} else {
 						// Steps 0.2 inward along the normal to find the solid block being looked
 						// at.
-						stareVector = -useMormal*0.2f;
+						stareVector = -useNormal*0.2f;
 						looksAtBlockPos = new int3(hit1.point + stareVector).v();
 						looksAtBlock = uc.getSolidBlock(looksAtBlockPos);
 					}
@@ -515,7 +515,7 @@ namespace Renvofen {
 								// On terrain, the aimed block cannot be found along the normal. A
 								// 3×3 layer half a unit down is heated, and if nothing is found
 								// the layer one unit higher is tried.
-								Vector3 look1 = hit1.point + (Vector3.down*0.5f + -useMormal*0.2f + ray1.direction*0.2f);
+								Vector3 look1 = hit1.point + (Vector3.down*0.5f + -useNormal*0.2f + ray1.direction*0.2f);
 								bool didHit = false;
 								foreach(Vector3 stareOffset in Block.flatDirection9Vs) {
 									Vector3 highlightLookAtBlockPos = new int3(look1 + stareOffset).v();
@@ -603,21 +603,21 @@ namespace Renvofen {
 									uc.blueprintManager.makeBlueprint(toolInventory[curToolSlotNum -1].ID, possibleNewBlockPos, uc, true);
 								} else {
 									if(uc.canEditBlockAt(possibleNewBlockPos)) {
-										bool isPlayerCreated = true;
-										bool doAddRigidbody = true;
+										bool isPhysical = true;
+										bool redrawChunk = true;
 										if(curBlockType == BlockType.driver
 										|| curBlockType == BlockType.wheel) {
-											doAddRigidbody = false;
+											redrawChunk = false;
 										}
 										if(quantizeGrid == 1) {
 											Block newBlock = new Block(1, curBlockType);
 											newBlock.isPlayerCreated = true;
-											uc.addBlock(possibleNewBlockPos, toolPosTF.rotation, ref newBlock, isPlayerCreated, doAddRigidbody);
+											uc.addBlock(possibleNewBlockPos, toolPosTF.rotation, ref newBlock, isPhysical, redrawChunk);
 										} else {
 											foreach (Vector3 offsetDirection in Block.flatDirection9Vs) {
 												Block newBlock = new Block(1, curBlockType);
 												newBlock.isPlayerCreated = true;
-												uc.addBlock(possibleNewBlockPos + offsetDirection, toolPosTF.rotation, ref newBlock, isPlayerCreated, doAddRigidbody);
+												uc.addBlock(possibleNewBlockPos + offsetDirection, toolPosTF.rotation, ref newBlock, isPhysical, redrawChunk);
 											}
 										}
 										// A block placed within 2 units of the player's cell moves
