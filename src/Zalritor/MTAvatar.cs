@@ -138,7 +138,7 @@ namespace Zalritor
 			#region Prep Character
 			if (allFabsObj == null)
 			{
-				allFabsObj = (Instantiate (allFabs) as GameObject);
+				allFabsObj = Instantiate (allFabs);
 			}
 			allFabsObj.transform.parent = transform;
 			allFabsObj.transform.localPosition = Vector3.zero;

@@ -159,7 +159,7 @@ namespace Zalritor
 
 						Sprite flagSp = GameData.s.GetFlagSprite( flag );
 
-						GameObject leaderBtn = Instantiate( splashUI.leaderBtnPrefab ) as GameObject;
+						GameObject leaderBtn = Instantiate( splashUI.leaderBtnPrefab );
 						if ( flagSp != null )
 							leaderBtn.transform.Find("Image_Flag").GetComponent<Image>().sprite = flagSp;
 						leaderBtn.transform.Find( "Text_Rank" ).GetComponent<Text>().text = rank + "";
@@ -361,7 +361,7 @@ namespace Zalritor
 				}
 			}
 			
-			GameObject roomBtn = Instantiate( splashUI.roomBtnPrefab ) as GameObject;
+			GameObject roomBtn = Instantiate( splashUI.roomBtnPrefab );
 			roomBtn.transform.Find("Text_Room").GetComponent<Text>().text = roomName;
 			if ( playerName.Length > 0 )
 				roomBtn.transform.Find("Text_Players").GetComponent<Text>().text = playerName;
