@@ -577,8 +577,7 @@ namespace Zalritor
 		class RoomCompare: Comparer<RoomInfo>{
 			public override int Compare( RoomInfo roomX, RoomInfo roomY )
 			{
-				int rx = roomX.PlayerCount;
-				return roomY.PlayerCount-rx;
+				return roomY.PlayerCount-roomX.PlayerCount;
 			}
 		}
 

@@ -156,8 +156,7 @@ namespace Zalritor {
 					rank = Game.rankCount+""+"th";
 				break;
 			}
-			string cname = theCar.player.nickname+" finished "+rank+" place!";
-			g.inform(cname, 4);
+			g.inform(theCar.player.nickname+" finished "+rank+" place!", 4);
 
 			// Sort after updating this car's info so the ranking board shows the new place.
 			g.gameManager.sortThePlayerList();
