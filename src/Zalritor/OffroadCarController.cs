@@ -75,8 +75,8 @@ namespace Zalritor {
 					// Scale shrinks per wheel lost, e.g. damp 0.4 with 4 wheels lost gives 1-0.1*4
 					// = 0.6; values above 1 with several lost wheels give a negative scale and
 					// reverse the spin.
-					float newVisNum = (1-dampAngVelOnWheelsOff/4*dampenNum); //1 - 0.1 * 4  --> 1-0.4
-					car.rb.angularVelocity *= newVisNum;
+					float angVelScale = (1-dampAngVelOnWheelsOff/4*dampenNum); //1 - 0.1 * 4  --> 1-0.4
+					car.rb.angularVelocity *= angVelScale;
 				}
 			}
 
@@ -101,9 +101,9 @@ namespace Zalritor {
 				float velZ = Mathf.Abs(car.relativeVelocity.z);
 				// In the air, turbo weakens with speed, e.g. coef 0.5 at 40 forward speed gives
 				// 50/50 = 1; on the ground the full factor 1 is used.
-				float numRay = (car.airTurboCoef*100) / (velZ + 10);
-				float portionRay = car.wheelsOnGround > 0?1: numRay;
-				Vector3 force = car.tf.forward * rb.mass * portionRay * car.turboThrottleCoef;
+				float airTurboPortion = (car.airTurboCoef*100) / (velZ + 10);
+				float turboPortion = car.wheelsOnGround > 0?1: airTurboPortion;
+				Vector3 force = car.tf.forward * rb.mass * turboPortion * car.turboThrottleCoef;
 				//dont let nose go up too high on slopes
 				if (car.wheelsOnGround > 0 && car.tf.forward.y > 0) {
 					//if car is going up, bring the force direction closer to flat ground
