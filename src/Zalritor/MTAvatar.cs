@@ -217,9 +217,9 @@ namespace Zalritor
 
 		public static string getRndAvatarConfig() {
 			// HACK: Just for when there are bots in rooms
-			int rndMale = Random.Range (1, 9);
+			int rndConfigNum = Random.Range (1, 9);
 			string rndConfig = "";
-			switch (rndMale) {
+			switch (rndConfigNum) {
 				case 1:
 				rndConfig = "male|eyes|male_eyes_blue|face|male_face-2|hair|male_hair-1_blond|pants|male_pants-1_green|shoes|male_shoes-1_black|top|male_top-2_orange";
 				break;
