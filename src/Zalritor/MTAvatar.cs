@@ -138,7 +138,7 @@ namespace Zalritor
 			#region Prep Character
 			if (allFabsObj == null)
 			{
-				allFabsObj = (Instantiate (allFabs) as GameObject);
+				allFabsObj = Instantiate (allFabs);
 			}
 			allFabsObj.transform.parent = transform;
 			allFabsObj.transform.localPosition = Vector3.zero;
@@ -217,9 +217,9 @@ namespace Zalritor
 
 		public static string getRndAvatarConfig() {
 			// HACK: Just for when there are bots in rooms
-			int rndMale = Random.Range (1, 9);
+			int rndConfigNum = Random.Range (1, 9);
 			string rndConfig = "";
-			switch (rndMale) {
+			switch (rndConfigNum) {
 				case 1:
 				rndConfig = "male|eyes|male_eyes_blue|face|male_face-2|hair|male_hair-1_blond|pants|male_pants-1_green|shoes|male_shoes-1_black|top|male_top-2_orange";
 				break;
