@@ -160,12 +160,12 @@ namespace Zalritor
 
 			print("REGION>   www.text():" + mgExtensions.text(www));
 
-			string clheck = mgExtensions.text(www);
-			if (clheck.Contains("inform-"))
+			string reply = mgExtensions.text(www);
+			if (reply.Contains("inform-"))
 			{
-				clheck = clheck.Replace("inform-", "");
+				reply = reply.Replace("inform-", "");
 				isUnableToConnect = true;
-				LoginPanel.s.txtInfo.text = formText = clheck;
+				LoginPanel.s.txtInfo.text = formText = reply;
 				www.Dispose();
 				yield break;				
 			}
@@ -437,11 +437,9 @@ namespace Zalritor
 				LoginPanel.s.lockFormsObj.SetActive(false);
 			}
 
-			// The local s here is the gui mode string and shadows the static s instance.
-			string s = guiMode;
-			if (s != "login")
+			if (guiMode != "login")
 			{
-				if (s == "newAccount")
+				if (guiMode == "newAccount")
 				{
 					formLogin = LoginPanel.s.inputLogin.text;
 					// Logins and passwords are filtered every frame to letters, digits and spaces,
@@ -759,10 +757,10 @@ namespace Zalritor
 			// Blocked logins accumulate across logins without duplicates; empty pieces from
 			// leading, trailing or doubled '~' are skipped.
 			var bits = playerLoginData.blockedLogins.Split ('~');
-			foreach (var s in bits)
+			foreach (var login in bits)
 			{
-				if (s.Length == 0 || blockedLogins.Contains(s)) continue;
-				blockedLogins.Add(s);
+				if (login.Length == 0 || blockedLogins.Contains(login)) continue;
+				blockedLogins.Add(login);
 			}
 
 			assignNickname = playerLoginData.nickname;
@@ -833,8 +831,7 @@ namespace Zalritor
 				// is disposed before).
 				var txt = mgExtensions.text(www);
 				www.Dispose();
-				var val = int.Parse(txt);
-				curRank = val;
+				curRank = int.Parse(txt);
 				Game.curRank = curRank;
 				if (splashUI)
 				{
@@ -987,8 +984,7 @@ namespace Zalritor
 			string res = "";
 			for (int i = 1; i <= Game.totalUpgrades; i++)
 			{
-				int n = getUpgradePref(Game.chosenCarNum, i);
-				res += n + ".";
+				res += getUpgradePref(Game.chosenCarNum, i) + ".";
 			}
 
 			return res;
@@ -1003,8 +999,7 @@ namespace Zalritor
 			int[] res = new int[Game.totalUpgrades];
 			for (int i = 1; i <= Game.totalUpgrades; i++)
 			{
-				var s = upgradesTxt.Split("."[0])[i - 1];
-				res[i - 1] = int.Parse(s);
+				res[i - 1] = int.Parse(upgradesTxt.Split("."[0])[i - 1]);
 			}
 
 			return res;
