@@ -132,8 +132,7 @@ namespace Zalritor
                 Debug.LogError("OOPS! playerPreferredScreenResolutionIndexPlusOne is ZERO!");
 
             // add controllers to all UI Buttons
-            Button[] btns = base.gameObject.GetComponentsInChildren<Button>(true);
-            foreach (Button btn in btns)
+            foreach (Button btn in gameObject.GetComponentsInChildren<Button>(true))
             {
                 btn.gameObject.AddComponent<PointerEventsController>();
             }
@@ -237,19 +236,19 @@ namespace Zalritor
                 return;
             }
 
-            string s = assignNickname.Trim();
+            string nickname = assignNickname.Trim();
             // Names shorter than three characters after trimming are padded with dashes. For
             // example, "Al" is stored as "-Al-".
-            if (s.Length < 3)
+            if (nickname.Length < 3)
             {
-                s = "-" + s + "-";
+                nickname = "-" + nickname + "-";
             }
-            phpLogin.formNickname = s;
-            PlayerPrefs.SetString("nickname", s);
+            phpLogin.formNickname = nickname;
+            PlayerPrefs.SetString("nickname", nickname);
             // The field is rewritten with the cleaned text, so characters removed by cleaning
             // disappear while the player types.
             inputField_NewNickname.GetComponent<InputField>().text = assignNickname;
-            tNickname.text = s;
+            tNickname.text = nickname;
         }
         public void submitNickname()
         {
@@ -283,7 +282,7 @@ namespace Zalritor
                     countryFlagDisplay.SetActive(false);
             }
 
-            ((EventSystem)FindObjectOfType(typeof(EventSystem))).SetSelectedGameObject(bLobby.gameObject);
+            FindObjectOfType<EventSystem>().SetSelectedGameObject(bLobby.gameObject);
             setTab("Lobby");
         }
 
@@ -402,11 +401,11 @@ namespace Zalritor
             tNeed.text = "Need: " + Mathf.FloorToInt(xpNeededToShow * Game.xpCoef).Commas();
 
             // show xp bar
-            int lvl = Game.calcXPNeededForLevel(phpLogin.curLevel);
+            int levelStartXP = Game.calcXPNeededForLevel(phpLogin.curLevel);
             // The bar fills with progress inside the current level. XP and the target are both
             // measured from the XP at which the level starts.
-            int lvlbasedxp = phpLogin.xp - lvl;
-            int lvlbasedneeded = phpLogin.xpNeeded - lvl;
+            int lvlbasedxp = phpLogin.xp - levelStartXP;
+            int lvlbasedneeded = phpLogin.xpNeeded - levelStartXP;
 
         if (slider_XP)
         {
