@@ -29,8 +29,7 @@ namespace Zalritor {
 		
 			for (int i = 1; i <= Game.totalUpgrades; i++) {
 				
-				int curLoopCarDamageLevel = phpLogin.getUpgradePref (Game.chosenCarNum, i);
-				curLegit [i-1] = curLoopCarDamageLevel;
+				curLegit [i-1] = phpLogin.getUpgradePref (Game.chosenCarNum, i);
 
 
 			}
@@ -40,7 +39,6 @@ namespace Zalritor {
 				// zero.
 				dotsPanel.transform.GetChild (i - 1).GetComponent<Image> ().sprite = dotsImgs [cur];
 				int cost = Game.costForUpgrade (cur);
-				int lastCost = cur > 0 ? Game.costForUpgrade (cur - 1) : 0;
 				string costTxt = "$" + cost;
 				if (cur >= GameData.s.settings.maxUpgradeLevelPerStat)
 					costTxt = "Maxed";
@@ -71,8 +69,7 @@ namespace Zalritor {
 
 			for (int i = 1; i <= Game.totalUpgrades; i++) {
 			
-				int curLoopCarDamageLevel = phpLogin.getUpgradePref (Game.chosenCarNum, i);
-				curLegit [i-1] = curLoopCarDamageLevel;
+				curLegit [i-1] = phpLogin.getUpgradePref (Game.chosenCarNum, i);
 			}
 
 			string prefName = phpLogin.formLogin + "." + Game.chosenCarNum + "." + index;
