@@ -668,7 +668,7 @@ namespace Zalritor
             int teamSize = g.getTeamEnemies(g.client).Length;
             if (teamSize > 0)
             {
-                int xpEarn = Mathf.FloorToInt((float)(GameData.s.settings.xpEarnedForGoal * (teamSize + 1)));
+                int xpEarn = Mathf.FloorToInt(GameData.s.settings.xpEarnedForGoal * (teamSize + 1));
                 xpEarn = Mathf.RoundToInt(xpEarn * GameData.s.settings.earnXPcoef);
                 if (BotManager.s && BotManager.s.bots.Count > 0)
                 {
@@ -891,7 +891,7 @@ namespace Zalritor
             if(g.hasClient && g.winningTeam == g.client.teamName)
             {
                 int captureAssistXP = Mathf.FloorToInt(g.client.damageICausedSinceCapture * 3f);
-                int maxXPearn = Mathf.FloorToInt((float)GameData.s.settings.flagWinBonusCoef * (g.getTeamEnemies(g.client).Length+1) *0.75f);
+                int maxXPearn = Mathf.FloorToInt(GameData.s.settings.flagWinBonusCoef * (g.getTeamEnemies(g.client).Length+1) *0.75f);
              
                 maxXPearn = Mathf.RoundToInt(maxXPearn * GameData.s.settings.distBetweenBasesFlagWinBonusCoef * g.distBetweenBases);
                 if (captureAssistXP > maxXPearn) { print("--->captureAssistXP is bigger than half the winner's earning.  Clamping to:" + maxXPearn); captureAssistXP = maxXPearn; }
