@@ -913,9 +913,9 @@ namespace Zalritor
         }
 
         [PunRPC]
-        void RPCrankWon(int rankWonCarName, double elapsedTime) //passed along for debug
+        void RPCrankWon(int rankWonCarPhotonID, double elapsedTime) //passed along for debug
         {
-            print("MasterClient=> RPCrankWon: " + rankWonCarName+" ... elapsedTime:"+ elapsedTime);
+            print("MasterClient=> RPCrankWon: " + rankWonCarPhotonID+" ... elapsedTime:"+ elapsedTime);
             if(elapsedTime <g.elapsedTime )
             {
                 print("WARNING! cheater? MasterClient=> RPCrankWon: time discrepancy=" + (g.elapsedTime - elapsedTime) );
@@ -927,13 +927,13 @@ namespace Zalritor
 
             if (g.gameManager.prevRankTime <= elapsedTime)
             {
-                print("RPCrankWon=> WARNING: prevRankTime<elapsedTime for this player! (ADJUSTING) " + rankWonCarName);
+                print("RPCrankWon=> WARNING: prevRankTime<elapsedTime for this player! (ADJUSTING) " + rankWonCarPhotonID);
                 elapsedTime = g.gameManager.prevRankTime - 0.1;
             }
 
             Game.rankCount++;
-            photonView.RPC("RPCrankWonInform", PhotonTargets.All, rankWonCarName, Game.rankCount , elapsedTime);
-            print("XXXX CALL:RPCrankWonInform: " + rankWonCarName+ ":  Game.rankCount=" + Game.rankCount + ":" + elapsedTime);
+            photonView.RPC("RPCrankWonInform", PhotonTargets.All, rankWonCarPhotonID, Game.rankCount , elapsedTime);
+            print("XXXX CALL:RPCrankWonInform: " + rankWonCarPhotonID+ ":  Game.rankCount=" + Game.rankCount + ":" + elapsedTime);
         }
 
 
