@@ -93,8 +93,7 @@ namespace Zalritor
             if (Game.playMode == PlayMode.Arena && !photonView.isMine)
             {
 
-                string teamName = player.teamName;
-                player.assignTeam(teamName, true);
+                player.assignTeam(player.teamName, true);
                 if (g.hasClient) { player.assignIsEnemy(); }
 
                 // Here we find out what car the new player is in, and we have them enter it
@@ -1024,9 +1023,7 @@ namespace Zalritor
                 {
                     mgCar cur = player.drivingCar;
 
-                    Vector3 carPos = cur.tf.position;
-
-                    stream.SendNext(carPos);
+                    stream.SendNext(cur.tf.position);
                     stream.SendNext(cur.tf.rotation );
                     stream.SendNext(cur.rb.angularVelocity );
                     stream.SendNext(cur.rb.velocity);
