@@ -93,8 +93,7 @@ namespace Zalritor
             if (Game.playMode == PlayMode.Arena && !photonView.isMine)
             {
 
-                string teamName = player.teamName;
-                player.assignTeam(teamName, true);
+                player.assignTeam(player.teamName, true);
                 if (g.hasClient) { player.assignIsEnemy(); }
 
                 // Here we find out what car the new player is in, and we have them enter it
@@ -668,7 +667,7 @@ namespace Zalritor
             int teamSize = g.getTeamEnemies(g.client).Length;
             if (teamSize > 0)
             {
-                int xpEarn = Mathf.FloorToInt((float)(GameData.s.settings.xpEarnedForGoal * (teamSize + 1)));
+                int xpEarn = Mathf.FloorToInt(GameData.s.settings.xpEarnedForGoal * (teamSize + 1));
                 xpEarn = Mathf.RoundToInt(xpEarn * GameData.s.settings.earnXPcoef);
                 if (BotManager.s && BotManager.s.bots.Count > 0)
                 {
@@ -891,7 +890,7 @@ namespace Zalritor
             if(g.hasClient && g.winningTeam == g.client.teamName)
             {
                 int captureAssistXP = Mathf.FloorToInt(g.client.damageICausedSinceCapture * 3f);
-                int maxXPearn = Mathf.FloorToInt((float)GameData.s.settings.flagWinBonusCoef * (g.getTeamEnemies(g.client).Length+1) *0.75f);
+                int maxXPearn = Mathf.FloorToInt(GameData.s.settings.flagWinBonusCoef * (g.getTeamEnemies(g.client).Length+1) *0.75f);
              
                 maxXPearn = Mathf.RoundToInt(maxXPearn * GameData.s.settings.distBetweenBasesFlagWinBonusCoef * g.distBetweenBases);
                 if (captureAssistXP > maxXPearn) { print("--->captureAssistXP is bigger than half the winner's earning.  Clamping to:" + maxXPearn); captureAssistXP = maxXPearn; }
@@ -913,9 +912,9 @@ namespace Zalritor
         }
 
         [PunRPC]
-        void RPCrankWon(int rankWonCarName, double elapsedTime) //passed along for debug
+        void RPCrankWon(int rankWonCarPhotonID, double elapsedTime) //passed along for debug
         {
-            print("MasterClient=> RPCrankWon: " + rankWonCarName+" ... elapsedTime:"+ elapsedTime);
+            print("MasterClient=> RPCrankWon: " + rankWonCarPhotonID+" ... elapsedTime:"+ elapsedTime);
             if(elapsedTime <g.elapsedTime )
             {
                 print("WARNING! cheater? MasterClient=> RPCrankWon: time discrepancy=" + (g.elapsedTime - elapsedTime) );
@@ -927,13 +926,13 @@ namespace Zalritor
 
             if (g.gameManager.prevRankTime <= elapsedTime)
             {
-                print("RPCrankWon=> WARNING: prevRankTime<elapsedTime for this player! (ADJUSTING) " + rankWonCarName);
+                print("RPCrankWon=> WARNING: prevRankTime<elapsedTime for this player! (ADJUSTING) " + rankWonCarPhotonID);
                 elapsedTime = g.gameManager.prevRankTime - 0.1;
             }
 
             Game.rankCount++;
-            photonView.RPC("RPCrankWonInform", PhotonTargets.All, rankWonCarName, Game.rankCount , elapsedTime);
-            print("XXXX CALL:RPCrankWonInform: " + rankWonCarName+ ":  Game.rankCount=" + Game.rankCount + ":" + elapsedTime);
+            photonView.RPC("RPCrankWonInform", PhotonTargets.All, rankWonCarPhotonID, Game.rankCount , elapsedTime);
+            print("XXXX CALL:RPCrankWonInform: " + rankWonCarPhotonID+ ":  Game.rankCount=" + Game.rankCount + ":" + elapsedTime);
         }
 
 
@@ -1024,9 +1023,7 @@ namespace Zalritor
                 {
                     mgCar cur = player.drivingCar;
 
-                    Vector3 carPos = cur.tf.position;
-
-                    stream.SendNext(carPos);
+                    stream.SendNext(cur.tf.position);
                     stream.SendNext(cur.tf.rotation );
                     stream.SendNext(cur.rb.angularVelocity );
                     stream.SendNext(cur.rb.velocity);
