@@ -396,9 +396,9 @@ namespace Zalritor {
                 if (car.fx_spark != null ) {
                     GameObject fx;
                     if (col.transform.root.tag == "Grass") {
-                        fx = Instantiate (car.fx_grass, col.contacts[0].point, Quaternion.identity) as GameObject;
+                        fx = Instantiate (car.fx_grass, col.contacts[0].point, Quaternion.identity);
                     } else {
-                        fx = Instantiate (car.fx_spark, col.contacts[0].point, Quaternion.identity) as GameObject;
+                        fx = Instantiate (car.fx_spark, col.contacts[0].point, Quaternion.identity);
                     }
                     fx.transform.LookAt(fx.transform.position + col.contacts[0].normal);
                     Destroy (fx, 2.0f);
