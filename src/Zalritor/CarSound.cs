@@ -335,7 +335,7 @@ namespace Zalritor {
             // Set engine volumes based on speed
             if (engRegSpeed.Length>0) {
                 int cnt = 0;
-                foreach (var clip in engineRegSrc) {
+                foreach (var src in engineRegSrc) {
                     // A layer is loudest when forward speed matches its engRegSpeed entry; with
                     // spread 0.01, being 50 units off gives volume 0.5 before engineVol.
                     // engRegSpeed needs at least as many entries as engineReg.
