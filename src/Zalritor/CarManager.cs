@@ -36,8 +36,7 @@ namespace Zalritor {
                 foreach (var mg_spawn in mgExtensions.GetAllChildren(carSpawnsObj) ) {
                     // Always the first prefab; carPrefabs must hold at least one entry or nothing
                     // spawns.
-                    var type = 0;
-                    var newCar = Instantiate(carPrefabs[type], mg_spawn.transform.position, mg_spawn.transform.rotation );
+                    var newCar = Instantiate(carPrefabs[0], mg_spawn.transform.position, mg_spawn.transform.rotation );
                     newCar.GetComponent<PlayerEntity>().netID = cCarNetID;
                     var newMGCar = newCar.GetComponent<mgCar>();
                     newMGCar.init();
