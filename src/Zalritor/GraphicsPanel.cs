@@ -43,7 +43,7 @@ namespace Zalritor
                     // Every assignment saves the value at once. The button needs a child named
                     // "Val" with a Text for the ON/OFF label.
                     PlayerPrefs.SetInt("GraphicsPanel." + name, _isOn ? 1 : 0);
-                    ((RectTransform) btn.transform.Find("Val")).GetComponent<Text>().text = _isOn ? "ON" : "OFF";
+                    btn.transform.Find("Val").GetComponent<Text>().text = _isOn ? "ON" : "OFF";
                 }
             }
         }
