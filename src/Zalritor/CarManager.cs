@@ -33,10 +33,10 @@ namespace Zalritor {
                 // Net IDs start at 1 and rise by one per spawn point in child order, so every peer
                 // gets the same ID for the same point only if the children are in the same order.
                 cCarNetID = 1;
-                foreach (var mg_spawn in mgExtensions.GetAllChildren(carSpawnsObj) ) {
+                foreach (var spawn in mgExtensions.GetAllChildren(carSpawnsObj) ) {
                     // Always the first prefab; carPrefabs must hold at least one entry or nothing
                     // spawns.
-                    var newCar = Instantiate(carPrefabs[0], mg_spawn.transform.position, mg_spawn.transform.rotation );
+                    var newCar = Instantiate(carPrefabs[0], spawn.transform.position, spawn.transform.rotation );
                     newCar.GetComponent<PlayerEntity>().netID = cCarNetID;
                     var newMGCar = newCar.GetComponent<mgCar>();
                     newMGCar.init();
@@ -46,8 +46,8 @@ namespace Zalritor {
                     // A separate, unparented transform keeps the spawn pose fixed even after the
                     // car moves away from it.
                     var carSpawnTF = new GameObject().transform;
-                    carSpawnTF.position = mg_spawn.transform.position;
-                    carSpawnTF.rotation = mg_spawn.transform.rotation;
+                    carSpawnTF.position = spawn.transform.position;
+                    carSpawnTF.rotation = spawn.transform.rotation;
                     newCar.GetComponent<PlayerEntity>().spawnTF = carSpawnTF;
 
                     cars.Add( newCar.GetComponent<PlayerEntity>() );
