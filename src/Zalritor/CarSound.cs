@@ -335,7 +335,7 @@ namespace Zalritor {
             // Set engine volumes based on speed
             if (engRegSpeed.Length>0) {
                 int cnt = 0;
-                foreach (var clip in engineRegSrc) {
+                foreach (var src in engineRegSrc) {
                     // A layer is loudest when forward speed matches its engRegSpeed entry; with
                     // spread 0.01, being 50 units off gives volume 0.5 before engineVol.
                     // engRegSpeed needs at least as many entries as engineReg.
@@ -396,9 +396,9 @@ namespace Zalritor {
                 if (car.fx_spark != null ) {
                     GameObject fx;
                     if (col.transform.root.tag == "Grass") {
-                        fx = Instantiate (car.fx_grass, col.contacts[0].point, Quaternion.identity) as GameObject;
+                        fx = Instantiate (car.fx_grass, col.contacts[0].point, Quaternion.identity);
                     } else {
-                        fx = Instantiate (car.fx_spark, col.contacts[0].point, Quaternion.identity) as GameObject;
+                        fx = Instantiate (car.fx_spark, col.contacts[0].point, Quaternion.identity);
                     }
                     fx.transform.LookAt(fx.transform.position + col.contacts[0].normal);
                     Destroy (fx, 2.0f);
