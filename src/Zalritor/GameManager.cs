@@ -305,7 +305,7 @@ namespace Zalritor{
 				roomProperties.Add("curTimeLeft", 0.0);
 				roomProperties.Add("curGameState", (int)GameState.Nothing);
 				roomProperties.Add("createdByLevel", phpLogin.curLevel);
-				if (uSky.uSkyTimeManager.s){ roomProperties.Add("timeOfDay", (float)uSky.uSkyTimeManager.s.getTime()); }
+				if (uSky.uSkyTimeManager.s){ roomProperties.Add("timeOfDay", uSky.uSkyTimeManager.s.getTime()); }
 				roomProperties.Add("flagCapturesDropBothFlags", g.flagCapturesDropBothFlags);
 
 				int totalBasePositions = 0;
@@ -810,9 +810,9 @@ namespace Zalritor{
 				// is not stable.
 				int diff = yP - xP;
 				if (diff == 0){
-					return (int)(yP - xP) == 0 ? 1 : 1;
+					return 1;
 				}
-				return (int)(yP - xP);
+				return yP - xP;
 			}
 		}
 
@@ -837,7 +837,7 @@ namespace Zalritor{
 					string goalsWon = "" + p.goalsWon;
 					// The shown XP is scaled by xpCoef and rounded down; showResults parses it
 					// back with int.Parse, and that accepts the leading plus sign.
-					string xpAdded = "+" + Mathf.FloorToInt(((float)xpEarned) * Game.xpCoef);
+					string xpAdded = "+" + Mathf.FloorToInt(xpEarned * Game.xpCoef);
 					string totalXP = "" + playerXP;
 					string level = "" + Game.calcLevel(playerXP);
 
@@ -1000,7 +1000,7 @@ namespace Zalritor{
 				string xpAdded = (string)sortedPlayerListResults[i]["xp"];
 				// Total XP is shown in thousands after xpCoef. Example: 12,600 at coefficient 1
 				// shows "13k".
-				string totalXP = "" + mgExtensions.Commas((int)Mathf.RoundToInt(((float)int.Parse((string)sortedPlayerListResults[i]["total"])) * .001f * Game.xpCoef)) + "k";
+				string totalXP = "" + mgExtensions.Commas(Mathf.RoundToInt(int.Parse((string)sortedPlayerListResults[i]["total"]) * .001f * Game.xpCoef)) + "k";
 				string level = (string)sortedPlayerListResults[i]["level"];
 				string teamName = (string)sortedPlayerListResults[i]["teamName"];
 				bool isClient = (bool)sortedPlayerListResults[i]["isClient"];
@@ -1026,7 +1026,7 @@ namespace Zalritor{
 				}
 				newResult.transform.Find("Text_Kills").GetComponent<Text>().text = killsWon;
 				newResult.transform.Find("Text_Kills").GetComponent<Text>().color = clr;
-				int xpEarnedInt = (int)Mathf.FloorToInt((float)int.Parse(xpAdded));
+				int xpEarnedInt = Mathf.FloorToInt(int.Parse(xpAdded));
 				newResult.transform.Find("Text_XP").GetComponent<Text>().text = mgExtensions.Commas(xpEarnedInt);
 				newResult.transform.Find("Text_XP").GetComponent<Text>().color = clr;
 				newResult.transform.Find("Text_XPTotal").GetComponent<Text>().text = totalXP;
@@ -1087,7 +1087,7 @@ namespace Zalritor{
 			if (BotManager.s && BotManager.s.bots != null && BotManager.s.bots.Count > 0){
 				// With bots in the room, the enemy count is clamped to between 1 and bots/4.
 				// Example: 8 bots cap it at 2, fewer than 8 at 1.
-				numEnemies = Mathf.Clamp(numEnemies, 1, Mathf.Max(1, Mathf.FloorToInt((float)((float)BotManager.s.bots.Count) / 4.0f)));
+				numEnemies = Mathf.Clamp(numEnemies, 1, Mathf.Max(1, Mathf.FloorToInt(BotManager.s.bots.Count / 4.0f)));
 			}
 			// Example: coef 10 with 3 enemies gives 40 before the distance, map and earn scaling.
 			int flagXPReward = Mathf.FloorToInt(GameData.s.settings.flagWinBonusCoef * (numEnemies + 1));
@@ -1133,8 +1133,8 @@ namespace Zalritor{
 		{
 			// Assumes every room-property update carries both owner keys; if one is missing,
 			// ToString is called on null.
-			string flagOwner_blue = ((object)props["flagOwner_blue"]).ToString();
-			string flagOwner_red = ((object)props["flagOwner_red"]).ToString();
+			string flagOwner_blue = props["flagOwner_blue"].ToString();
+			string flagOwner_red = props["flagOwner_red"].ToString();
 
 			// Updates that change neither flag owner, such as the clock tick, return here.
 			if (flagOwner_red == prev_flagOwner_red && flagOwner_blue == prev_flagOwner_blue){
