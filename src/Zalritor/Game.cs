@@ -315,7 +315,7 @@ namespace Zalritor {
 		void initScreenResolutions() {
 			List<Resolution> foundResList = new List<Resolution>();
 			foreach (Resolution res in Screen.resolutions) {
-				if (Mathf.Abs(((float)res.width) / ((float)res.height) - 16/9f) < 0.001f) {
+				if (Mathf.Abs((float)res.width / res.height - 16/9f) < 0.001f) {
 					foundResList.Add(res);
 				}
 			}
@@ -395,9 +395,9 @@ namespace Zalritor {
 			}
 			TextMesh informTxt;
 			if (informBottom) {
-				informTxt = Instantiate(infoTxtBottom, infoTxtBottom.transform.position, infoTxtBottom.transform.rotation) as TextMesh;
+				informTxt = Instantiate(infoTxtBottom, infoTxtBottom.transform.position, infoTxtBottom.transform.rotation);
 			} else {
-				informTxt = Instantiate(infoTxt, infoTxt.transform.position, infoTxt.transform.rotation) as TextMesh;
+				informTxt = Instantiate(infoTxt, infoTxt.transform.position, infoTxt.transform.rotation);
 			}
 			informTxt.gameObject.layer = LayerMask.NameToLayer("UI");
 			Vector3 pos = informTxt.transform.localPosition;
@@ -939,8 +939,8 @@ namespace Zalritor {
 			}
 			int intTime = Mathf.FloorToInt(time);
 			var secs2 = intTime;
-			mins = (int)secs2 / 60;
-			secs2 =  (int)intTime % 60;
+			mins = secs2 / 60;
+			secs2 =  intTime % 60;
 			string minsTxt, secsTxt;
 			minsTxt = "" + Mathf.FloorToInt(mins);
 			secsTxt = "" + Mathf.FloorToInt(secs2);
