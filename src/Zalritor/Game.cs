@@ -1020,26 +1020,26 @@ namespace Zalritor {
 			OnOtherPlayerRemoved.Invoke(removePlayer);
 		}
 
-		public void showChildren(Transform t, bool _bool) {
+		public void showChildren(Transform t, bool show) {
 			if (t && t.gameObject) {
-				showChildren(t.gameObject, _bool);
+				showChildren(t.gameObject, show);
 			}
 		}
-		public void showChildren(GameObject obj, bool _bool) {
+		public void showChildren(GameObject obj, bool show) {
 			if (obj == null) {
 				return;
 			}
 			if (obj.GetComponent<Renderer>()) {
-				obj.GetComponent<Renderer>().enabled = _bool;
+				obj.GetComponent<Renderer>().enabled = show;
 			}
 			if (obj.GetComponent<Collider>()) {
-				obj.GetComponent<Collider>().enabled = _bool;
+				obj.GetComponent<Collider>().enabled = show;
 			}
 			for (int i = 0; i < obj.transform.childCount; i++) {
 				Transform trans = obj.transform.GetChild(i);
-				trans.GetComponent<Renderer>().enabled = _bool;
+				trans.GetComponent<Renderer>().enabled = show;
 				for (int ii = 0; ii < trans.transform.childCount; ii++) {
-					trans.transform.GetChild(ii).GetComponent<Renderer>().enabled = _bool;
+					trans.transform.GetChild(ii).GetComponent<Renderer>().enabled = show;
 				}
 			}
 		}
