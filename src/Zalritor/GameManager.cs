@@ -730,12 +730,11 @@ namespace Zalritor{
 		
 		IEnumerator handleLostAppFocus() {
 			serverTimeOfLostFocus = PhotonNetwork.time;
-			// PhotonNetwork.time is in seconds, so this limit is 120 seconds even though the name
-			// says minutes.
-			float limitInMinutes = 120f;
+			// PhotonNetwork.time is in seconds, so this limit is 120 seconds.
+			float limitInSeconds = 120f;
 			while (!appHasFocus) {
 				double diff = PhotonNetwork.time - serverTimeOfLostFocus;
-				if (diff > limitInMinutes) {
+				if (diff > limitInSeconds) {
 
 					if (phpLogin.formLogin == "siteadmin" || phpLogin.formLogin == "siteadmin2") {
 						print("Normally Kick for Lost Focus, ABORTing because Admin");
