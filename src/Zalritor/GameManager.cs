@@ -305,7 +305,7 @@ namespace Zalritor{
 				roomProperties.Add("curTimeLeft", 0.0);
 				roomProperties.Add("curGameState", (int)GameState.Nothing);
 				roomProperties.Add("createdByLevel", phpLogin.curLevel);
-				if (uSky.uSkyTimeManager.s){ roomProperties.Add("timeOfDay", uSky.uSkyTimeManager.s.getTime()); }
+				if (uSky.uSkyTimeManager.s){ roomProperties.Add("timeOfDay", (float)uSky.uSkyTimeManager.s.getTime()); }
 				roomProperties.Add("flagCapturesDropBothFlags", g.flagCapturesDropBothFlags);
 
 				int totalBasePositions = 0;
