@@ -315,7 +315,7 @@ namespace Zalritor {
 		void initScreenResolutions() {
 			List<Resolution> foundResList = new List<Resolution>();
 			foreach (Resolution res in Screen.resolutions) {
-				if (Mathf.Abs(((float)res.width) / ((float)res.height) - 16/9f) < 0.001f) {
+				if (Mathf.Abs((float)res.width / res.height - 16/9f) < 0.001f) {
 					foundResList.Add(res);
 				}
 			}
@@ -395,9 +395,9 @@ namespace Zalritor {
 			}
 			TextMesh informTxt;
 			if (informBottom) {
-				informTxt = Instantiate(infoTxtBottom, infoTxtBottom.transform.position, infoTxtBottom.transform.rotation) as TextMesh;
+				informTxt = Instantiate(infoTxtBottom, infoTxtBottom.transform.position, infoTxtBottom.transform.rotation);
 			} else {
-				informTxt = Instantiate(infoTxt, infoTxt.transform.position, infoTxt.transform.rotation) as TextMesh;
+				informTxt = Instantiate(infoTxt, infoTxt.transform.position, infoTxt.transform.rotation);
 			}
 			informTxt.gameObject.layer = LayerMask.NameToLayer("UI");
 			Vector3 pos = informTxt.transform.localPosition;
@@ -939,8 +939,8 @@ namespace Zalritor {
 			}
 			int intTime = Mathf.FloorToInt(time);
 			var secs2 = intTime;
-			mins = (int)secs2 / 60;
-			secs2 =  (int)intTime % 60;
+			mins = secs2 / 60;
+			secs2 =  intTime % 60;
 			string minsTxt, secsTxt;
 			minsTxt = "" + Mathf.FloorToInt(mins);
 			secsTxt = "" + Mathf.FloorToInt(secs2);
@@ -1020,26 +1020,26 @@ namespace Zalritor {
 			OnOtherPlayerRemoved.Invoke(removePlayer);
 		}
 
-		public void showChildren(Transform t, bool _bool) {
+		public void showChildren(Transform t, bool show) {
 			if (t && t.gameObject) {
-				showChildren(t.gameObject, _bool);
+				showChildren(t.gameObject, show);
 			}
 		}
-		public void showChildren(GameObject obj, bool _bool) {
+		public void showChildren(GameObject obj, bool show) {
 			if (obj == null) {
 				return;
 			}
 			if (obj.GetComponent<Renderer>()) {
-				obj.GetComponent<Renderer>().enabled = _bool;
+				obj.GetComponent<Renderer>().enabled = show;
 			}
 			if (obj.GetComponent<Collider>()) {
-				obj.GetComponent<Collider>().enabled = _bool;
+				obj.GetComponent<Collider>().enabled = show;
 			}
 			for (int i = 0; i < obj.transform.childCount; i++) {
 				Transform trans = obj.transform.GetChild(i);
-				trans.GetComponent<Renderer>().enabled = _bool;
+				trans.GetComponent<Renderer>().enabled = show;
 				for (int ii = 0; ii < trans.transform.childCount; ii++) {
-					trans.transform.GetChild(ii).GetComponent<Renderer>().enabled = _bool;
+					trans.transform.GetChild(ii).GetComponent<Renderer>().enabled = show;
 				}
 			}
 		}
