@@ -87,9 +87,9 @@ namespace Renvofen{
 			}
 			chunkManager.init();
 		}
-		public void enableWalls (bool _bool) {
+		public void enableWalls (bool enable) {
 			if (wallsParent) {
-				wallsParent.gameObject.SetActive (_bool);
+				wallsParent.gameObject.SetActive (enable);
 			}
 			System.Array.Find(FindObjectsOfType<GameObject>(true), g => g.name == "uniGround").SetActive(false);
 		}

@@ -111,14 +111,14 @@ namespace Zalritor {
         }
 
         /// <summary>
-        /// Sets showingResults to _bool; showing stops stats updates and starts the slow-motion in
+        /// Sets showingResults to show; showing stops stats updates and starts the slow-motion in
         /// FixedUpdate until the continue button resets it.
         /// </summary>
-        public void showResults(bool _bool) {
-            showingResults = _bool;
-            panelResults.SetActive(_bool);
-            panelStats.SetActive(!_bool);
-            panelDash.SetActive(!_bool);
+        public void showResults(bool show) {
+            showingResults = show;
+            panelResults.SetActive(show);
+            panelStats.SetActive(!show);
+            panelDash.SetActive(!show);
 
             resultEnemiesKilledTxt.text  = GameManager.s.totalEnemiesKilled + " Destroyed = $" + (GameManager.s.totalEnemiesKilled * bucksPerEnemy);
 
@@ -150,7 +150,7 @@ namespace Zalritor {
                 int alreadyEarned = GameManager.s.totalEnemiesKilled * bucksPerEnemy + gmanDefend.totalBucksEarnedForRescues;
                 // In the example above only 1350 - (500 + 200) = 650 is credited, since the rest
                 // was paid during play. Hiding the results pays nothing.
-                if(_bool)
+                if(show)
                     ClientData.s.Bucks += totalBucks - alreadyEarned;
             }
 
@@ -159,7 +159,7 @@ namespace Zalritor {
             string winTxt = "";
             // Checks run in priority order, so a round with no homes left reports that even if
             // lives also ran out.
-            if(_bool) {
+            if(show) {
                 if(gmanDefend.victimHomes.Count == 0) {
                     winTxt = "All your Barns were destroyed!";
                 } else if(gmanDefend.numVictimsRescued == gmanDefend.totalVictims) {

@@ -27,11 +27,11 @@ namespace Zalritor {
             if (car.player) InvokeRepeating("slowUpdate", 0.1f, 0.1f);
         }
 
-        void setEnabled (bool _bool) {
-            isEnabled = _bool;
+        void setEnabled (bool isOn) {
+            isEnabled = isOn;
             if (isPlayer) {
-                _lensFlare.enabled = _bool;
-                if (_halo != null) _halo.enabled = _bool;
+                _lensFlare.enabled = isOn;
+                if (_halo != null) _halo.enabled = isOn;
             }
         }
         void slowUpdate () {

@@ -153,9 +153,9 @@ namespace Zalritor
             GameManager.s.LeaveRoom(false);
         }
 
-        void setVisible(bool _bool)
+        void setVisible(bool visible)
         {
-            isVisible = _bool;
+            isVisible = visible;
             Game.s.pauseMenuVisible = isVisible;
             btnsPanel.SetActive(isVisible);
             playerInfoPanel.SetActive(isVisible);
