@@ -45,9 +45,9 @@ namespace Zalritor
 
             // Aims at a point 1000 units from the camera along the cursor ray, so nearby geometry
             // under the cursor does not bend the aim.
-            Ray rayToCamCenter = cam.ScreenPointToRay(Input.mousePosition);
+            Ray rayToMouse = cam.ScreenPointToRay(Input.mousePosition);
             
-            Quaternion lookAt = Quaternion.LookRotation((cam.transform.position + rayToCamCenter.direction * 1000) - tf.position, getLocalRotAxis(tf, rotateObjAxis)) ;         
+            Quaternion lookAt = Quaternion.LookRotation((cam.transform.position + rayToMouse.direction * 1000) - tf.position, getLocalRotAxis(tf, rotateObjAxis)) ;         
 
             // Slerp starts from rotateObj's own rotation, so the turn is smoothed over the frames.
             rotateObj.transform.rotation = Quaternion.Slerp(rotateObj.transform.rotation, lookAt, speedRot * Time.deltaTime);
